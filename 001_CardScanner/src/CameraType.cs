@@ -1,0 +1,11 @@
+namespace CardScanner
+{
+    /// <summary>
+    /// Selects which camera scans cards.
+    /// </summary>
+    public enum CameraType
+    {
+        Back,
+        Front
+    }
+}

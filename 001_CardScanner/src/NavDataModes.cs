@@ -1,0 +1,12 @@
+namespace CardScanner
+{
+    /// <summary>
+    /// Marks how scanned data should be presented on navigation.
+    /// </summary>
+    public enum NavDataModes
+    {
+        Normal,
+        InvalidData,
+        NotValidQRCode
+    }
+}

@@ -1,0 +1,12 @@
+namespace CardScanner
+{
+    /// <summary>
+    /// Page a confirmed PIN entry leads to; None means no target.
+    /// </summary>
+    public enum PinConfirmToProceedPageType
+    {
+        None,
+        StatementsHistoryPage,
+        SettingsPage,
+    }
+}

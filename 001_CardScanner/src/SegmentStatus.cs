@@ -1,0 +1,11 @@
+namespace CardScanner
+{
+    /// <summary>
+    /// Filter for listing all records or only pending ones.
+    /// </summary>
+    public enum SegmentStatus
+    {
+        All,
+        Pending,
+    }
+}

@@ -1,0 +1,10 @@
+namespace CardScanner.Services
+{
+    /// <summary>
+    /// Plays a named audio file.
+    /// </summary>
+    public interface IAudioService
+    {
+        public void PlayAudioFile(string fileName);
+    }
+}

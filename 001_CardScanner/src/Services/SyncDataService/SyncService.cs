@@ -1,0 +1,353 @@
+using CardScanner.Models.Entities.Flyout;
+using CardScanner.Models.LocalStorage;
+using CardScanner.Models.Messages;
+using CardScanner.Models.Navigation;
+using CardScanner.Resources.Languages;
+using CardScanner.Services.CheckApiConnectivityService;
+using CardScanner.Services.CustomAlert;
+using CardScanner.Services.Functional;
+using CardScanner.Services.InOutService;
+using CardScanner.Services.Storage;
+using CommunityToolkit.Mvvm.Messaging;
+using HRMobileAPIs.Entities;
+using Microsoft.Maui;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Storage;
+using Newtonsoft.Json;
+using Serilog;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using TinyMvvm;
+
+
+namespace CardScanner.Services.SyncDataService;
+
+/// <summary>
+/// Replays check-ins and check-outs that were stored locally as Pending, checks that the server can
+/// be reached, records the last successful check and reports the outcome through a snackbar and a
+/// ConnectivityMessage.
+/// </summary>
+public class SyncService : ISyncService
+{
+    #region Fields
+    private readonly ICheckInOutService _checkInOutService;
+
+    private readonly IDBStoreCheckInsOut<CheckInOutLog> _dBStoreCheckInOuts;
+
+    private readonly ICheckApiConnectivityService _checkApiConnectivityService;
+
+    private readonly IPlaySoundService _playSoundService;
+
+    #endregion
+    public SyncService(
+
+    
+        ICheckInOutService checkInOutService,
+        IDBStoreCheckInsOut<CheckInOutLog> dBStoreCheckInOuts,
+        ICheckApiConnectivityService checkApiConnectivityService,
+        IPlaySoundService playSoundService)
+    {
+        _checkInOutService = checkInOutService;
+        _dBStoreCheckInOuts = dBStoreCheckInOuts;
+        _checkApiConnectivityService = checkApiConnectivityService;
+        _playSoundService = playSoundService;
+    }
+
+    /// <summary>
+    /// Returns (isSynced, hadPendingData). hadPendingData becomes true only when at least one
+    /// pending record is accepted by the server, so a manual sync where every record fails still
+    /// shows the NotSynchronized message.
+    /// </summary>
+    public async Task<Tuple<bool, bool>> SyncPendingData(bool isManual = false)
+    {
+        var isSynced = false;
+        var hadPendingData = false;
+
+        var pendingData = new List<CheckInOutLog>();
+
+
+        pendingData.AddRange(GetPendingData());
+
+        // isSynced starts as true and the continuation only sets it again while it is false. So
+        // after one record comes back still Pending, later records do not clear it. Only the catch
+        // block sets it to false.
+        isSynced = true;
+
+        if (pendingData.Count > 0)
+        {
+            foreach (var t in pendingData)
+            {
+                var aEmployee = new Employee
+                {
+                    afm = t.EmpVat,
+                    ln = t.ln,
+                    nm = t.nm,
+                    id = t.empId
+                };
+
+                try
+                {
+
+                    // Only records whose CFR is 1, 2 or null are resent. Any other value stays
+                    // Pending and is picked up again on every sync.
+                    if (t.CFR == 1 || t.CFR == 2 || t.CFR == null)
+                    {
+
+                        // The continuation runs only when InOutService completes normally. If it
+                        // faults or is cancelled, the awaited continuation task is cancelled and
+                        // its exception lands in the catch below. The async lambda returns a Task
+                        // that is not awaited, so the database update and flag changes inside it
+                        // can finish after this loop moves on.
+                        await _checkInOutService.InOutService(aEmployee, t.InOut, t.CreationDate, true, t.CFR).ContinueWith
+                                      (async taskResult =>
+                                      {
+                                          var checkInOutResult = taskResult.Result;
+                                          if (checkInOutResult != null && checkInOutResult.PostResult != null)
+                                          {
+                                              t.checkInStatus = checkInOutResult.checkInStatus;
+                                              // What counts as success depends on the login type:
+                                              // OnPremise needs an HTTP 200, while SSO needs the
+                                              // success flag in the response body.
+                                              if (App.loginType == LoginType.OnPremise && checkInOutResult.PostResult.HttpStatus == 200)
+                                              {
+                                                  t.WasPendingBecameSuccessDate = DateTime.Now;
+                                                  hadPendingData = true;
+                                              }
+                                              if (App.loginType == LoginType.SSO && checkInOutResult.PostResult.Data.success)
+                                              {
+                                                  t.WasPendingBecameSuccessDate = DateTime.Now;
+                                                  hadPendingData = true;
+                                              }
+                                              // The record is written back whatever the outcome,
+                                              // so the new checkInStatus is stored even when it is
+                                              // still Pending.
+                                              await _dBStoreCheckInOuts.UpdateItemAsync(t); //update local db
+
+                                              if (t.checkInStatus == CheckInStatus.Pending)
+                                              {
+                                                  App.isThereConnectivityProblem = true;
+                                              }
+                                              if (!isSynced)
+                                              {
+                                                  isSynced = t.checkInStatus != CheckInStatus.Pending;
+                                              }
+                                          }
+                                      }, TaskContinuationOptions.OnlyOnRanToCompletion).ConfigureAwait(false);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    isSynced = false;
+                }
+            }
+
+            if (!isSynced)
+            {
+                App.isThereConnectivityProblem = true;
+                _playSoundService.PlaySound();
+            }
+        }
+
+        // The connectivity flag is not trusted as it stands. A direct API probe decides whether it
+        // stays set, so it can be cleared even after failed records.
+        if (App.isThereConnectivityProblem)
+        {
+            App.isThereConnectivityProblem = !await CheckApi();
+            if (App.isThereConnectivityProblem)
+            {
+                _playSoundService.PlaySound();
+            }
+        } 
+
+        if (!App.isThereConnectivityProblem)
+        {
+            // Stored as text in dd/MM/yyyy HH:mm, for example "05/03/2024 14:07". It is written
+            // only when the server is reachable, so the flyout keeps the last good time.
+            var lastCheck = DateTime.Now.ToString("dd/MM/yyyy HH:mm");
+            Microsoft.Maui.Storage.Preferences.Set("LastCheck", lastCheck);
+            UpdateLastSyncAtFlyout(AppResources.DoneΑt + ": " + lastCheck, isSynced);
+        }
+        if (isManual)
+        {
+            if (pendingData.Count == 0)
+            {
+                CustomAlertHandler.DisplayCustomSnackBarAsync(AlertType.Success, AppResources.AlreadySynchronized, null, null, "OK");
+            }
+            else if (pendingData.Count > 0 & hadPendingData)
+            {
+                CustomAlertHandler.DisplayCustomSnackBarAsync(AlertType.Success, AppResources.SuccessfulSynchronization, null, null, "OK");
+            }
+            else if (pendingData.Count > 0 && !hadPendingData)
+            {
+                CustomAlertHandler.DisplayCustomSnackBarAsync(AlertType.Error, AppResources.NotSynchronized, null, null, "OK");
+            }
+        }
+        // This is sent on every run so that listeners always get the current connectivity state,
+        // even when nothing was pending.
+        WeakReferenceMessenger.Default.Send(new ConnectivityMessage(App.isThereConnectivityProblem));
+
+        return new Tuple<bool, bool>(isSynced, hadPendingData);
+    }
+
+
+    /// <summary>
+    /// Runs at most once per calendar day. It removes local records created 7 or more days before
+    /// now, whatever their sync status.
+    /// </summary>
+    public async Task DeleteOldDataAsync()
+    {
+        // The 1991 default marks a date that has never been stored. That lets the first run save
+        // today's date even when there is nothing to delete.
+        var deletedDateTime = Microsoft.Maui.Storage.Preferences.Get("LastDeleted", new DateTime(1991, 1, 1));
+
+        if (deletedDateTime != DateTime.Today)
+        {
+            var oldData = new List<CheckInOutLog>();
+            // If GetOldData returns null, AddRange throws, so the null check further down never
+            // sees a null list.
+            oldData.AddRange(GetOldData(7));
+            bool HasDone = false;
+            if (oldData != null && oldData.Count > 0)
+            {
+                foreach (var t in oldData)
+                {
+                    try
+                    {
+
+                        // Any failure on one record is ignored so the rest can still be deleted.
+                        // That record stays and is tried again on a later day.
+                        await _dBStoreCheckInOuts.DeleteItemAsync(t.Id); //update local db
+                    }
+                    catch { }
+                }
+                HasDone = true;
+            }
+
+            if (HasDone || deletedDateTime.Year == 1991)
+            {
+                Microsoft.Maui.Storage.Preferences.Set("LastDeleted", DateTime.Today);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Updates the flyout menu item with Id 1. This does nothing when the Shell binding context is
+    /// not a FlyoutMasterPageModel or the item is missing. It touches bound UI properties, so it
+    /// should be called on the UI thread.
+    /// </summary>
+    public void UpdateLastSyncAtFlyout(string lastCheck, bool isSynced = false)
+    {
+        var masterPageViewModel = Shell.Current.BindingContext as FlyoutMasterPageModel;
+
+        var hr_flyout_page_menu_item = masterPageViewModel?.MenuItems.FirstOrDefault(x => x.Id == 1);
+        if (hr_flyout_page_menu_item != null)
+        {
+            hr_flyout_page_menu_item.LastSyncCheck = lastCheck;
+            hr_flyout_page_menu_item.HasLastSyncCheck = isSynced;
+            // The negative top margin pulls the item up when a last-sync line is shown under it.
+            hr_flyout_page_menu_item.FixMargin = !hr_flyout_page_menu_item.HasLastSyncCheck ?
+                                            new Thickness(10, 0, 0, 0) : new Thickness(10, -10, 0, 0);
+        }
+    }
+
+    private List<CheckInOutLog> GetPendingData()
+    {
+        var listOfChecks = new List<CheckInOutLog>();
+
+        // This blocks the calling thread until the database read finishes. The lambda runs on the
+        // thread pool, so it avoids a deadlock on the UI synchronization context.
+        Task.Run(async () =>
+        {
+            var retVal = await _dBStoreCheckInOuts.GetItemsAsync(false);
+            listOfChecks.AddRange(retVal);
+        }).Wait();
+        // Ordered by Id so that check-ins are replayed in the order they were recorded.
+        return listOfChecks.Where(t => t.checkInStatus == CheckInStatus.Pending).OrderBy(t => t.Id).ToList();
+    }
+
+    private List<CheckInOutLog> GetOldData(int daysBack = 7)
+    {
+        // Example: at 10:00 on the 15th with the default 7, anything created at or before 10:00 on
+        // the 8th is selected.
+        var dateDaysBack = DateTime.Now.AddDays(-daysBack);
+        try
+        {
+
+            var listOfChecks = new List<CheckInOutLog>();
+
+            Task.Run(async () =>
+            {
+                var retVal = await _dBStoreCheckInOuts.GetItemsAsync(false);
+                listOfChecks.AddRange(retVal);
+            }).Wait();
+            return listOfChecks.Where(t => t.CreationDate <= dateDaysBack).ToList();
+        }
+        catch
+        {
+            return null;
+        }
+    }
+
+    /// <summary>
+    /// Probes the API for the current login type. It returns true when the login type is neither
+    /// OnPremise nor SSO, or when the probe throws, because the flag is only set to false on a
+    /// non-200 or null result.
+    /// </summary>
+    private Task<bool> CheckApi()
+    {
+        bool isApiReachable = true;
+        if (App.loginType == LoginType.OnPremise)
+        {
+            //Check OnPremise connection
+            try
+            {
+                HRMobileAPIs.DTO.PostResultWithData<HRMobileAPIs.DTO.HRAPI.ApiInfo>? taskVersion = null;
+                // //we run it sync in order to exit in the next check if approve there is no connectivity
+                Task.Run(async () =>
+                {
+                    var res = await _checkApiConnectivityService.CheckCardscannerApi();
+                    taskVersion = res;
+                }).Wait();
+                if (taskVersion != null && taskVersion.HttpStatus == 200)
+                {
+                    isApiReachable = true;
+                }
+                else
+                { isApiReachable = false; }
+            }
+            catch (Exception ex)
+            {
+                Log.Error(ex.Message, ex);
+            };
+        }
+        else if (App.loginType == LoginType.SSO)
+        {
+            //Check SSO connection
+            try
+            {
+                HRMobileAPIs.DTO.PostResultWithData<string>? taskHealth = null;
+                // //we run it sync in order to exit in the next check if approve there is no connectivity
+                Task.Run(async () =>
+                {
+                    var res = await _checkApiConnectivityService.CheckSmartApi();
+                    taskHealth = res;
+                }).Wait();
+                if (taskHealth != null && taskHealth.HttpStatus == 200)
+                {
+                    isApiReachable = true;
+                }
+                else
+                { isApiReachable = false; }
+            }
+            catch (Exception ex)
+            {
+                Log.Error(ex.Message, ex);
+            };
+        }
+        return Task.FromResult(isApiReachable);
+
+    }
+
+}

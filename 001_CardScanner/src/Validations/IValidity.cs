@@ -1,0 +1,11 @@
+namespace CardScanner.Validations
+{
+    /// <summary>
+    /// Exposes whether the current value is valid.
+    /// </summary>
+    public interface IValidity
+    {
+        bool IsValid { get; }
+
+    }
+}
