@@ -4,12 +4,12 @@ namespace CardScanner.Platforms;
 
 public class AudioService : IAudioService
 {
-    private Android.Media.MediaPlayer? _mediaPlayer;
+    private global::Android.Media.MediaPlayer? _mediaPlayer;
 
     public void PlayAudioFile(string fileName)
     {
-        _mediaPlayer = new Android.Media.MediaPlayer();
-        var fd = Android.App.Application.Context.Assets!.OpenFd(fileName);
+        _mediaPlayer = new global::Android.Media.MediaPlayer();
+        var fd = global::Android.App.Application.Context.Assets!.OpenFd(fileName);
         // Start runs from the Prepared handler, so playback begins once the synchronous Prepare
         // below completes.
         _mediaPlayer.Prepared += (s, e) => { _mediaPlayer.Start(); };
