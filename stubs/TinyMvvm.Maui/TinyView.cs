@@ -1,0 +1,30 @@
+// Stand-in for TinyMvvm.Maui's TinyView: a ContentPage that forwards its appearing, disappearing and
+// navigation parameter to the TinyViewModel it has as BindingContext.
+namespace TinyMvvm;
+
+public abstract class TinyView : ContentPage
+{
+    protected TinyView()
+    {
+        Appearing += async (s, e) =>
+        {
+            if (BindingContext is not TinyViewModel vm)
+                return;
+            await TinyNavigation.DeliverOnAppearing(this, vm);
+            Task firstAppear = Task.CompletedTask;
+            if (!vm.HasAppeared)
+            {
+                vm.HasAppeared = true;
+                await vm.Initialize();
+                firstAppear = vm.OnFirstAppear();
+            }
+            await vm.OnAppearing();
+            await firstAppear;
+        };
+        Disappearing += async (s, e) =>
+        {
+            if (BindingContext is TinyViewModel vm)
+                await vm.OnDisappearing();
+        };
+    }
+}
