@@ -17,13 +17,11 @@ using System.Net.Http;
 using CardScanner.Services.InitAppService;
 using CardScanner.Services.Storage.Factory;
 using System.Text.Json;
-using CardScanner.Models.Payloads;
-using CardScanner.Handlers;
 using TinyMvvm;
 
 namespace CardScanner
 {
-    public partial class App : TinyApplication
+    public partial class App : CustomApplication
     {
         /// <summary>
         /// These statics are shared app-wide state, filled during startup and read by pages
@@ -70,7 +68,7 @@ namespace CardScanner
 
         private readonly IThemeHR _theme;
 
-        public App(IThemeHR theme)
+        public App(IThemeHR theme) : base(ServiceProvider)
         {
             
 

@@ -1,7 +1,6 @@
 using CardScanner.Services.Functional;
 using CardScanner.Resources.Languages;
 using System.Net;
-using CardScanner.Services.Translations;
 using CardScanner.Utilities;
 using HRMobileAPIs.Entities;
 using HRMobileAPIs.Commons;
@@ -21,7 +20,6 @@ using CardScanner.Models.Messages;
 using CommunityToolkit.Maui.Views;
 using Mopups.Pages;
 using HRMobileAPIs.DTO;
-using CardScanner.Services.HRMobileAPIs.DTO;
 
 namespace CardScanner;
 
@@ -198,13 +196,13 @@ public partial class BaseHRPageModel : TinyViewModel, IViewModelBase
                 Task.Run(Utils.LogOutActionAsync).Wait();
                 Utils.GoSelectionPage();
             }
-            else if (parameter != null && parameter.PostResult.handleAction == HandleAction.OFFLINE && App.loginType == LoginType.OnPremise)
+            else if (parameter != null && parameter.PostResult?.handleAction == HandleAction.OnPremiseLoginSimply && App.loginType == LoginType.OnPremise)
             {
                 await MopupService.Instance.PushAsync(new CustomPopupPage(new CustomPopupPageModel(Utils.ShowErrorHttp((HttpStatusCode)parameter.PostResult.HttpStatus, ""))), true);
                 Task.Run(Utils.LogOutActionAsync).Wait();
                 Utils.GoSelectionPage();
             }
-            else if (parameter != null && parameter.PostResult.HttpStatus == 409)
+            else if (parameter != null && parameter.PostResult?.HttpStatus == 409)
             {
                 if (App.loginType == LoginType.OnPremise)
                 {

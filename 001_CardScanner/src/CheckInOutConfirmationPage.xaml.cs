@@ -1,5 +1,3 @@
-using CardScanner.Enums;
-using CardScanner.Services.Interfaces;
 using CommunityToolkit.Maui.Behaviors;
 using CommunityToolkit.Maui.Markup;
 using EpsilonHR.API.Security;

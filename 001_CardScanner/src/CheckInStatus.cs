@@ -10,5 +10,8 @@ namespace CardScanner
         Pending,
         HitOnTheSameTime,
         NeedsConfirmation,
+        NoNetwork,
+        AlreadyIn,
+        OutWithInRange,
     }
 }

@@ -1,6 +1,5 @@
 using CardScanner.Resources.Languages;
 using CommunityToolkit.Mvvm.ComponentModel;
-using HRMobileAPIs.Commons.Extensions;
 using HRMobileAPIs.DTO.SmartErgani;
 using MvvmHelpers;
 using Mopups.Services;

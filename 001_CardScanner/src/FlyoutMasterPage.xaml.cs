@@ -1,9 +1,5 @@
 using CardScanner.Models.Entities.Flyout;
 using CardScanner.Views.Flyouts;
-using CardScanner.Views.Login;
-using CardScanner.Views.Meals;
-using CardScanner.Views.Reports;
-using CardScanner.Views.Sync;
 using Microsoft.Extensions.DependencyInjection;
 using TinyMvvm;
 

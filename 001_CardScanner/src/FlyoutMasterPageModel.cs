@@ -126,7 +126,7 @@ public partial class FlyoutMasterPageModel : BaseHRPageModel
     {
         // With PIN disabled the page opens directly; otherwise the PIN page confirms first and
         // then performs the navigation named in PinNavigationActionType.
-        if (App.StoredApplicationPin.PinCodeStatus == PinCodeStatusType.Disabled)
+        if (App.StoredApplicationPin.PinCodeStatus == PinCodeStatus.Disabled)
         {
             await Navigation.NavigateTo("StatementsHistoryPage",
                 new Dictionary<string, object> { { "navigationParameterKey", null } });
@@ -159,7 +159,7 @@ public partial class FlyoutMasterPageModel : BaseHRPageModel
     {
         // Same PIN gate as statements history, with SettingsPage titles and the settings
         // navigation action.
-        if (App.StoredApplicationPin.PinCodeStatus == PinCodeStatusType.Disabled)
+        if (App.StoredApplicationPin.PinCodeStatus == PinCodeStatus.Disabled)
         {
             await Navigation.NavigateTo("SettingsPage");
         }

@@ -354,6 +354,14 @@ public partial class LoginOnPremisePageModel : BaseHRPageModel
                         };
                         try
                         {
+                            // A server that asks for a device check must know this device, or the login stops here.
+                            App.profile.NeedsDeviceCheck = (await _loginOnPremiseService.IsNeedsDeviceCheck(_endpoint)).Data?.NeedsDeviceCheck == true;
+                            if (App.profile.NeedsDeviceCheck && (await _loginOnPremiseService.IsDeviceAuthorized(_endpoint, DeviceInfo.Current.Name)).Data?.IsAuthorized != true)
+                            {
+                                MainThread.BeginInvokeOnMainThread(() => loaderPopupPage?.Close());
+                                await GoToLoginPage();
+                                return;
+                            }
                             getCompanyDataResult = await GetCompanyTask();
                         }
                         catch (Exception ex)

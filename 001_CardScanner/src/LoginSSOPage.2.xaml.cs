@@ -1,9 +1,4 @@
-using CardScanner.Controllers;
 using CardScanner.CustomControls;
-using CardScanner.Log;
-using CardScanner.Model;
-using CardScanner.Resources.Strings;
-using CardScanner.SmartErgani;
 using CardScanner.ViewModels;
 using CommunityToolkit.Maui.Core.Platform;
 using Microsoft.Maui.Controls.PlatformConfiguration;
@@ -85,7 +80,7 @@ public partial class LoginSSOPage : TinyView
         // A thicker underline in btnBlue marks the eye button as part of the focused password
         // field.
         showPassBtnBorder.BorderThickness = new Thickness(0, 0, 0, 3);
-        Application.Current.Resources.TryGetValue("btnBlue", out var res);
+        App.Current.Resources.TryGetValue("btnBlue", out var res);
         showPassBtnBorder.BorderColor = (Color)res;
     }
 

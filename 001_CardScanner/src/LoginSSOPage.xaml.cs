@@ -1,5 +1,4 @@
 using System.Diagnostics.CodeAnalysis;
-using CardScanner.Handlers;
 using CardScanner.Models.Entities;
 using CardScanner.Models.LocalStorage;
 using CardScanner.Services.CustomAlert;

@@ -1,5 +1,4 @@
 using CardScanner.Services.Theme;
-using CardScanner.Services.ViewModelBase;
 using CommunityToolkit.Maui.Behaviors;
 using Microsoft.Maui.Layouts;
 using Microsoft.Maui.Controls.PlatformConfiguration;

@@ -34,7 +34,7 @@ public class MainActivity : MauiAppCompatActivity, IReadListener
 
         // Display settings only apply when an on-premise or SSO login exists, since only then are
         // settings data expected to be loaded.
-        if (App.loginType != LoginType.NoOnPremise)
+        if (App.loginType != LoginType.LogedOut)
         {
             DeviceDisplay.Current.KeepScreenOn = App.settingsData.AlwaysOnDisplay;
         }

@@ -2,13 +2,7 @@ using CommunityToolkit.Maui.Behaviors;
 using CommunityToolkit.Maui.Views;
 using CommunityToolkit.Mvvm.Messaging;
 using TinyMvvm;
-using CardScanner.Common.Global;
 using CardScanner.Services.Theme;
-using CardScanner.ViewModels.Flyouts.Home;
-using CardScanner.ViewModels.SignalR.Popup.AccessoriesPopUp;
-using CardScanner.ViewModels.SignalR.Popup.LineMetricsPopUp;
-using HRMobileAPIs.MessageService;
-using CardScanner.Services.Device;
 using iOS = Microsoft.Maui.Controls.PlatformConfiguration.iOS;
 using iOSPage = Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific.Page;
 
@@ -81,7 +75,7 @@ public partial class MainPage : TinyView
 
                 new Setter
                 {
-                    Property = Layout.PaddingProperty,
+                    Property = Border.PaddingProperty,
                     Value = new Thickness(0, 15, 0, 25)
                 },
 
@@ -137,7 +131,7 @@ public partial class MainPage : TinyView
                 },
                 new Setter
                 {
-                    Property = Layout.PaddingProperty,
+                    Property = Border.PaddingProperty,
                     Value = new Thickness(0, 15, 0, 25)
                 },
             }

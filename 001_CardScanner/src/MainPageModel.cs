@@ -1,5 +1,4 @@
 using CardScanner.CustomControls;
-using CardScanner.ModelData;
 using CardScanner.Resources.Languages;
 using CardScanner.Services.CustomAlert;
 using CardScanner.Utilities;
@@ -78,7 +77,7 @@ public partial class MainPageModel : BaseHRPageModel
         if (CanUseCheckIn())
         {
             // Device has native support for QRCode & RFID
-            if (App.settingsData.CameraViewType == (byte)CameraViewType.NativeCode)
+            if (App.settingsData.CameraViewType == (byte)CameraViewType.Native)
             {
                 MainThread.BeginInvokeOnMainThread(async () => await Navigation.NavigateTo(PageNames.ScanNewQRCodeWithNativePage, EmployeeAction.Arrival));
             }
@@ -97,7 +96,7 @@ public partial class MainPageModel : BaseHRPageModel
         if (CanUseCheckOut())
         {
             // Device has native support for QRCode & RFID
-            if (App.settingsData.CameraViewType == (byte)CameraViewType.NativeCode)
+            if (App.settingsData.CameraViewType == (byte)CameraViewType.Native)
             {
                 MainThread.BeginInvokeOnMainThread(async () => await Navigation.NavigateTo(PageNames.ScanNewQRCodeWithNativePage, EmployeeAction.Leave));
             }
@@ -241,11 +240,11 @@ public partial class MainPageModel : BaseHRPageModel
     /// Check-in is allowed only in the modes CheckInAndCheckOut and OnlyCheckIn; any other mode
     /// value disables it.
     /// </summary>
-    static bool CanUseCheckIn() => App.settingsData.Device3ModeType == Device3ModeType.CheckInAndCheckOut || App.settingsData.Device3ModeType == Device3ModeType.OnlyCheckIn;
+    static bool CanUseCheckIn() => App.settingsData.Device3ModeType == Device3ModeType.BothWays || App.settingsData.Device3ModeType == Device3ModeType.OnlyCheckIn;
     /// <summary>
     /// Check-out is allowed only in the modes CheckInAndCheckOut and OnlyCheckOut.
     /// </summary>
-    static bool CanUseCheckOut() => App.settingsData.Device3ModeType == Device3ModeType.CheckInAndCheckOut || App.settingsData.Device3ModeType == Device3ModeType.OnlyCheckOut;
+    static bool CanUseCheckOut() => App.settingsData.Device3ModeType == Device3ModeType.BothWays || App.settingsData.Device3ModeType == Device3ModeType.OnlyCheckOut;
 
     private void CheckTokenExpirationSoonAlert()
     {

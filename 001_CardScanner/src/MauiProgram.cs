@@ -2,7 +2,6 @@ using BarcodeScanning;
 using CardScanner.Extensions;
 using CommunityToolkit.Maui;
 using CommunityToolkit.Maui.Markup;
-using EpsilonHR.API.Services;
 using IeuanWalker.Maui.Switch;
 using Microsoft.Extensions.Logging;
 using Microsoft.Maui.LifecycleEvents;

@@ -8,5 +8,6 @@ namespace CardScanner
         None,
         StatementsHistoryPage,
         SettingsPage,
+        ApplicationStart = None,
     }
 }

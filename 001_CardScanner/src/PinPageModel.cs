@@ -1,10 +1,7 @@
 using System.Threading.Tasks;
 using CardScanner.Models.Navigation;
-using CardScanner.Models.Pin;
 using CardScanner.Resources.Languages;
-using CardScanner.Services.Logging;
 using CardScanner.Services.PinManagement;
-using CardScanner.Services.UserService;
 using CardScanner.Utilities;
 using CommunityToolkit.Maui.Core.Extensions;
 using CommunityToolkit.Mvvm.ComponentModel;
@@ -546,11 +543,11 @@ public partial class PinPageModel : BaseHRPageModel
 
             MainThread.BeginInvokeOnMainThread(async () =>
             {
-                // This block runs only on success, so the status is always SuccessfulAttempt and
+                // This block runs only on success, so the status is always Succeeded and
                 // the message is the success text for the page type that was passed in.
                 PinManagementActionStatus _PinManagementActionStatus = new PinManagementActionStatus
                 {
-                    PinManagementUserActionAttemptStatus = isPinCodeInsertedOrUpdated ? PinManagementUserActionAttemptStatus.SuccessfulAttempt : PinManagementUserActionAttemptStatus.UnSuccessfulAttempt,
+                    PinManagementUserActionAttemptStatus = isPinCodeInsertedOrUpdated ? PinManagementUserActionAttemptStatus.Succeeded : PinManagementUserActionAttemptStatus.Failed,
                     Message = isPinCodeInsertedOrUpdated ? PinManagementUtilities.BuildReturnedSuccessMessageOnPinInsertedOrUpdated(NavigationPinObject.PinCodePageType) : ""
                 };
                 await Navigation.NavigateTo("//MainPage/ApplicationPinManagementPage", _PinManagementActionStatus);

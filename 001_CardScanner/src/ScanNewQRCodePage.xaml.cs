@@ -1,6 +1,4 @@
 using CommunityToolkit.Mvvm.Messaging;
-using CardScanner.Messaging;
-using CardScanner.Preferences;
 using CardScanner.Services;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;

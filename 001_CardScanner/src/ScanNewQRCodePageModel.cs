@@ -1,9 +1,6 @@
 using CardScanner.Models.Navigation;
-using CardScanner.Models.QRCode;
 using CardScanner.Services.CustomAlert;
-using CardScanner.Services.Interfaces.Navigation;
 using CardScanner.Utilities;
-using CardScanner.Validators;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using HRMobileAPIs.Entities;

@@ -1,6 +1,5 @@
 using BarcodeScanning;
 using CardScanner.Extensions;
-using CardScanner.Services.Localization;
 using CardScanner.ViewModels;
 using CommunityToolkit.Maui.Markup;
 using Microsoft.Maui.Controls.Shapes;

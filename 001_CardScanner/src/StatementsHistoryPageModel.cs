@@ -2,7 +2,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CardScanner.Services.Storage;
 using System.Collections.ObjectModel;
 using CommunityToolkit.Mvvm.Input;
-using CardScanner.Services.ResetTempData;
 using MvvmHelpers;
 using Mopups.Services;
 using CardScanner.Models.LocalStorage;
@@ -158,7 +157,7 @@ namespace CardScanner
                     return null;
 
                 // Pages hold ten entries. Filter 0 pages every record, filter 1 pages only records
-                // not yet Synced, and any other index leaves the list empty, so an empty page
+                // still Pending, and any other index leaves the list empty, so an empty page
                 // comes back.
                 var listOfCheckInOutGroup = new List<List<CheckInOutLog>>();
                 if (SelectedIndex == 0)
@@ -168,7 +167,7 @@ namespace CardScanner
 
                 else if (SelectedIndex == 1)
                 {
-                    listOfCheckInOutGroup = listOfChecks.Where(x => x.SyncStatus != ESyncStatus.Synced).ToList().SplitList(10).ToList();
+                    listOfCheckInOutGroup = listOfChecks.Where(x => x.checkInStatus == CheckInStatus.Pending).ToList().SplitList(10).ToList();
                 }
 
                 var returnedCheckInOutGroup = new List<CheckInOutLog>();

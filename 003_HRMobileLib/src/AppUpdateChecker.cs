@@ -8,11 +8,16 @@ using System.Threading.Tasks;
 
 public class AppUpdateChecker
 {
+    /// <summary>
+    /// Store lookup address; settable so a host can point it elsewhere.
+    /// </summary>
+    public static string LookupUrl { get; set; } = "https://itunes.apple.com/lookup";
+
     public async Task<ApiResult<AppVersionInfo>> GetAppVersionFromItunesAsync(string bundleIdentifier)
     {
         // The bundle id is inserted without URL encoding, and country=gr limits the lookup to the
         // Greek storefront, so an app not listed there yields no results.
-        var apiUrl = $"https://itunes.apple.com/lookup?bundleId={bundleIdentifier}&country=gr";
+        var apiUrl = $"{LookupUrl}?bundleId={bundleIdentifier}&country=gr";
 
         using HttpClient client = new();
         try

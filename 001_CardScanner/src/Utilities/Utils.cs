@@ -35,7 +35,7 @@ public static class Utils
     {
         // LoginType is reset before cleanup, so it stays Default even if data or logo deletion
         // throws.
-        Preferences.Set("LoginType", (int)LoginType.Default);
+        Preferences.Set("LoginType", (int)LoginType.LogedOut);
         try
         {
             await App.startUpApplicationService.DeleteData();
@@ -236,16 +236,16 @@ public static class Utils
     {
         // Default login takes the language from the device culture and saves it without awaiting;
         // other login types keep the stored choice.
-        if (App.loginType == LoginType.Default)
+        if (App.loginType == LoginType.LogedOut)
         {
             Language selectedLanguage = System.Globalization.CultureInfo.CurrentCulture.Name == "el-GR"
-                ? Language.EL
-                : Language.EN;
+                ? Language.Greek
+                : Language.English;
             App.settingsData.SelectedLanguage = (int)selectedLanguage;
             _ = App.startUpApplicationService.AddSettingsData(App.settingsData);
         }
         // Only EL maps to el-GR; any other stored value falls back to en-US.
-        System.Globalization.CultureInfo culture = App.settingsData.SelectedLanguage == (int)Language.EL
+        System.Globalization.CultureInfo culture = App.settingsData.SelectedLanguage == (int)Language.Greek
             ? new System.Globalization.CultureInfo("el-GR")
             : new System.Globalization.CultureInfo("en-US");
         AppResources.Culture = culture;

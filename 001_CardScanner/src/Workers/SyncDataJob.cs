@@ -41,7 +41,7 @@ public class SyncDataJob :
         try
         {
             // Without a license nothing is uploaded or removed.
-            if (App.loginType != MobileUtilities.LoginTypeENM.NoLicense)
+            if (App.loginType != LoginType.LogedOut)
             {
                 // Old data is removed only after the upload, so scans that are still pending are
                 // uploaded before cleanup.

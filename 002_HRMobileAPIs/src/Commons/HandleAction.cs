@@ -7,6 +7,9 @@ namespace HRMobileAPIs.Commons
     {
         DoNothing,
         Relogin,
-        OK
+        OK,
+        ReloopToProcess,
+        ReloopToProcessNoToken,
+        OnPremiseLoginSimply
     }
 }

@@ -7,10 +7,9 @@ namespace CardScanner.Services.CustomAlert
     public static class CustomAlertHandler
     {
         /// <summary>
-        /// The method is not async even though its name says so: it queues the snackbar on the main
-        /// thread and returns at once.
+        /// The returned Task completes at once: the snackbar is only queued on the main thread.
         /// </summary>
-        public static void DisplayCustomSnackBarAsync(AlertType alertType, string? message = null, int? duration = null, Action? action = null, string actionCaption = "OK")
+        public static async Task DisplayCustomSnackBarAsync(AlertType alertType, string? message = null, int? duration = null, Action? action = null, string okButtonText = "OK")
         {
             // Defaults to 2 seconds when no duration is given.
             duration ??= 2;
@@ -46,7 +45,7 @@ namespace CardScanner.Services.CustomAlert
                     snackbarOptions.BackgroundColor = (Color)Success;
                     break;
             }
-            var snackbar = Snackbar.Make(snackBarMessage, action, actionCaption, TimeSpan.FromSeconds(duration.Value), snackbarOptions);
+            var snackbar = Snackbar.Make(snackBarMessage, action, okButtonText, TimeSpan.FromSeconds(duration.Value), snackbarOptions);
 
             MainThread.BeginInvokeOnMainThread(async () => await snackbar.Show());
         }

@@ -1,5 +1,4 @@
 using CardScanner.Extensions;
-using CardScanner.Models.Entities.RESTObjects;
 using CardScanner.Models.LocalStorage;
 using CardScanner.Models.Navigation;
 using CardScanner.Resources.Languages;
@@ -7,7 +6,6 @@ using CardScanner.Services.Login;
 using CardScanner.Services.SmartErganiApi;
 using CardScanner.Services.Storage;
 using CardScanner.Utilities;
-using EpsilonHR.API.Security.DataObjects;
 using HRMobileAPIs.DTO;
 using HRMobileAPIs.DTO.HRAPI;
 using HRMobileAPIs.DTO.SmartErgani;
@@ -278,7 +276,7 @@ public class CheckInOutService : ICheckInOutService
                 EAFM = reqCheckInOut.afm,
                 CId = reqCheckInOut.id,
                 BAA = App.CompanyView.BranchΑΑ,
-                Io = employeeAction == EmployeeAction.Arrival ? (uint)IO.IN : (uint)IO.OUT,
+                Io = employeeAction == EmployeeAction.Arrival ? (int)IO.IN : (int)IO.OUT,
                 Dt = reqCheckInOut.dt,
                 CFR = reqCheckInOut.CFR
             };

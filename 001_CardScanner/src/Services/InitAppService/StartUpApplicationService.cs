@@ -1,4 +1,3 @@
-using CardScanner.Models.Instance;
 using CardScanner.Models.LocalStorage;
 using CardScanner.Services.Storage;
 using CardScanner.Utilities;

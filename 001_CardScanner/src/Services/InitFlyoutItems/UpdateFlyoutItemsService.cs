@@ -2,7 +2,6 @@ using CardScanner.Models.Entities.Flyout;
 using CardScanner.Models.LocalStorage;
 using CardScanner.Resources.Languages;
 using CardScanner.Utilities;
-using CardScanner.ViewModels.Flyouts.HelpAndInformation;
 using CardScanner.ViewModels.Flyouts.SyncPendingObjects;
 
 namespace CardScanner.Services.InitFlyoutItems;

@@ -1,9 +1,5 @@
 using CardScanner.Models.Entities;
-using CardScanner.Models.Local;
 using CardScanner.Models.LocalStorage;
-using CardScanner.Models.Profile.Database;
-using CardScanner.Models.Profile.Database.Personel;
-using CardScanner.Services.Database;
 using CardScanner.Services.Functional;
 using CardScanner.Services.RestFactory;
 using CardScanner.Utilities;

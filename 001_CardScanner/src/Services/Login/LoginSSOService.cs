@@ -190,7 +190,7 @@ public class LoginSSOService : ILoginSSOService
                     returnedData.Success = false;
                     returnedData.InfoMessage = Resources.Languages.AppResources.NoActiveSubscription;
                     returnedData.LoginNavigationActionType =
-                        App.isMfaEnabled ? LoginNavigationActionType.Otp : LoginNavigationActionType.DoNothing;
+                        App.isMfaEnabled ? LoginNavigationActionType.ShowOtpPage : LoginNavigationActionType.DoNothing;
                     _ = CustomAlert.CustomAlertHandler.DisplayCustomSnackBarAsync(AlertType.Error,
                         Resources.Languages.AppResources.NoActiveSubscription);
                 }
@@ -230,7 +230,7 @@ public class LoginSSOService : ILoginSSOService
                 returnedData.Success = false;
                 returnedData.InfoMessage = "* " + loginResult?.ApiErrors?.Title;
                 returnedData.LoginNavigationActionType =
-                    App.isMfaEnabled ? LoginNavigationActionType.Otp : LoginNavigationActionType.DoNothing;
+                    App.isMfaEnabled ? LoginNavigationActionType.ShowOtpPage : LoginNavigationActionType.DoNothing;
 
                 // && binds tighter than ||, so Unauthorized always maps to DoNothing, while
                 // BadRequest does so only when two-factor is on.
@@ -249,7 +249,7 @@ public class LoginSSOService : ILoginSSOService
         {
             returnedData.Success = false;
             returnedData.InfoMessage = Resources.Languages.AppResources.ErrorConnectingToTheServer;
-            returnedData.LoginNavigationActionType = App.isMfaEnabled? LoginNavigationActionType.Otp : LoginNavigationActionType.DoNothing;
+            returnedData.LoginNavigationActionType = App.isMfaEnabled? LoginNavigationActionType.ShowOtpPage : LoginNavigationActionType.DoNothing;
             returnedData.Parameter = null;
 
             Log.Error(ex,
@@ -281,7 +281,7 @@ public class LoginSSOService : ILoginSSOService
                 returnedData.Success = false;
                 returnedData.InfoMessage = Resources.Languages.AppResources.InabilityRetrieveDataFromServer;
                 returnedData.LoginNavigationActionType =
-                    App.isMfaEnabled ? LoginNavigationActionType.Otp : LoginNavigationActionType.DoNothing;
+                    App.isMfaEnabled ? LoginNavigationActionType.ShowOtpPage : LoginNavigationActionType.DoNothing;
                 Log.Error(ex,
                     $"CardScanner - GetCompanyData Exception Message: {ex.Message} -Inner Exception: {ex.InnerException} - Stack Trace: {ex.StackTrace}");
             }
@@ -301,7 +301,7 @@ public class LoginSSOService : ILoginSSOService
                         returnedData.Success = false;
                         returnedData.InfoMessage = Resources.Languages.AppResources.IncompleteCompanyInformation;
                         returnedData.LoginNavigationActionType = 
-                            App.isMfaEnabled ? LoginNavigationActionType.Otp : LoginNavigationActionType.DoNothing;
+                            App.isMfaEnabled ? LoginNavigationActionType.ShowOtpPage : LoginNavigationActionType.DoNothing;
                         returnedData.Parameter = null;
                     }
                 }
@@ -316,7 +316,7 @@ public class LoginSSOService : ILoginSSOService
                     returnedData.Success = false;
                     returnedData.InfoMessage = Resources.Languages.AppResources.NoAvailableBranch;
                     returnedData.LoginNavigationActionType = App.isMfaEnabled
-                        ? LoginNavigationActionType.Otp
+                        ? LoginNavigationActionType.ShowOtpPage
                         : LoginNavigationActionType.DoNothing;
                     returnedData.Parameter = null;
                 }
@@ -362,7 +362,7 @@ public class LoginSSOService : ILoginSSOService
                 {
                     returnedData.InfoMessage = "* " + getCompanySmartResult?.ErrorMsg;
                     returnedData.LoginNavigationActionType = App.isMfaEnabled
-                        ? LoginNavigationActionType.Otp
+                        ? LoginNavigationActionType.ShowOtpPage
                         : LoginNavigationActionType.DoNothing;
                 }
                 else if (getCompanySmartResult?.HttpStatus != null && getCompanySmartResult.HttpStatus > 0 &&
@@ -370,7 +370,7 @@ public class LoginSSOService : ILoginSSOService
                 {
                     returnedData.InfoMessage = Resources.Languages.AppResources.ServerNotAvailable;
                     returnedData.LoginNavigationActionType = App.isMfaEnabled
-                        ? LoginNavigationActionType.Otp
+                        ? LoginNavigationActionType.ShowOtpPage
                         : LoginNavigationActionType.DoNothing;
                 }
                 else if (getCompanySmartResult?.HttpStatus != null && getCompanySmartResult.HttpStatus > 0 &&

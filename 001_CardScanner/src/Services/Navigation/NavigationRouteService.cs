@@ -1,5 +1,4 @@
 using CardScanner.Models.LocalStorage;
-using CardScanner.Views.LogInSelectionType;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace CardScanner.Services.Navigation;

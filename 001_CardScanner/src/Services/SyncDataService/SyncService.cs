@@ -115,7 +115,7 @@ public class SyncService : ISyncService
                                                   t.WasPendingBecameSuccessDate = DateTime.Now;
                                                   hadPendingData = true;
                                               }
-                                              if (App.loginType == LoginType.SSO && checkInOutResult.PostResult.Data.success)
+                                              if (App.loginType == LoginType.SSO && checkInOutResult.PostResult.Data?.success == true)
                                               {
                                                   t.WasPendingBecameSuccessDate = DateTime.Now;
                                                   hadPendingData = true;

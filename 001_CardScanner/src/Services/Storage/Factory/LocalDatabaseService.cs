@@ -1,5 +1,4 @@
 using CardScanner.Models.LocalStorage;
-using CardScanner.Services.UserSettings;
 using CardScanner.Utilities;
 
 using SQLite;

@@ -1,0 +1,231 @@
+// Stand-in for the phone's screen and fingers: shows what the current page draws (texts, entries,
+// buttons, switches, pickers, rows, popups, alerts, snackbars) and passes taps and typing to the
+// pages' own controls, bindings and commands.
+using System.Collections;
+using System.Reflection;
+using System.Text;
+using System.Windows.Input;
+using CommunityToolkit.Maui.Views;
+using Mopups.Services;
+
+namespace CardScanner.Host;
+
+/// <summary>One thing on the screen the user can act on; Index is the number shown.</summary>
+public sealed record ScreenItem(int Index, string Kind, string Text, object Target, Action Tap);
+
+public static class Screen
+{
+    static readonly Dictionary<ItemsView, Dictionary<object, View>> rows = new();
+    public static List<ScreenItem> Items { get; private set; } = new();
+
+    /// <summary>The page in front: the Shell's or NavigationPage's current page, or the top modal page.</summary>
+    public static Page CurrentPage => HostPlatform.Ui(() =>
+    {
+        Page p = HostPlatform.Window?.Page;
+        if (p?.Navigation.ModalStack.LastOrDefault() is Page modal) p = modal;
+        while (true)
+        {
+            var next = p switch { Shell s => s.CurrentPage, NavigationPage n => n.CurrentPage, FlyoutPage f => f.Detail, TabbedPage t => t.CurrentPage, _ => null };
+            if (next == null || next == p) return p;
+            p = next;
+        }
+    });
+
+    /// <summary>The screen as text; also numbers the items that Tap/Type/Toggle/Pick refer to.</summary>
+    public static string Describe() => HostPlatform.Ui(() =>
+    {
+        var sb = new StringBuilder();
+        var items = new List<ScreenItem>();
+        var page = CurrentPage;
+        var shell = HostPlatform.Window?.Page as Shell;
+        sb.AppendLine($"== {page?.GetType().Name} \"{page?.Title}\"");
+        var popups = MopupService.Instance.PopupStack.Cast<Element>().Concat(PopupExtensions.OpenPopups.Cast<Element>()).ToList();
+        if (popups.Count == 0 && shell?.FlyoutIsPresented == true)
+        {
+            sb.AppendLine("-- menu");
+            Walk(shell.FlyoutContent as Element ?? shell.FlyoutHeader as Element, 1, sb, items);
+        }
+        else if (popups.Count == 0 && page != null)
+        {
+            foreach (var t in page.ToolbarItems) Add(sb, items, 1, "menu item", t.Text, t, () => ((IMenuItemController)t).Activate());
+            Walk(page, 1, sb, items);
+        }
+        foreach (var popup in popups)
+        {
+            sb.AppendLine($"-- popup {popup.GetType().Name}");
+            Walk(popup, 1, sb, items);
+        }
+        lock (HostPlatform.Snackbars)
+        {
+            foreach (var s in HostPlatform.Snackbars)
+                if (s.ActionButtonText != null && s.Action != null)
+                    Add(sb, items, 0, "snackbar action", s.ActionButtonText, s, s.Action);
+            HostPlatform.Snackbars.Clear();
+        }
+        lock (HostPlatform.Alerts)
+            foreach (var a in HostPlatform.Alerts)
+                sb.AppendLine($"-- alert \"{a.Title}\" \"{a.Message}\" answers: {string.Join(" | ", a.Buttons)}");
+        Items = items;
+        return sb.ToString();
+    });
+
+    static void Add(StringBuilder sb, List<ScreenItem> items, int depth, string kind, string text, object target, Action tap)
+    {
+        var item = new ScreenItem(items.Count + 1, kind, text, target, tap);
+        items.Add(item);
+        sb.AppendLine($"{new string(' ', depth * 2)}[{item.Index}] {kind} \"{text}\"");
+    }
+
+    static void Walk(Element e, int depth, StringBuilder sb, List<ScreenItem> items)
+    {
+        if (e == null || e is VisualElement { IsVisible: false }) return;
+        string pad = new(' ', depth * 2);
+        var tap = (e as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
+        if (tap != null && e is not Button)
+        {
+            Add(sb, items, depth, "tap", string.Join(" ", Texts(e)), e, () => Tapped(tap, (View)e));
+            depth++;
+        }
+        switch (e)
+        {
+            case Label l when !string.IsNullOrWhiteSpace(l.Text ?? l.FormattedText?.ToString()):
+                sb.AppendLine($"{pad}\"{l.Text ?? l.FormattedText}\""); return;
+            case Button b:
+                Add(sb, items, depth, b.IsEnabled ? "button" : "button (disabled)", b.Text ?? b.AutomationId ?? b.ImageSource?.ToString(), b, () => ((IButtonController)b).SendClicked()); return;
+            case ImageButton ib:
+                Add(sb, items, depth, "button", ib.AutomationId ?? ib.Source?.ToString(), ib, () => ((IButtonController)ib).SendClicked()); return;
+            case InputView i:
+                Add(sb, items, depth, (i is Entry { IsPassword: true } ? "password" : "entry") + $" ({i.Placeholder}) =", i.Text, i, () => (i as Entry)?.SendCompleted()); return;
+            case Switch s:
+                Add(sb, items, depth, "switch", s.IsToggled ? "on" : "off", s, () => s.IsToggled = !s.IsToggled); return;
+            case CheckBox c:
+                Add(sb, items, depth, "checkbox", c.IsChecked ? "on" : "off", c, () => c.IsChecked = !c.IsChecked); return;
+            case Picker p:
+                Add(sb, items, depth, $"picker ({p.Title}) options: {string.Join(" | ", Options((IEnumerable)p.ItemsSource ?? p.Items))} =", p.SelectedItem?.ToString(), p, null); return;
+            case ActivityIndicator { IsRunning: true }:
+                sb.AppendLine($"{pad}(busy)"); return;
+            case ItemsView iv:
+                WalkRows(iv, depth, sb, items); return;
+        }
+        if (e.GetType().GetProperty("IsToggled") is { PropertyType.Name: "Boolean" } toggled)
+        {
+            Add(sb, items, depth, "switch", (bool)toggled.GetValue(e) ? "on" : "off", e, () => toggled.SetValue(e, !(bool)toggled.GetValue(e)));
+            return;
+        }
+        if (e.GetType().GetProperty("SelectedIndex") is { } index && e.GetType().GetProperty("ItemsSource")?.GetValue(e) is IEnumerable options)
+        {
+            Add(sb, items, depth, $"choice options: {string.Join(" | ", Options(options))} =", index.GetValue(e)?.ToString(), e, null);
+            return;
+        }
+        foreach (var child in ((IVisualTreeElement)e).GetVisualChildren().OfType<Element>())
+            Walk(child, depth, sb, items);
+    }
+
+    static void WalkRows(ItemsView iv, int depth, StringBuilder sb, List<ScreenItem> items)
+    {
+        if (!rows.TryGetValue(iv, out var views)) rows[iv] = views = new();
+        var list = iv.ItemsSource?.Cast<object>().ToList() ?? new();
+        if (list.Count == 0 && iv.EmptyView != null)
+            sb.AppendLine($"{new string(' ', depth * 2)}\"{(iv.EmptyView as Label)?.Text ?? iv.EmptyView}\"");
+        foreach (var item in list)
+        {
+            if (!views.TryGetValue(item, out var view))
+            {
+                var template = iv.ItemTemplate is DataTemplateSelector sel ? sel.SelectTemplate(item, iv) : iv.ItemTemplate;
+                view = template?.CreateContent() as View ?? new Label { Text = item?.ToString() };
+                view.BindingContext = item;
+                view.Parent = iv;
+                views[item] = view;
+            }
+            var select = iv as SelectableItemsView;
+            var tap = view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
+            Add(sb, items, depth, "row", string.Join(" ", Texts(view)), item, () =>
+            {
+                if (tap != null) Tapped(tap, view);
+                else if (select != null && select.SelectionMode != SelectionMode.None) select.SelectedItem = item;
+            });
+            foreach (var child in ((IVisualTreeElement)view).GetVisualChildren().OfType<Element>())
+                Walk(child, depth + 1, new StringBuilder(), items);
+        }
+    }
+
+    static IEnumerable<string> Options(IEnumerable source) =>
+        source?.Cast<object>().Select(o => o?.ToString()) ?? Enumerable.Empty<string>();
+
+    /// <summary>The texts shown inside an element (its labels, buttons and entries).</summary>
+    static IEnumerable<string> Texts(Element e)
+    {
+        if (e is VisualElement { IsVisible: false }) yield break;
+        var text = e switch { Label l => l.Text ?? l.FormattedText?.ToString(), Button b => b.Text, InputView i => i.Text, _ => null };
+        if (!string.IsNullOrWhiteSpace(text)) yield return text;
+        foreach (var child in ((IVisualTreeElement)e).GetVisualChildren().OfType<Element>())
+            foreach (var t in Texts(child)) yield return t;
+    }
+
+    static void Tapped(TapGestureRecognizer tap, View view) =>
+        typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tap, new object[] { view, null });
+
+    /// <summary>Finds an item by its number or by (the start of) its text.</summary>
+    public static ScreenItem Find(string what)
+    {
+        if (Items.Count == 0) Describe();
+        if (int.TryParse(what, out int n)) return Items.FirstOrDefault(i => i.Index == n);
+        return Items.FirstOrDefault(i => string.Equals(i.Text, what, StringComparison.OrdinalIgnoreCase))
+            ?? Items.FirstOrDefault(i => i.Text?.Contains(what, StringComparison.OrdinalIgnoreCase) == true);
+    }
+
+    public static bool Tap(string what) => Act(what, i => i.Tap?.Invoke());
+
+    public static bool Type(string what, string text) => Act(what, i => ((InputView)i.Target).Text = text);
+
+    /// <summary>Chooses an option of a picker or choice control by its text or number (from 0).</summary>
+    public static bool Pick(string what, string option) => Act(what, i =>
+    {
+        var source = i.Target is Picker p ? (IEnumerable)p.ItemsSource ?? p.Items : (IEnumerable)i.Target.GetType().GetProperty("ItemsSource").GetValue(i.Target);
+        var options = Options(source).ToList();
+        int index = int.TryParse(option, out int n) ? n : options.FindIndex(o => string.Equals(o, option, StringComparison.OrdinalIgnoreCase));
+        i.Target.GetType().GetProperty("SelectedIndex").SetValue(i.Target, index);
+    });
+
+    static bool Act(string what, Action<ScreenItem> act)
+    {
+        var item = Find(what);
+        if (item == null) return false;
+        HostPlatform.Ui(() => act(item));
+        return true;
+    }
+
+    /// <summary>Answers the oldest open alert or action sheet with one of its buttons.</summary>
+    public static bool Answer(string button)
+    {
+        PendingAlert alert;
+        lock (HostPlatform.Alerts) alert = HostPlatform.Alerts.FirstOrDefault();
+        var choice = alert?.Buttons.FirstOrDefault(b => string.Equals(b, button, StringComparison.OrdinalIgnoreCase))
+            ?? alert?.Buttons.FirstOrDefault(b => b.Contains(button, StringComparison.OrdinalIgnoreCase));
+        if (choice == null) return false;
+        HostPlatform.Dispatcher.Dispatch(() => alert.Answer(choice));
+        return true;
+    }
+
+    /// <summary>Opens the Shell's flyout menu.</summary>
+    public static void Menu() => HostPlatform.Ui(() => { if (HostPlatform.Window.Page is Shell s) s.FlyoutIsPresented = true; });
+
+    public static void Back() => HostPlatform.Ui(() => HostPlatform.Activity.PressBack());
+
+    /// <summary>A code in front of the scanner: the Datalogic trigger on a Datalogic device, else the
+    /// camera view of the current page (from the camera's own thread).</summary>
+    public static bool Scan(string text)
+    {
+        if (HostPlatform.Options.IsDatalogic)
+        {
+            Task.Run(() => Com.Datalogic.Decode.BarcodeManager.PressTrigger(text)).Wait();
+            return true;
+        }
+        var cameras = HostPlatform.Ui(() => All(CurrentPage).Where(e => e is ZXing.Net.Maui.Controls.CameraBarcodeReaderView or BarcodeScanning.CameraView && ((VisualElement)e).IsVisible).ToList());
+        foreach (var camera in cameras) Task.Run(() => camera.GetType().GetMethod("Detect").Invoke(camera, new object[] { text })).Wait();
+        return cameras.Count > 0;
+    }
+
+    static IEnumerable<Element> All(Element e) =>
+        e == null ? Enumerable.Empty<Element>() : ((IVisualTreeElement)e).GetVisualChildren().OfType<Element>().SelectMany(All).Prepend(e);
+}
