@@ -21,7 +21,7 @@ using TinyMvvm;
 
 namespace CardScanner
 {
-    public partial class App : CustomApplication
+    public partial class App : TinyApplication
     {
         /// <summary>
         /// These statics are shared app-wide state, filled during startup and read by pages
@@ -68,7 +68,7 @@ namespace CardScanner
 
         private readonly IThemeHR _theme;
 
-        public App(IThemeHR theme) : base(ServiceProvider)
+        public App(IThemeHR theme)
         {
             
 

@@ -115,12 +115,23 @@ public static class HostPlatform
             // Pages have no handlers here: a shown page is marked as drawn, or its alerts wait for ever, and
             // the window's alert manager, which drops its subscription when the page changes, subscribes again.
             var alerts = typeof(Window).GetProperty("AlertManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Window);
-            var subscribe = alerts.GetType().GetMethod("Subscribe");
+            var manager = alerts.GetType();
+            Action subscribe = () => { manager.GetMethod("Unsubscribe").Invoke(alerts, null); manager.GetMethod("Subscribe").Invoke(alerts, null); };
             var drawn = typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            subscribe.Invoke(alerts, null);
-            Window.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(Window.Page)) { drawn.SetValue(Window.Page, true); subscribe.Invoke(alerts, null); } };
-            ((Application)MainApplication.Application).PageAppearing += (_, p) => drawn.SetValue(p, true);
-            drawn.SetValue(Window.Page, true);
+            void Shown()
+            {
+                drawn.SetValue(Window.Page, true);
+                Dispatcher.Dispatch(() => subscribe());
+                // The Shell's renderer creates the page of the Shell's current content when it is shown.
+                if (Window.Page is Shell shell)
+                {
+                    shell.Navigated += (_, _) => DrawShell(shell);
+                    Dispatcher.Dispatch(() => DrawShell(shell));
+                }
+            }
+            Window.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(Window.Page)) Shown(); };
+            ((Application)MainApplication.Application).PageAppearing += (_, p) => { drawn.SetValue(p, true); subscribe(); };
+            Shown();
             ((IWindow)Window).Created();
             Activity = new MainActivity();
             Activity.PerformCreate(new Android.OS.Bundle());
@@ -130,6 +141,8 @@ public static class HostPlatform
         Settle();
         return Application.Current;
     }
+
+    static void DrawShell(Shell shell) => (shell.CurrentItem?.CurrentItem?.CurrentItem as IShellContentController)?.GetOrCreateContent();
 
     /// <summary>The app goes to the background (sleep) or comes back (resume).</summary>
     public static void Sleep() => Ui(() => { Activity.PerformPause(); ((IWindow)Window).Deactivated(); ((IWindow)Window).Stopped(); });
@@ -146,13 +159,15 @@ public static class HostPlatform
     }
 
     /// <summary>Waits until the UI thread and the app's HTTP calls have been quiet for a moment.</summary>
-    public static void Settle(int quietMs = 400, int maxMs = 20000)
+    public static void Settle(int quietMs = 700, int maxMs = 20000)
     {
         var sw = Stopwatch.StartNew();
         while (sw.ElapsedMilliseconds < maxMs)
         {
             Thread.Sleep(50);
-            if (Dispatcher.IdleMs >= quietMs && Volatile.Read(ref httpInFlight) == 0) return;
+            ThreadPool.GetAvailableThreads(out int free, out _);
+            ThreadPool.GetMaxThreads(out int max, out _);
+            if (Dispatcher.IdleMs >= quietMs && Volatile.Read(ref httpInFlight) == 0 && free == max && ThreadPool.PendingWorkItemCount == 0) return;
         }
     }
 

@@ -76,20 +76,25 @@ public static class Screen
         sb.AppendLine($"{new string(' ', depth * 2)}[{item.Index}] {kind} \"{text}\"");
     }
 
-    static void Walk(Element e, int depth, StringBuilder sb, List<ScreenItem> items)
+    /// <summary>Lists what e shows; quiet leaves out labels already named by an enclosing tap area.</summary>
+    static void Walk(Element e, int depth, StringBuilder sb, List<ScreenItem> items, bool quiet = false)
     {
         if (e == null || e is VisualElement { IsVisible: false }) return;
         string pad = new(' ', depth * 2);
         var tap = (e as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
         if (tap != null && e is not Button)
         {
-            Add(sb, items, depth, "tap", string.Join(" ", Texts(e)), e, () => Tapped(tap, (View)e));
+            var texts = string.Join(" ", Texts(e));
+            if (texts == "") texts = string.Join(" ", All(e).OfType<Image>().Select(i => (i.Source as FileImageSource)?.File));
+            Add(sb, items, depth, "tap", texts.Length > 60 ? texts[..57] + "..." : texts, e, () => Tapped(tap, (View)e));
             depth++;
+            quiet = texts.Length <= 60;
         }
         switch (e)
         {
             case Label l when !string.IsNullOrWhiteSpace(l.Text ?? l.FormattedText?.ToString()):
-                sb.AppendLine($"{pad}\"{l.Text ?? l.FormattedText}\""); return;
+                if (!quiet) sb.AppendLine($"{pad}\"{l.Text ?? l.FormattedText}\"");
+                return;
             case Button b:
                 Add(sb, items, depth, b.IsEnabled ? "button" : "button (disabled)", b.Text ?? b.AutomationId ?? b.ImageSource?.ToString(), b, () => ((IButtonController)b).SendClicked()); return;
             case ImageButton ib:
@@ -118,7 +123,7 @@ public static class Screen
             return;
         }
         foreach (var child in ((IVisualTreeElement)e).GetVisualChildren().OfType<Element>())
-            Walk(child, depth, sb, items);
+            Walk(child, depth, sb, items, quiet);
     }
 
     static void WalkRows(ItemsView iv, int depth, StringBuilder sb, List<ScreenItem> items)
@@ -171,7 +176,7 @@ public static class Screen
         if (Items.Count == 0) Describe();
         if (int.TryParse(what, out int n)) return Items.FirstOrDefault(i => i.Index == n);
         return Items.FirstOrDefault(i => string.Equals(i.Text, what, StringComparison.OrdinalIgnoreCase))
-            ?? Items.FirstOrDefault(i => i.Text?.Contains(what, StringComparison.OrdinalIgnoreCase) == true);
+            ?? Items.FirstOrDefault(i => $"{i.Kind} {i.Text}".Contains(what, StringComparison.OrdinalIgnoreCase));
     }
 
     public static bool Tap(string what) => Act(what, i => i.Tap?.Invoke());

@@ -36,6 +36,7 @@ public static class Utils
         // LoginType is reset before cleanup, so it stays Default even if data or logo deletion
         // throws.
         Preferences.Set("LoginType", (int)LoginType.LogedOut);
+        App.loginType = LoginType.LogedOut;
         try
         {
             await App.startUpApplicationService.DeleteData();
