@@ -139,6 +139,8 @@ public static class HostPlatform
             ((IWindow)Window).Activated();
         });
         Settle();
+        // The Kronos address lives in the stored profile, which the app loads while it starts.
+        if (App.profile != null) App.profile.EndPointKronos = Options.ServerUrl;
         return Application.Current;
     }
 

@@ -2,7 +2,7 @@
 using CardScanner.Host;
 
 const string Help = """
-    commands (one a line; ITEM is a number shown in [ ] or the start of its text):
+    commands (one a line; ITEM is the number shown in [ ], or its text or a part of it; "quote" a text that is a number):
       show                    the current page again
       tap ITEM                tap a button, row, menu item or snackbar action
       type ITEM TEXT          type TEXT into an entry (replaces its text)

@@ -170,11 +170,12 @@ public static class Screen
     static void Tapped(TapGestureRecognizer tap, View view) =>
         typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tap, new object[] { view, null });
 
-    /// <summary>Finds an item by its number or by (the start of) its text.</summary>
+    /// <summary>Finds an item by its number, or by its text or a part of it ("quoted" for a text that is a number).</summary>
     public static ScreenItem Find(string what)
     {
         if (Items.Count == 0) Describe();
         if (int.TryParse(what, out int n)) return Items.FirstOrDefault(i => i.Index == n);
+        if (what.Length > 1 && what[0] == '"' && what[^1] == '"') what = what[1..^1];
         return Items.FirstOrDefault(i => string.Equals(i.Text, what, StringComparison.OrdinalIgnoreCase))
             ?? Items.FirstOrDefault(i => $"{i.Kind} {i.Text}".Contains(what, StringComparison.OrdinalIgnoreCase));
     }
