@@ -204,7 +204,7 @@ public static class StandInServer
             lock (state.Challenges)
             {
                 if (!state.Challenges.TryGetValue(code, out challenge) || challenge.Expires < DateTime.UtcNow) return Problem(401, "Ο κωδικός εξουσιοδότησης έληξε. Συνδεθείτε ξανά.");
-                if (req?.Token?.Trim() != challenge.Otp) return Problem(400, "Λάθος κωδικός μίας χρήσης");
+                if (challenge.Otp is null || req?.Token?.Trim() != challenge.Otp) return Problem(400, "Λάθος κωδικός μίας χρήσης");
                 state.Challenges.Remove(code);
             }
             return AccessInfo(state, challenge.Account, challenge.Family);
@@ -216,7 +216,11 @@ public static class StandInServer
             OtpChallenge challenge;
             lock (state.Challenges)
                 if (!state.Challenges.Remove(code, out challenge) || challenge.Expires < DateTime.UtcNow) return Problem(401, "Ο κωδικός εξουσιοδότησης έληξε. Συνδεθείτε ξανά.");
-            return Results.Text(Challenge(state, challenge.Account, challenge.Family), "text/plain");
+            // The sign-in keeps the code it was first given for further resends; only the new code
+            // and its one-time code verify.
+            var next = Challenge(state, challenge.Account, challenge.Family);
+            lock (state.Challenges) state.Challenges[code] = state.Challenges[next] with { Otp = null };
+            return Results.Text(next, "text/plain");
         });
 
         app.MapPost("/api/auth/refresh-token", async (HttpContext ctx) =>
