@@ -16,7 +16,7 @@ done
 
 dotnet stubs/HRServer/bin/Debug/net10.0/HRServer.dll >"$log" 2>&1 &
 server=$!
-trap 'kill $server ${otp:-} 2>/dev/null || true' EXIT
+trap 'kill $server ${otp:-} ${host:-} 2>/dev/null || true' EXIT
 for _ in $(seq 120); do
     grep -q "listening on" "$log" && break
     kill -0 $server 2>/dev/null || { cat "$log" >&2; exit 1; }
@@ -27,4 +27,6 @@ echo "stand-in server: $HRSERVER_URL (log: $log)"
 tail -n +1 --pid=$server -f "$log" | grep --line-buffered "OTP for" >&2 &
 otp=$!
 
-SSL_CERT_FILE="$HRSERVER_CERT_FILE" dotnet host/CardScanner.Host/bin/Debug/net10.0/CardScanner.Host.dll "$@"
+SSL_CERT_FILE="$HRSERVER_CERT_FILE" dotnet host/CardScanner.Host/bin/Debug/net10.0/CardScanner.Host.dll "$@" <&0 &
+host=$!
+wait $host

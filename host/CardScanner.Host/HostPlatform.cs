@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Text.Json;
 using CardScanner.Helpers;
 using HarmonyLib;
-using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Dispatching;
 using Microsoft.Maui.Handlers;
@@ -73,23 +72,23 @@ public static class HostPlatform
         Set(typeof(DeviceInfo), "SetCurrent", new HostDeviceInfo(o.IsDatalogic));
         Set(typeof(DeviceDisplay), "SetCurrent", new HostDisplay(o.IsDatalogic));
         Set(typeof(AppInfo), "SetCurrent", appInfo);
-        Set(typeof(Connectivity), "SetCurrent", new HostConnectivity());
+        Set(typeof(Connectivity), "SetCurrent", connectivity);
         Set(typeof(Launcher), "SetDefault", new HostLauncher());
         Set(typeof(Email), "SetDefault", new HostEmail());
         var tracking = typeof(VersionTracking).Assembly.GetType("Microsoft.Maui.ApplicationModel.VersionTrackingImplementation");
         Set(typeof(VersionTracking), "SetDefault", Activator.CreateInstance(tracking, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, new object[] { prefs, appInfo }, null));
-        // Essentials keeps no injection point for permissions: the platform's answer is patched in.
-        var harmony = new Harmony("CardScanner.Host");
-        var answer = new HarmonyMethod(typeof(HostPlatform).GetMethod(nameof(PermissionAnswer), BindingFlags.Static | BindingFlags.NonPublic));
-        harmony.Patch(typeof(Permissions.BasePlatformPermission).GetMethod("CheckStatusAsync"), prefix: answer);
-        harmony.Patch(typeof(Permissions.BasePlatformPermission).GetMethod("RequestAsync"), prefix: answer);
-
         Constants.ClockingEndPoint = o.ServerUrl;
         HRMobileLib.AppUpdateChecker.LookupUrl = o.ServerUrl.TrimEnd('/') + "/lookup";
 
         if (!hooked)
         {
             hooked = true;
+            // Essentials keeps no injection point for permissions, the app asks the OS for its Android API
+            // level, and the network can be off: the platform's answers are patched in.
+            Patch(typeof(Permissions.BasePlatformPermission).GetMethod("CheckStatusAsync"), nameof(PermissionAnswer));
+            Patch(typeof(Permissions.BasePlatformPermission).GetMethod("RequestAsync"), nameof(PermissionAnswer));
+            Patch(typeof(OperatingSystem).GetMethod(nameof(OperatingSystem.IsAndroidVersionAtLeast)), nameof(AndroidVersion));
+            Patch(typeof(HttpMessageInvoker).GetMethod("SendAsync", new[] { typeof(HttpRequestMessage), typeof(CancellationToken) }), nameof(NoNetwork));
             CommunityToolkit.Maui.Alerts.Snackbar.Shown += s => { lock (Snackbars) Snackbars.Add(s); Events.Enqueue($"snackbar: {s.Text}"); };
             CommunityToolkit.Maui.Alerts.Toast.Shown += t => Events.Enqueue($"toast: {t.Text}");
             Android.Widget.Toast.Shown += t => Events.Enqueue($"toast: {t.Text}");
@@ -107,21 +106,22 @@ public static class HostPlatform
         {
             MainApplication = new MainApplication(IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer);
             MainApplication.OnCreate();
-            var context = new MauiContext(new HostServices(MainApplication.Services));
+            var context = new MauiContext(MainApplication.Services);
             Window = (Window)MainApplication.Application.CreateWindow(new ActivationState(context));
-            var handler = new HostHandler();
-            handler.SetMauiContext(context);
-            Window.Handler = handler;
+            foreach (var element in new IElement[] { MainApplication.Application, Window })
+            {
+                var handler = new HostHandler();
+                handler.SetMauiContext(context);
+                element.Handler = handler;
+            }
             // Pages have no handlers here: a shown page is marked as drawn, or its alerts wait for ever, and
-            // the window's alert manager, which drops its subscription when the page changes, subscribes again.
-            var alerts = typeof(Window).GetProperty("AlertManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Window);
-            var manager = alerts.GetType();
-            Action subscribe = () => { manager.GetMethod("Unsubscribe").Invoke(alerts, null); manager.GetMethod("Subscribe").Invoke(alerts, null); };
+            // the window's alerts and action sheets come to the host.
+            typeof(Window).GetProperty("AlertManager", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Window,
+                DispatchProxy.Create(typeof(Window).Assembly.GetType("Microsoft.Maui.Controls.Platform.IAlertManager"), typeof(AlertManager)));
             var drawn = typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
             void Shown()
             {
                 drawn.SetValue(Window.Page, true);
-                Dispatcher.Dispatch(() => subscribe());
                 // The Shell's renderer creates the page of the Shell's current content when it is shown.
                 if (Window.Page is Shell shell)
                 {
@@ -130,7 +130,7 @@ public static class HostPlatform
                 }
             }
             Window.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(Window.Page)) Shown(); };
-            ((Application)MainApplication.Application).PageAppearing += (_, p) => { drawn.SetValue(p, true); subscribe(); };
+            ((Application)MainApplication.Application).PageAppearing += (_, p) => drawn.SetValue(p, true);
             Shown();
             ((IWindow)Window).Created();
             Activity = new MainActivity();
@@ -169,7 +169,8 @@ public static class HostPlatform
             Thread.Sleep(50);
             ThreadPool.GetAvailableThreads(out int free, out _);
             ThreadPool.GetMaxThreads(out int max, out _);
-            if (Dispatcher.IdleMs >= quietMs && Volatile.Read(ref httpInFlight) == 0 && free == max && ThreadPool.PendingWorkItemCount == 0) return;
+            int caller = Thread.CurrentThread.IsThreadPoolThread ? 1 : 0;
+            if (Dispatcher.IdleMs >= quietMs && Volatile.Read(ref httpInFlight) == 0 && max - free <= caller && ThreadPool.PendingWorkItemCount == 0) return;
         }
     }
 
@@ -179,34 +180,58 @@ public static class HostPlatform
         return false;
     }
 
+    /// <summary>The phone's network (airplane mode off/on): without it every request of the app fails.</summary>
+    public static bool Online
+    {
+        get => online;
+        set { online = value; Dispatcher.Dispatch(connectivity.Changed); }
+    }
+    static bool online = true;
+    static readonly HostConnectivity connectivity = new();
+
+    static bool NoNetwork(ref Task<HttpResponseMessage> __result)
+    {
+        if (online) return true;
+        __result = Task.FromException<HttpResponseMessage>(new HttpRequestException("Network is unreachable"));
+        return false;
+    }
+
+    static void Patch(MethodInfo original, string prefix) =>
+        new Harmony("CardScanner.Host").Patch(original, prefix: new HarmonyMethod(typeof(HostPlatform).GetMethod(prefix, BindingFlags.Static | BindingFlags.NonPublic)));
+
+    /// <summary>The API level of the chosen device: Android 14 (34) or, on the Joya Touch A6, Android 10 (29).</summary>
+    static bool AndroidVersion(int major, ref bool __result)
+    {
+        __result = (Options.IsDatalogic ? 29 : 34) >= major;
+        return false;
+    }
+
     static void Set(Type t, string method, params object[] args) =>
         t.GetMethod(method, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).Invoke(null, args);
 
-    static Task<string> Ask(Page page, string title, string message, IEnumerable<string> buttons)
+    static void Ask(Page page, string title, string message, IEnumerable<string> buttons, Action<string> answered)
     {
-        var tcs = new TaskCompletionSource<string>();
         PendingAlert alert = null;
-        alert = new PendingAlert(page, title, message, buttons.Where(b => b != null).ToList(), b => { lock (Alerts) Alerts.Remove(alert); tcs.TrySetResult(b); });
+        alert = new PendingAlert(page, title, message, buttons.Where(b => b != null).ToList(), b => { lock (Alerts) Alerts.Remove(alert); answered(b); });
         lock (Alerts) Alerts.Add(alert);
-        return tcs.Task;
     }
 
-    /// <summary>The services the window's handler sees: the app's, plus the platform's alert and action sheet.</summary>
-    sealed class HostServices(IServiceProvider inner) : IKeyedServiceProvider
+    /// <summary>The window's alert manager: shows the app's alerts and action sheets and hands back the user's answer.</summary>
+    public class AlertManager : DispatchProxy
     {
-        public object GetService(Type t) => inner.GetService(t);
-        public object GetKeyedService(Type t, object key) => key switch
+        protected override object Invoke(MethodInfo method, object[] args)
         {
-            "Microsoft.Maui.Controls.DisplayAlert" => (Func<Page, AlertArguments, Task<bool>>)(async (p, a) =>
-                await Ask(p, a.Title, a.Message, new[] { a.Accept, a.Cancel }) == a.Accept),
-            "Microsoft.Maui.Controls.DisplayActionSheet" => (Func<Page, ActionSheetArguments, Task<string>>)((p, a) =>
-                Ask(p, a.Title, null, a.Buttons.Append(a.Destruction).Append(a.Cancel))),
-            _ => (inner as IKeyedServiceProvider)?.GetKeyedService(t, key),
-        };
-        public object GetRequiredKeyedService(Type t, object key) => GetKeyedService(t, key) ?? throw new InvalidOperationException($"No service {t} '{key}'");
+            if (args?.Length > 1 && args[1] is AlertArguments a)
+                Ask((Page)args[0], a.Title, a.Message, new[] { a.Accept, a.Cancel }, b => a.SetResult(b == a.Accept));
+            else if (args?.Length > 1 && args[1] is ActionSheetArguments s)
+                Ask((Page)args[0], s.Title, null, s.Buttons.Append(s.Destruction).Append(s.Cancel), s.SetResult);
+            return null;
+        }
     }
 
-    sealed class HostHandler() : ElementHandler<IElement, object>(new PropertyMapper<IElement, HostHandler>())
+    /// <summary>The platform side of the app and its window: Application.Quit ends the app.</summary>
+    sealed class HostHandler() : ElementHandler<IElement, object>(new PropertyMapper<IElement, HostHandler>(),
+        new CommandMapper<IElement, HostHandler> { ["Terminate"] = (_, _, _) => { Events.Enqueue("app quit"); Killed?.Invoke(); } })
     {
         protected override object CreatePlatformElement() => new();
     }
@@ -296,9 +321,10 @@ public static class HostPlatform
 
     sealed class HostConnectivity : IConnectivity
     {
-        public IEnumerable<ConnectionProfile> ConnectionProfiles => new[] { ConnectionProfile.WiFi };
-        public NetworkAccess NetworkAccess => NetworkAccess.Internet;
-        public event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged { add { } remove { } }
+        public IEnumerable<ConnectionProfile> ConnectionProfiles => online ? new[] { ConnectionProfile.WiFi } : Array.Empty<ConnectionProfile>();
+        public NetworkAccess NetworkAccess => online ? NetworkAccess.Internet : NetworkAccess.None;
+        public event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged;
+        public void Changed() => ConnectivityChanged?.Invoke(this, new ConnectivityChangedEventArgs(NetworkAccess, ConnectionProfiles));
     }
 
     sealed class HostLauncher : ILauncher

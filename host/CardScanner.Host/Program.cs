@@ -14,12 +14,13 @@ const string Help = """
       back                    the Back key
       scan TEXT               show a code to the scanner (camera, or the Datalogic trigger)
       wait N                  let N seconds pass (timers, the sync job)
+      network off|on          the phone loses / gets back its network
       sleep | resume          the app goes to the background / comes back
       quit
     """;
 
 var options = HostOptions.FromArgs(args);
-HostPlatform.Killed += () => Environment.Exit(0);
+HostPlatform.Killed += () => { Console.WriteLine("** the app ended"); Environment.Exit(0); };
 HostPlatform.Install(options);
 Console.WriteLine($"CardScanner on a {(options.IsDatalogic ? "Datalogic Joya Touch A6" : "generic phone")}, data in {options.DataDir}, server {options.ServerUrl}. Type 'help' for commands.");
 HostPlatform.Start();
@@ -30,7 +31,7 @@ while (Console.ReadLine() is string line)
     var parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
     if (parts.Length == 0 || parts[0] == "show") { Print(); continue; }
     string a1 = parts.Length > 1 ? parts[1] : "", a2 = parts.Length > 2 ? parts[2] : "";
-    // A text with spaces after "tap"/"answer"/"scan"/"toggle" is taken whole.
+    // The text after "tap", "answer", "scan"... is taken whole, spaces included.
     string rest = line.Trim().Split(' ', 2).ElementAtOrDefault(1) ?? "";
     bool ok = true;
     try
@@ -41,7 +42,7 @@ while (Console.ReadLine() is string line)
             case "quit": return;
             case "tap": ok = Screen.Tap(rest); break;
             case "type": ok = Screen.Type(a1, a2); break;
-            case "enter": ok = Screen.Tap(a1); break;
+            case "enter": ok = Screen.Enter(rest); break;
             case "toggle": ok = Screen.Tap(rest); break;
             case "pick": ok = Screen.Pick(a1, a2); break;
             case "answer": ok = Screen.Answer(rest); break;
@@ -49,13 +50,14 @@ while (Console.ReadLine() is string line)
             case "back": Screen.Back(); break;
             case "scan": ok = Screen.Scan(rest); break;
             case "wait": Thread.Sleep(TimeSpan.FromSeconds(double.Parse(a1))); break;
+            case "network": HostPlatform.Online = a1 != "off"; break;
             case "sleep": HostPlatform.Sleep(); break;
             case "resume": HostPlatform.Resume(); break;
             default: Console.WriteLine("unknown command; type 'help'"); continue;
         }
     }
     catch (Exception e) { Console.WriteLine($"!! {e.GetBaseException().Message}"); }
-    if (!ok) Console.WriteLine($"!! nothing matches '{line.Trim()}' on this screen");
+    if (!ok) Console.WriteLine(parts[0] != "answer" && HostPlatform.Alerts.Count > 0 ? "!! an alert is open: answer it first" : $"!! nothing matches '{line.Trim()}' on this screen");
     HostPlatform.Settle();
     Print();
 }

@@ -96,11 +96,11 @@ public static class Screen
                 if (!quiet) sb.AppendLine($"{pad}\"{l.Text ?? l.FormattedText}\"");
                 return;
             case Button b:
-                Add(sb, items, depth, b.IsEnabled ? "button" : "button (disabled)", b.Text ?? b.AutomationId ?? b.ImageSource?.ToString(), b, () => ((IButtonController)b).SendClicked()); return;
+                Add(sb, items, depth, b.IsEnabled ? "button" : "button (disabled)", b.Text ?? b.AutomationId ?? (b.ImageSource as FileImageSource)?.File, b, () => ((IButtonController)b).SendClicked()); return;
             case ImageButton ib:
-                Add(sb, items, depth, "button", ib.AutomationId ?? ib.Source?.ToString(), ib, () => ((IButtonController)ib).SendClicked()); return;
+                Add(sb, items, depth, "button", ib.AutomationId ?? (ib.Source as FileImageSource)?.File, ib, () => ((IButtonController)ib).SendClicked()); return;
             case InputView i:
-                Add(sb, items, depth, (i is Entry { IsPassword: true } ? "password" : "entry") + $" ({i.Placeholder}) =", i.Text, i, () => (i as Entry)?.SendCompleted()); return;
+                Add(sb, items, depth, (i is Entry { IsPassword: true } ? "password" : "entry") + $" ({i.Placeholder}) =", i.Text, i, null); return;
             case Switch s:
                 Add(sb, items, depth, "switch", s.IsToggled ? "on" : "off", s, () => s.IsToggled = !s.IsToggled); return;
             case CheckBox c:
@@ -182,7 +182,10 @@ public static class Screen
 
     public static bool Tap(string what) => Act(what, i => i.Tap?.Invoke());
 
-    public static bool Type(string what, string text) => Act(what, i => ((InputView)i.Target).Text = text);
+    public static bool Type(string what, string text) => Find(what)?.Target is InputView && Act(what, i => ((InputView)i.Target).Text = text);
+
+    /// <summary>The keyboard's Enter key in an entry.</summary>
+    public static bool Enter(string what) => Find(what)?.Target is Entry && Act(what, i => ((Entry)i.Target).SendCompleted());
 
     /// <summary>Chooses an option of a picker or choice control by its text or number (from 0).</summary>
     public static bool Pick(string what, string option) => Act(what, i =>
@@ -195,6 +198,8 @@ public static class Screen
 
     static bool Act(string what, Action<ScreenItem> act)
     {
+        // An open alert or action sheet takes every touch until it is answered.
+        lock (HostPlatform.Alerts) if (HostPlatform.Alerts.Count > 0) return false;
         var item = Find(what);
         if (item == null) return false;
         HostPlatform.Ui(() => act(item));
@@ -216,7 +221,14 @@ public static class Screen
     /// <summary>Opens the Shell's flyout menu.</summary>
     public static void Menu() => HostPlatform.Ui(() => { if (HostPlatform.Window.Page is Shell s) s.FlyoutIsPresented = true; });
 
-    public static void Back() => HostPlatform.Ui(() => HostPlatform.Activity.PressBack());
+    /// <summary>The Back key: it cancels an open alert or action sheet, else goes to the activity.</summary>
+    public static void Back()
+    {
+        PendingAlert alert;
+        lock (HostPlatform.Alerts) alert = HostPlatform.Alerts.FirstOrDefault();
+        if (alert != null) HostPlatform.Dispatcher.Dispatch(() => alert.Answer(alert.Buttons.LastOrDefault()));
+        else HostPlatform.Ui(() => HostPlatform.Activity.PressBack());
+    }
 
     /// <summary>A code in front of the scanner: the Datalogic trigger on a Datalogic device, else the
     /// camera view of the current page (from the camera's own thread).</summary>

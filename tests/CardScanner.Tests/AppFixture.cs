@@ -1,0 +1,226 @@
+using System.Text;
+using CardScanner.Host;
+using CardScanner.Models.LocalStorage;
+using CardScanner.Services.Storage;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace CardScanner.Tests;
+
+// One app per test process (its state is static): the stand-in server on a loopback port, the
+// platform with a fresh data folder, then the app started as the phone starts it.
+public sealed class AppFixture : IDisposable
+{
+    public static readonly StringBuilder ConsoleLog = new();
+    public static string Url { get; private set; }
+    public static string FirstPage { get; private set; }
+    readonly Microsoft.AspNetCore.Builder.WebApplication server;
+    readonly string data = Path.Combine(Path.GetTempPath(), "cardscanner-tests-" + Guid.NewGuid().ToString("N"));
+
+    public AppFixture()
+    {
+        Console.SetOut(new Tee(Console.Out));
+        server = HRServer.StandInServer.StartAsync("https://127.0.0.1:0").GetAwaiter().GetResult();
+        Url = server.Urls.First();
+        HostPlatform.Install(new HostOptions { DataDir = data, ServerUrl = Url });
+        Driver.CountHttp();
+        HostPlatform.Start();
+        Driver.Settle();
+        FirstPage = Driver.PageName;
+    }
+
+    public void Dispose()
+    {
+        server.StopAsync().Wait();
+        try { Directory.Delete(data, true); } catch (IOException) { }
+    }
+
+    sealed class Tee(TextWriter inner) : TextWriter
+    {
+        public override Encoding Encoding => inner.Encoding;
+        public override void Write(char c) { lock (ConsoleLog) ConsoleLog.Append(c); }
+        public override void Write(string s) { lock (ConsoleLog) ConsoleLog.Append(s); }
+        public override void WriteLine(string s) { lock (ConsoleLog) ConsoleLog.AppendLine(s); }
+    }
+}
+
+[CollectionDefinition("app")]
+public class AppCollection : ICollectionFixture<AppFixture> { }
+
+/// <summary>The user's hands on the host's screen, and the states the job tests start from.</summary>
+public static class Driver
+{
+    static int vatSeed = 10000000;
+
+    static readonly Type Texts = typeof(App).Assembly.GetType("CardScanner.Resources.Languages.AppResources");
+    /// <summary>A text of the app in the language it shows now.</summary>
+    public static string T(string name) => (string)Texts.GetProperty(name, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+
+    public static string PageName => Screen.CurrentPage?.GetType().Name;
+    public static string Shown => Screen.Describe();
+    public static T Get<T>() => App.ServiceProvider.GetRequiredService<T>();
+
+    static int http;
+
+    /// <summary>Waits until the UI thread and the app's HTTP calls are quiet. (HostPlatform.Settle also
+    /// waits for an idle thread pool, which a test runner never has.)</summary>
+    public static void Settle(int quietMs = 300)
+    {
+        var until = DateTime.Now.AddSeconds(20);
+        while (DateTime.Now < until && !(HostPlatform.Dispatcher.IdleMs >= quietMs && Volatile.Read(ref http) == 0)) Thread.Sleep(30);
+    }
+
+    sealed class HttpCounter : IObserver<System.Diagnostics.DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+    {
+        public void OnNext(System.Diagnostics.DiagnosticListener l) { if (l.Name == "HttpHandlerDiagnosticListener") l.Subscribe(this); }
+        public void OnNext(KeyValuePair<string, object> e)
+        {
+            if (e.Key == "System.Net.Http.Request") Interlocked.Increment(ref http);
+            else if (e.Key == "System.Net.Http.Response") Interlocked.Decrement(ref http);
+        }
+        public void OnCompleted() { }
+        public void OnError(Exception error) { }
+    }
+
+    public static void CountHttp() => System.Diagnostics.DiagnosticListener.AllListeners.Subscribe(new HttpCounter());
+
+    public static void Tap(string what) { Settle(); Screen.Describe(); Assert.True(Screen.Tap(what), $"no '{what}' on\n{Shown}"); Settle(); }
+    public static void Type(string entry, string text)
+    {
+        Screen.Describe();
+        var item = Screen.Items.FirstOrDefault(i => i.Target is InputView && i.Kind.StartsWith(entry));
+        Assert.True(item != null, $"no '{entry}' on\n{Shown}");
+        HostPlatform.Ui(() => ((InputView)item.Target).Text = text);
+    }
+    public static void Answer(string button) { WaitFor(() => HostPlatform.Alerts.Count > 0); Assert.True(Screen.Answer(button), Shown); Settle(); }
+    public static void Scan(string qr) { Assert.True(Screen.Scan(qr), $"no scanner on\n{Shown}"); Settle(); }
+    public static void Ui(Func<Task> f) { HostPlatform.Ui(() => { _ = f(); }); Settle(); }
+
+    public static void WaitFor(Func<bool> done, int ms = 15000)
+    {
+        var until = DateTime.Now.AddMilliseconds(ms);
+        while (!done() && DateTime.Now < until) Thread.Sleep(100);
+        Assert.True(done(), Shown);
+    }
+
+    public static void WaitForPage(string name) => WaitFor(() => PageName == name);
+
+    /// <summary>A VAT the server and the app accept (mod-11 check digit), new on every call.</summary>
+    public static string NewVat()
+    {
+        var head = Interlocked.Increment(ref vatSeed).ToString("D8");
+        int sum = 0;
+        for (int i = 0; i < 8; i++) sum += (head[i] - '0') << (8 - i);
+        return head + sum % 11 % 10;
+    }
+
+    public static string Qr(string vat, string id = "E094012348") => $"x|nm:Νίκος;ln:Δοκιμής;afm:{vat};id:{id}";
+
+    public static List<CheckInOutLog> Rows(string vat) =>
+        Get<IDBStoreCheckInsOut<CheckInOutLog>>().GetItemsAsync().Result.Where(r => r.EmpVat == vat).ToList();
+
+    public static void Snackbars() => HostPlatform.Events.Clear();
+    public static bool Saw(string text) => HostPlatform.Events.Any(e => e.Contains(text));
+
+    /// <summary>Logs out through the app's own logout when logged in, ending on the login selection page.</summary>
+    public static void LoggedOut()
+    {
+        Ui(async () =>
+        {
+            while (Mopups.Services.MopupService.Instance.PopupStack.Count > 0) await Mopups.Services.MopupService.Instance.PopAsync();
+            if (PageName == "LoginSelectionTypePage" && App.loginType == LoginType.LogedOut) return;
+            if (App.loginType != LoginType.LogedOut) await Utilities.Utils.LogOutActionAsync();
+            Utilities.Utils.GoSelectionPage();
+        });
+        HostPlatform.Alerts.ToList().ForEach(a => a.Answer(a.Buttons.Last()));
+        WaitForPage("LoginSelectionTypePage");
+    }
+
+    /// <summary>Logged in to the on-premise server through the login pages, on the home page.</summary>
+    public static void LoginOnPremise(bool again = false)
+    {
+        if (!again && App.loginType == LoginType.OnPremise && HostPlatform.Window.Page is Shell)
+        {
+            Home();
+            return;
+        }
+        SignInOnPremise();
+        Answer("Later");
+    }
+
+    /// <summary>From any state through the on-premise login page to the home page and its update question.</summary>
+    public static void SignInOnPremise()
+    {
+        LoggedOut();
+        Tap("Login with server");
+        Type("entry ()", AppFixture.Url);
+        Type("entry (e.g. 123456789)", "094012348");
+        Type("entry (e.g. 0)", "1");
+        Type("entry (e.g. user@example.com)", "admin");
+        Type("password", "admin123");
+        Tap("Sign in");
+        WaitForPage("MainPage");
+    }
+
+    /// <summary>Back on the home page with nothing open.</summary>
+    public static void Home()
+    {
+        HostPlatform.Alerts.ToList().ForEach(a => a.Answer(a.Buttons.Last()));
+        Ui(async () =>
+        {
+            while (Mopups.Services.MopupService.Instance.PopupStack.Count > 0) await Mopups.Services.MopupService.Instance.PopAsync();
+            Shell.Current.FlyoutIsPresented = false;
+            await Shell.Current.GoToAsync("//MainPage");
+        });
+        WaitForPage("MainPage");
+    }
+
+    public static void Menu(string item) { Screen.Menu(); Settle(); Tap(item); }
+
+    public static void ScanPage() => WaitFor(() => PageName is "ScanNewQRCodePage" or "ScanNewQRCodeWithNativePage");
+
+    public static void Pin(string digits)
+    {
+        WaitForPage("PinPage");
+        var pin = Screen.CurrentPage;
+        foreach (var d in digits) Tap($"\"{d}\"");
+        WaitFor(() => Screen.CurrentPage != pin || HostPlatform.Alerts.Count > 0, 5000);
+    }
+
+    /// <summary>The on-premise user's credentials typed on the confirmation page.</summary>
+    public static void Credentials()
+    {
+        WaitForPage("PinLoginCredentialsConfirmationPage");
+        Type("entry", "admin");
+        Type("password", "admin123");
+        Screen.Describe();
+        var button = Screen.Items.Last(i => i.Kind == "button");
+        HostPlatform.Ui(button.Tap);
+        Settle();
+    }
+
+    public static (string, PinCodeStatus) StoredPin()
+    {
+        var pin = App.applicationPinStorage.GetPinCodeAsync().Result;
+        return (pin?.PinCode, pin?.PinCodeStatus ?? PinCodeStatus.Disabled);
+    }
+
+    /// <summary>The PIN stored as the app's PIN service stores it, and taken up as at start.</summary>
+    public static void PinOn(string pin) => SetPin(pin, PinCodeStatus.Enabled);
+    public static void PinOff() => SetPin("", PinCodeStatus.Disabled);
+    static void SetPin(string pin, PinCodeStatus status)
+    {
+        var id = App.applicationPinStorage.GetPinCodeAsync().Result?.ApplicationPinId;
+        Get<Services.PinManagement.IApplicationPinService>().InsertOrUpdatePinCode(pin, status, id).Wait();
+        App.StoredApplicationPin = new Models.Entities.ApplicationPinEntity(App.applicationPinStorage.GetPinCodeAsync().Result);
+    }
+
+    public static void OpenProfile()
+    {
+        PinOff();
+        Menu(T("Settings"));
+        WaitForPage("SettingsPage");
+        Tap(T("ServerAddress"));
+        WaitForPage("ProfileDetailsPage");
+    }
+}
