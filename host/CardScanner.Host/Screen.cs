@@ -150,7 +150,7 @@ public static class Screen
                 else if (select != null && select.SelectionMode != SelectionMode.None) select.SelectedItem = item;
             });
             foreach (var child in ((IVisualTreeElement)view).GetVisualChildren().OfType<Element>())
-                Walk(child, depth + 1, new StringBuilder(), items);
+                Walk(child, depth + 1, sb, items, quiet: true);
         }
     }
 

@@ -84,7 +84,7 @@ public static class Driver
 
     public static void CountHttp() => System.Diagnostics.DiagnosticListener.AllListeners.Subscribe(new HttpCounter());
 
-    public static void Tap(string what) { Settle(); Screen.Describe(); Assert.True(Screen.Tap(what), $"no '{what}' on\n{Shown}"); Settle(); }
+    public static void Tap(string what) { Screen.Describe(); Assert.True(Screen.Tap(what), $"no '{what}' on\n{Shown}"); Settle(); }
     public static void Type(string entry, string text)
     {
         Screen.Describe();

@@ -152,11 +152,13 @@ public class JobTests
     {
         LoginOnPremise();
         var vat = NewVat();
+        Settle(1000);
         App.settingsData.MustShowIntermediateConfirmationPage = true;
         try
         {
             Tap(T("Attendance"));
             ScanPage();
+            Assert.True(App.settingsData.MustShowIntermediateConfirmationPage);
             Scan(Qr(vat));
             WaitForPage("CheckInOutConfirmationPage");
             Tap(T("Cancel"));
