@@ -310,8 +310,8 @@ public static class HostPlatform
     {
         public string PackageName => "com.companyname.cardscanner";
         public string Name => "CardScanner";
-        public string VersionString => "1.0";
-        public Version Version => new(1, 0);
+        public string VersionString => "1.0.0";
+        public Version Version => new(1, 0, 0);
         public string BuildString => "1";
         public void ShowSettingsUI() => Events.Enqueue("opened: app settings");
         public AppTheme RequestedTheme => AppTheme.Light;
