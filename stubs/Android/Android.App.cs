@@ -1,6 +1,5 @@
 // Stand-in for the Android SDK bindings (Android.App): the activity and application the host creates
 // and drives as Android would; PerformCreate, PerformPause and PressBack are the host's hooks.
-using System.Reflection;
 using Android.Content;
 using Android.Content.PM;
 using Android.Content.Res;
@@ -16,7 +15,7 @@ namespace Android.App
     {
         public string Theme { get; set; }
         public bool MainLauncher { get; set; }
-        public ScreenOrientation ScreenOrientation { get; set; } = ScreenOrientation.Unspecified;
+        public ScreenOrientation ScreenOrientation { get; set; }
         public ConfigChanges ConfigurationChanges { get; set; }
     }
 
@@ -25,23 +24,16 @@ namespace Android.App
     {
     }
 
-    public class Activity : ContextWrapper, ILifecycleOwner
+    public class Activity : Context, ILifecycleOwner
     {
-        private Configuration overrideConfiguration;
-
-        public Activity()
-        {
-            // The manifest's orientation, taken from the [Activity] attribute.
-            RequestedOrientation = GetType().GetCustomAttribute<ActivityAttribute>()?.ScreenOrientation ?? ScreenOrientation.Unspecified;
-        }
-
         public ScreenOrientation RequestedOrientation { get; set; }
 
         public OnBackPressedDispatcher OnBackPressedDispatcher { get; } = new OnBackPressedDispatcher();
 
-        public override Resources Resources => overrideConfiguration != null ? new Resources(overrideConfiguration) : base.Resources;
+        /// <summary>The activity's own resources would take this configuration; nothing here reads them.</summary>
+        public void ApplyOverrideConfiguration(Configuration overrideConfiguration) { }
 
-        public void ApplyOverrideConfiguration(Configuration overrideConfiguration) => this.overrideConfiguration = overrideConfiguration;
+        protected virtual void AttachBaseContext(Context @base) { }
 
         public void FinishAndRemoveTask() => Process.KillProcess(Process.MyPid());
 
@@ -57,10 +49,7 @@ namespace Android.App
         /// <summary>Host: Android attaches the application's context, then calls OnCreate.</summary>
         public void PerformCreate(Bundle savedInstanceState)
         {
-            if (BaseContext == null)
-            {
-                AttachBaseContext(Application.Context);
-            }
+            AttachBaseContext(Application.Context);
             OnCreate(savedInstanceState);
         }
 
@@ -77,7 +66,7 @@ namespace Android.App
         }
     }
 
-    public class Application : ContextWrapper
+    public class Application : Context
     {
         private static Context context;
 

@@ -1,27 +1,14 @@
-// Stand-in for the Android SDK bindings (Android.Content*): contexts, the configuration with its font
-// scale, and the assets, read from the app's files (its base directory or Resources/Raw).
+// Stand-in for the Android SDK bindings (Android.Content*): the context, the configuration with its font
+// scale, and the assets, read from the app's files (its base directory).
 using Android.Content.Res;
 
 namespace Android.Content
 {
     public class Context
     {
-        private Resources resources;
+        public Resources Resources { get; } = new Resources(new Configuration());
 
-        public virtual Resources Resources => resources ??= new Resources(new Configuration());
-
-        public virtual AssetManager Assets => new AssetManager();
-    }
-
-    public class ContextWrapper : Context
-    {
-        public Context BaseContext { get; private set; }
-
-        public override Resources Resources => BaseContext?.Resources ?? base.Resources;
-
-        public override AssetManager Assets => BaseContext?.Assets ?? base.Assets;
-
-        protected virtual void AttachBaseContext(Context @base) => BaseContext = @base;
+        public AssetManager Assets { get; } = new AssetManager();
     }
 }
 
@@ -29,7 +16,6 @@ namespace Android.Content.PM
 {
     public enum ScreenOrientation
     {
-        Unspecified = -1,
         Portrait = 1,
         FullSensor = 10,
     }
@@ -75,17 +61,9 @@ namespace Android.Content.Res
 
     public class AssetManager
     {
-        public AssetFileDescriptor OpenFd(string fileName)
-        {
-            foreach (var path in new[] { Path.Combine(AppContext.BaseDirectory, fileName), Path.Combine(AppContext.BaseDirectory, "Resources", "Raw", fileName) })
-            {
-                if (File.Exists(path))
-                {
-                    return new AssetFileDescriptor(new Java.IO.FileDescriptor(fileName), new FileInfo(path).Length);
-                }
-            }
-            throw new Java.IO.FileNotFoundException(fileName);
-        }
+        /// <summary>The asset beside the app; a missing one throws FileNotFoundException.</summary>
+        public AssetFileDescriptor OpenFd(string fileName) =>
+            new AssetFileDescriptor(new Java.IO.FileDescriptor(fileName), new FileInfo(Path.Combine(AppContext.BaseDirectory, fileName)).Length);
     }
 
     public class AssetFileDescriptor
@@ -114,10 +92,5 @@ namespace Java.IO
         }
 
         internal string AssetName { get; }
-    }
-
-    public class FileNotFoundException : Exception
-    {
-        public FileNotFoundException(string message) : base(message) { }
     }
 }

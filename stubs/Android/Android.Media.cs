@@ -19,15 +19,8 @@ namespace Android.Media
             return Task.CompletedTask;
         }
 
-        public void Prepare()
-        {
-            if (source == null)
-            {
-                throw new InvalidOperationException("MediaPlayer.Prepare called before a data source was set");
-            }
-            Prepared?.Invoke(this, EventArgs.Empty);
-        }
+        public void Prepare() => Prepared?.Invoke(this, EventArgs.Empty);
 
-        public void Start() => Played?.Invoke(source?.AssetName);
+        public void Start() => Played?.Invoke(source.AssetName);
     }
 }

@@ -43,6 +43,6 @@ namespace AndroidX.AppCompat.App
     {
         public const int ModeNightNo = 1;
 
-        public static int DefaultNightMode { get; set; } = -1;
+        public static int DefaultNightMode { get; set; }
     }
 }

@@ -5,41 +5,21 @@ using CommunityToolkit.Maui.Core;
 
 namespace CommunityToolkit.Maui.Core
 {
-    public enum StatusBarStyle { Default, LightContent, DarkContent }
+    public enum StatusBarStyle { LightContent, DarkContent }
 }
 
 namespace CommunityToolkit.Maui.Behaviors
 {
     public class IconTintColorBehavior : Behavior<View>
     {
-        public static readonly BindableProperty TintColorProperty =
-            BindableProperty.Create(nameof(TintColor), typeof(Color), typeof(IconTintColorBehavior));
-
-        public Color TintColor
-        {
-            get => (Color)GetValue(TintColorProperty);
-            set => SetValue(TintColorProperty, value);
-        }
+        public Color TintColor { get; set; }
     }
 
     public class StatusBarBehavior : Behavior<Page>
     {
-        public static readonly BindableProperty StatusBarColorProperty =
-            BindableProperty.Create(nameof(StatusBarColor), typeof(Color), typeof(StatusBarBehavior), Colors.Transparent);
-        public static readonly BindableProperty StatusBarStyleProperty =
-            BindableProperty.Create(nameof(StatusBarStyle), typeof(StatusBarStyle), typeof(StatusBarBehavior), StatusBarStyle.Default);
+        public Color StatusBarColor { get; set; }
 
-        public Color StatusBarColor
-        {
-            get => (Color)GetValue(StatusBarColorProperty);
-            set => SetValue(StatusBarColorProperty, value);
-        }
-
-        public StatusBarStyle StatusBarStyle
-        {
-            get => (StatusBarStyle)GetValue(StatusBarStyleProperty);
-            set => SetValue(StatusBarStyleProperty, value);
-        }
+        public StatusBarStyle StatusBarStyle { get; set; }
     }
 
     /// <summary>Plays AnimationType on the view each time the view is tapped.</summary>
@@ -53,7 +33,7 @@ namespace CommunityToolkit.Maui.Behaviors
                 await AnimationType.Animate(view);
         };
 
-        public BaseAnimation AnimationType { get; set; }
+        public FadeAnimation AnimationType { get; set; }
 
         protected override void OnAttachedTo(View bindable)
         {
@@ -83,33 +63,22 @@ namespace CommunityToolkit.Maui.Behaviors
 
         public static VisualElement GetNextElement(BindableObject view) => (VisualElement)view.GetValue(NextElementProperty);
 
-        public static void SetNextElement(BindableObject view, VisualElement value) => view.SetValue(NextElementProperty, value);
-
         static void OnCompleted(object sender, EventArgs e) => GetNextElement((BindableObject)sender)?.Focus();
     }
 }
 
 namespace CommunityToolkit.Maui.Animations
 {
-    public abstract class BaseAnimation : BindableObject
+    /// <summary>Fades the view out and back in.</summary>
+    public class FadeAnimation
     {
-        public uint Length { get; set; } = 250;
-
-        public abstract Task Animate(VisualElement view);
-    }
-
-    /// <summary>Fades the view out to Opacity and back in.</summary>
-    public class FadeAnimation : BaseAnimation
-    {
-        public double Opacity { get; set; } = 0.3;
-
-        public override async Task Animate(VisualElement view)
+        public async Task Animate(VisualElement view)
         {
             // Only a view that is drawn can be animated.
             if (view.Handler is null)
                 return;
-            await view.FadeToAsync(Opacity, Length / 2);
-            await view.FadeToAsync(1, Length / 2);
+            await view.FadeToAsync(0.3, 125);
+            await view.FadeToAsync(1, 125);
         }
     }
 }

@@ -15,19 +15,13 @@ public class Popup : Element
                 popup.AddLogicalChild(content);
         });
 
-    public static readonly BindableProperty ColorProperty = BindableProperty.Create(nameof(Color), typeof(Color), typeof(Popup), Colors.White);
-
     public View Content
     {
         get => (View)GetValue(ContentProperty);
         set => SetValue(ContentProperty, value);
     }
 
-    public Color Color
-    {
-        get => (Color)GetValue(ColorProperty);
-        set => SetValue(ColorProperty, value);
-    }
+    public Color Color { get; set; }
 
     public bool CanBeDismissedByTappingOutsideOfPopup { get; set; } = true;
 

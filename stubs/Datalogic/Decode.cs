@@ -37,10 +37,6 @@ namespace Com.Datalogic.Decode
 
         public int AddReadListener(IReadListener listener)
         {
-            if (listener == null)
-            {
-                return ErrorManager.Fail(new DecodeException("The listener is null"));
-            }
             lock (listeners)
             {
                 if (!listeners.Contains(listener))

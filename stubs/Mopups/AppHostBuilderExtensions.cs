@@ -1,15 +1,8 @@
-// Stand-in for Mopups' ConfigureMopups(): registers the popup navigation as a service.
-using Microsoft.Extensions.DependencyInjection;
-using Mopups.Interfaces;
-using Mopups.Services;
-
+// Stand-in for Mopups' ConfigureMopups(): the app reaches the popups through MopupService.Instance,
+// so there is nothing to register.
 namespace Mopups.Hosting;
 
 public static class AppHostBuilderExtensions
 {
-    public static MauiAppBuilder ConfigureMopups(this MauiAppBuilder builder)
-    {
-        builder.Services.AddSingleton(MopupService.Instance);
-        return builder;
-    }
+    public static MauiAppBuilder ConfigureMopups(this MauiAppBuilder builder) => builder;
 }

@@ -1,24 +1,12 @@
 // Stand-in for Mopups' MopupService: the stack of open popup pages. Pushing shows a popup above the
 // app's pages (it appears), popping or removing takes it away (it disappears).
-using Mopups.Interfaces;
 using Mopups.Pages;
-
-namespace Mopups.Interfaces
-{
-    public interface IPopupNavigation
-    {
-        IReadOnlyList<PopupPage> PopupStack { get; }
-        Task PushAsync(PopupPage page, bool animate = true);
-        Task PopAsync(bool animate = true);
-        Task RemovePageAsync(PopupPage page, bool animate = true);
-    }
-}
 
 namespace Mopups.Services
 {
-    public sealed class MopupService : IPopupNavigation
+    public sealed class MopupService
     {
-        public static IPopupNavigation Instance { get; } = new MopupService();
+        public static MopupService Instance { get; } = new MopupService();
 
         readonly List<PopupPage> stack = new();
 
@@ -50,7 +38,7 @@ namespace Mopups.Services
             return top is null ? Task.CompletedTask : RemovePageAsync(top, animate);
         }
 
-        public Task RemovePageAsync(PopupPage page, bool animate = true)
+        public Task RemovePageAsync(PopupPage page, bool animate)
         {
             lock (stack)
             {

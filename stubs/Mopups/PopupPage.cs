@@ -1,39 +1,24 @@
-// Stand-in for Mopups' PopupPage and its animation types: a page shown above the others by
+// Stand-in for Mopups' PopupPage and its scale animation: a page shown above the others by
 // MopupService, with the animation settings the app's popup XAML gives it (kept, not played).
+using Mopups.Animations;
 using Mopups.Enums;
-using Mopups.Interfaces;
 
 namespace Mopups.Pages
 {
     public class PopupPage : ContentPage
     {
-        public static readonly BindableProperty AnimationProperty =
-            BindableProperty.Create(nameof(Animation), typeof(IPopupAnimation), typeof(PopupPage));
-
-        public IPopupAnimation Animation
-        {
-            get => (IPopupAnimation)GetValue(AnimationProperty);
-            set => SetValue(AnimationProperty, value);
-        }
-    }
-}
-
-namespace Mopups.Interfaces
-{
-    /// <summary>How a popup comes in and goes out.</summary>
-    public interface IPopupAnimation
-    {
+        public ScaleAnimation Animation { get; set; }
     }
 }
 
 namespace Mopups.Enums
 {
-    public enum MoveAnimationOptions { Center, Left, Right, Top, Bottom }
+    public enum MoveAnimationOptions { Center }
 }
 
 namespace Mopups.Animations
 {
-    public class ScaleAnimation : IPopupAnimation
+    public class ScaleAnimation
     {
         public uint DurationIn { get; set; }
         public uint DurationOut { get; set; }

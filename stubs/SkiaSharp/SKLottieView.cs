@@ -1,5 +1,5 @@
 // Stand-in for SkiaSharp.Extended.UI (Lottie view) and SkiaSharp.Views.Maui (UseSkiaSharp). Drawing is
-// the renderer's work and is not rebuilt: the view holds the animation source and repeat settings.
+// the renderer's work and is not rebuilt: the view holds the animation's file name and repeat settings.
 namespace SkiaSharp.Extended.UI.Controls
 {
     public enum SKLottieRepeatMode
@@ -7,44 +7,21 @@ namespace SkiaSharp.Extended.UI.Controls
         Restart
     }
 
-    /// <summary>Where a Lottie animation comes from; a file name (e.g. a bound string) converts to a file source.</summary>
-    public abstract class SKLottieImageSource
-    {
-        public static implicit operator SKLottieImageSource(string file) =>
-            string.IsNullOrEmpty(file) ? null : new SKFileLottieImageSource { File = file };
-    }
-
-    public class SKFileLottieImageSource : SKLottieImageSource
-    {
-        public string File { get; set; }
-    }
-
     public class SKLottieView : View
     {
         public static readonly BindableProperty SourceProperty =
-            BindableProperty.Create(nameof(Source), typeof(SKLottieImageSource), typeof(SKLottieView));
-        public static readonly BindableProperty RepeatCountProperty =
-            BindableProperty.Create(nameof(RepeatCount), typeof(int), typeof(SKLottieView), 0);
-        public static readonly BindableProperty RepeatModeProperty =
-            BindableProperty.Create(nameof(RepeatMode), typeof(SKLottieRepeatMode), typeof(SKLottieView), SKLottieRepeatMode.Restart);
+            BindableProperty.Create(nameof(Source), typeof(string), typeof(SKLottieView));
 
-        public SKLottieImageSource Source
+        /// <summary>The animation's file name, as the app binds it.</summary>
+        public string Source
         {
-            get => (SKLottieImageSource)GetValue(SourceProperty);
+            get => (string)GetValue(SourceProperty);
             set => SetValue(SourceProperty, value);
         }
 
-        public int RepeatCount
-        {
-            get => (int)GetValue(RepeatCountProperty);
-            set => SetValue(RepeatCountProperty, value);
-        }
+        public int RepeatCount { get; set; }
 
-        public SKLottieRepeatMode RepeatMode
-        {
-            get => (SKLottieRepeatMode)GetValue(RepeatModeProperty);
-            set => SetValue(RepeatModeProperty, value);
-        }
+        public SKLottieRepeatMode RepeatMode { get; set; }
     }
 }
 

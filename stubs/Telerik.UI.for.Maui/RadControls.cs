@@ -13,10 +13,6 @@ namespace Telerik.Maui.Controls
             BindableProperty.Create(nameof(IsValueValid), typeof(bool), typeof(RadEntry), true);
         public static readonly BindableProperty ValidationErrorMessageProperty =
             BindableProperty.Create(nameof(ValidationErrorMessage), typeof(string), typeof(RadEntry));
-        public static readonly BindableProperty FocusedBorderBrushProperty =
-            BindableProperty.Create(nameof(FocusedBorderBrush), typeof(Brush), typeof(RadEntry));
-        public static readonly BindableProperty CornerRadiusProperty =
-            BindableProperty.Create(nameof(CornerRadius), typeof(CornerRadius), typeof(RadEntry), default(CornerRadius));
 
         public bool IsValueValid
         {
@@ -30,17 +26,9 @@ namespace Telerik.Maui.Controls
             set => SetValue(ValidationErrorMessageProperty, value);
         }
 
-        public Brush FocusedBorderBrush
-        {
-            get => (Brush)GetValue(FocusedBorderBrushProperty);
-            set => SetValue(FocusedBorderBrushProperty, value);
-        }
+        public Brush FocusedBorderBrush { get; set; }
 
-        public CornerRadius CornerRadius
-        {
-            get => (CornerRadius)GetValue(CornerRadiusProperty);
-            set => SetValue(CornerRadiusProperty, value);
-        }
+        public CornerRadius CornerRadius { get; set; }
     }
 
     /// <summary>A Border whose color, per-side thickness and corners are given as Telerik does.</summary>
@@ -98,65 +86,42 @@ namespace Telerik.Maui.Controls
     /// <summary>A ContentView that shows a running activity indicator instead of its Content while busy.</summary>
     public class RadBusyIndicator : ContentView
     {
-        public static readonly BindableProperty IsBusyProperty =
-            BindableProperty.Create(nameof(IsBusy), typeof(bool), typeof(RadBusyIndicator), false, propertyChanged: OnChanged);
-        public static readonly BindableProperty AnimationTypeProperty =
-            BindableProperty.Create(nameof(AnimationType), typeof(AnimationType), typeof(RadBusyIndicator), AnimationType.Animation10);
-        public static readonly BindableProperty AnimationContentColorProperty =
-            BindableProperty.Create(nameof(AnimationContentColor), typeof(Color), typeof(RadBusyIndicator), null, propertyChanged: OnChanged);
-        public static readonly BindableProperty AnimationContentWidthRequestProperty =
-            BindableProperty.Create(nameof(AnimationContentWidthRequest), typeof(double), typeof(RadBusyIndicator), -1d, propertyChanged: OnChanged);
-        public static readonly BindableProperty AnimationContentHeightRequestProperty =
-            BindableProperty.Create(nameof(AnimationContentHeightRequest), typeof(double), typeof(RadBusyIndicator), -1d, propertyChanged: OnChanged);
-
-        readonly ActivityIndicator _animation = new();
+        readonly ActivityIndicator _animation = new() { IsVisible = false };
         readonly ContentPresenter _presenter = new();
 
         public RadBusyIndicator()
         {
             ControlTemplate = new ControlTemplate(() => new Grid { Children = { _presenter, _animation } });
-            Update();
         }
 
         public bool IsBusy
         {
-            get => (bool)GetValue(IsBusyProperty);
-            set => SetValue(IsBusyProperty, value);
+            get => _animation.IsRunning;
+            set
+            {
+                _animation.IsRunning = _animation.IsVisible = value;
+                _presenter.IsVisible = !value;
+            }
         }
 
-        public AnimationType AnimationType
-        {
-            get => (AnimationType)GetValue(AnimationTypeProperty);
-            set => SetValue(AnimationTypeProperty, value);
-        }
+        public AnimationType AnimationType { get; set; }
 
         public Color AnimationContentColor
         {
-            get => (Color)GetValue(AnimationContentColorProperty);
-            set => SetValue(AnimationContentColorProperty, value);
+            get => _animation.Color;
+            set => _animation.Color = value;
         }
 
         public double AnimationContentWidthRequest
         {
-            get => (double)GetValue(AnimationContentWidthRequestProperty);
-            set => SetValue(AnimationContentWidthRequestProperty, value);
+            get => _animation.WidthRequest;
+            set => _animation.WidthRequest = value;
         }
 
         public double AnimationContentHeightRequest
         {
-            get => (double)GetValue(AnimationContentHeightRequestProperty);
-            set => SetValue(AnimationContentHeightRequestProperty, value);
-        }
-
-        static void OnChanged(BindableObject bindable, object oldValue, object newValue) => ((RadBusyIndicator)bindable).Update();
-
-        void Update()
-        {
-            _animation.IsRunning = _animation.IsVisible = IsBusy;
-            _presenter.IsVisible = !IsBusy;
-            _animation.Color = AnimationContentColor;
-            _animation.WidthRequest = AnimationContentWidthRequest;
-            _animation.HeightRequest = AnimationContentHeightRequest;
+            get => _animation.HeightRequest;
+            set => _animation.HeightRequest = value;
         }
     }
 }

@@ -9,7 +9,6 @@ public static class MauiAppBuilderExtensions
 {
     public static MauiAppBuilder UseTinyMvvm(this MauiAppBuilder builder)
     {
-        builder.Services.AddSingleton<INavigation>(TinyNavigation.Current);
         builder.Services.AddSingleton<IMauiInitializeService>(new ServicesCatcher());
         return builder;
     }

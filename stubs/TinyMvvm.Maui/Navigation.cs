@@ -2,13 +2,7 @@
 // navigation stack when no Shell is current) and hands the parameter to the target page's model.
 namespace TinyMvvm;
 
-public interface INavigation
-{
-    Task NavigateTo(string route);
-    Task NavigateTo(string route, object parameter);
-}
-
-internal sealed class TinyNavigation : INavigation
+public sealed class TinyNavigation
 {
     internal const string ParameterKey = "TinyMvvm.NavigationParameter";
 

@@ -11,7 +11,7 @@ public abstract class TinyViewModel : ObservableObject, IQueryAttributable
     /// <summary>The object given to Navigation.NavigateTo(route, parameter) that led to this model's page.</summary>
     public object NavigationParameter { get; set; }
 
-    public INavigation Navigation => TinyNavigation.Current;
+    public TinyNavigation Navigation => TinyNavigation.Current;
 
     public virtual Task Initialize() => Task.CompletedTask;
     public virtual Task OnFirstAppear() => Task.CompletedTask;

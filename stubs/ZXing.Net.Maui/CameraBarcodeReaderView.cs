@@ -24,14 +24,8 @@ namespace ZXing.Net.Maui
 
     public class BarcodeResult
     {
-        public BarcodeResult(string value, BarcodeFormat format)
-        {
-            Value = value;
-            Format = format;
-        }
-
-        public string Value { get; }
-        public BarcodeFormat Format { get; }
+        public string Value { get; init; }
+        public BarcodeFormat Format { get; init; }
     }
 
     public class BarcodeDetectionEventArgs : EventArgs
@@ -63,7 +57,7 @@ namespace ZXing.Net.Maui.Controls
         {
             if (IsDetecting)
             {
-                BarcodesDetected?.Invoke(this, new BarcodeDetectionEventArgs([new BarcodeResult(text, BarcodeFormat.QrCode)]));
+                BarcodesDetected?.Invoke(this, new BarcodeDetectionEventArgs([new BarcodeResult { Value = text, Format = BarcodeFormat.QrCode }]));
             }
         }
     }
