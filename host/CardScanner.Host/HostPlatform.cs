@@ -90,7 +90,6 @@ public static class HostPlatform
             Patch(typeof(OperatingSystem).GetMethod(nameof(OperatingSystem.IsAndroidVersionAtLeast)), nameof(AndroidVersion));
             Patch(typeof(HttpMessageInvoker).GetMethod("SendAsync", new[] { typeof(HttpRequestMessage), typeof(CancellationToken) }), nameof(NoNetwork));
             CommunityToolkit.Maui.Alerts.Snackbar.Shown += s => { lock (Snackbars) Snackbars.Add(s); Events.Enqueue($"snackbar: {s.Text}"); };
-            CommunityToolkit.Maui.Alerts.Toast.Shown += t => Events.Enqueue($"toast: {t.Text}");
             Android.Widget.Toast.Shown += t => Events.Enqueue($"toast: {t.Text}");
             Android.Media.MediaPlayer.Played += a => Events.Enqueue($"sound: {a}");
             Android.OS.Process.Killed += () => { Events.Enqueue("process killed"); Killed?.Invoke(); };
@@ -99,8 +98,8 @@ public static class HostPlatform
     }
 
     /// <summary>Creates the app as Android does: MainApplication.OnCreate (MauiProgram.CreateMauiApp),
-    /// the App's window, then MainActivity.OnCreate; the window is started and resumed.</summary>
-    public static Application Start()
+    /// the App's window, then MainActivity.OnCreate; the window is started and resumed. (pool: see Settle.)</summary>
+    public static Application Start(bool pool = true)
     {
         Ui(() =>
         {
@@ -138,7 +137,7 @@ public static class HostPlatform
             ((IWindow)Window).Resumed();
             ((IWindow)Window).Activated();
         });
-        Settle();
+        Settle(pool: pool);
         // The Kronos address lives in the stored profile, which the app loads while it starts.
         if (App.profile != null) App.profile.EndPointKronos = Options.ServerUrl;
         return Application.Current;
@@ -160,8 +159,9 @@ public static class HostPlatform
         return tcs.Task.GetAwaiter().GetResult();
     }
 
-    /// <summary>Waits until the UI thread and the app's HTTP calls have been quiet for a moment.</summary>
-    public static void Settle(int quietMs = 700, int maxMs = 20000)
+    /// <summary>Waits until the UI thread, the app's HTTP calls and (with pool) the thread pool, less
+    /// the caller, have been quiet for a moment; a test runner's pool is never idle.</summary>
+    public static void Settle(int quietMs = 700, bool pool = true, int maxMs = 20000)
     {
         var sw = Stopwatch.StartNew();
         while (sw.ElapsedMilliseconds < maxMs)
@@ -170,7 +170,7 @@ public static class HostPlatform
             ThreadPool.GetAvailableThreads(out int free, out _);
             ThreadPool.GetMaxThreads(out int max, out _);
             int caller = Thread.CurrentThread.IsThreadPoolThread ? 1 : 0;
-            if (Dispatcher.IdleMs >= quietMs && Volatile.Read(ref httpInFlight) == 0 && max - free <= caller && ThreadPool.PendingWorkItemCount == 0) return;
+            if (Dispatcher.IdleMs >= quietMs && Volatile.Read(ref httpInFlight) == 0 && (!pool || max - free <= caller && ThreadPool.PendingWorkItemCount == 0)) return;
         }
     }
 
@@ -346,10 +346,11 @@ public static class HostPlatform
     }
 }
 
-/// <summary>The UI thread: one thread with a work queue, delayed work and timers.</summary>
+/// <summary>The UI thread: one thread with a work queue, delayed work and timers. A timer's tick
+/// does not count as the app being busy, or a page's clock would keep Settle waiting.</summary>
 public sealed class HostDispatcher : IDispatcher, IDispatcherProvider
 {
-    readonly BlockingCollection<Action> queue = new();
+    readonly BlockingCollection<(Action Work, bool Tick)> queue = new();
     readonly Thread thread;
     long lastBusy = Environment.TickCount64;
     int running;
@@ -363,19 +364,25 @@ public sealed class HostDispatcher : IDispatcher, IDispatcherProvider
     void Run()
     {
         SynchronizationContext.SetSynchronizationContext(new Context(this));
-        foreach (var work in queue.GetConsumingEnumerable())
+        foreach (var (work, tick) in queue.GetConsumingEnumerable())
         {
             running = 1;
             try { work(); }
             catch (Exception e) { HostPlatform.Events.Enqueue($"crash on the UI thread: {e}"); }
             running = 0;
-            lastBusy = Environment.TickCount64;
+            if (!tick) lastBusy = Environment.TickCount64;
         }
     }
 
     public long IdleMs => queue.Count > 0 || running == 1 ? 0 : Environment.TickCount64 - Interlocked.Read(ref lastBusy);
     public bool IsDispatchRequired => Thread.CurrentThread != thread;
-    public bool Dispatch(Action action) { lastBusy = Environment.TickCount64; queue.Add(action); return true; }
+    public bool Dispatch(Action action) => Add(action, false);
+    bool Add(Action action, bool tick)
+    {
+        if (!tick) lastBusy = Environment.TickCount64;
+        queue.Add((action, tick));
+        return true;
+    }
     public bool DispatchDelayed(TimeSpan delay, Action action) { Task.Delay(delay).ContinueWith(_ => Dispatch(action)); return true; }
     public IDispatcherTimer CreateTimer() => new Timer(this);
     public IDispatcher GetForCurrentThread() => this;
@@ -397,12 +404,12 @@ public sealed class HostDispatcher : IDispatcher, IDispatcherProvider
         public void Start()
         {
             Stop();
-            timer = new System.Threading.Timer(_ => d.Dispatch(() =>
+            timer = new System.Threading.Timer(_ => d.Add(() =>
             {
                 if (timer == null) return;
                 if (!IsRepeating) Stop();
                 Tick?.Invoke(this, EventArgs.Empty);
-            }), null, Interval, IsRepeating ? Interval : Timeout.InfiniteTimeSpan);
+            }, true), null, Interval, IsRepeating ? Interval : Timeout.InfiniteTimeSpan);
         }
         public void Stop() { timer?.Dispose(); timer = null; }
     }

@@ -23,9 +23,7 @@ public sealed class AppFixture : IDisposable
         server = HRServer.StandInServer.StartAsync("https://127.0.0.1:0").GetAwaiter().GetResult();
         Url = server.Urls.First();
         HostPlatform.Install(new HostOptions { DataDir = data, ServerUrl = Url });
-        Driver.CountHttp();
-        HostPlatform.Start();
-        Driver.Settle();
+        HostPlatform.Start(pool: false);
         FirstPage = Driver.PageName;
     }
 
@@ -60,37 +58,14 @@ public static class Driver
     public static string Shown => Screen.Describe();
     public static T Get<T>() => App.ServiceProvider.GetRequiredService<T>();
 
-    static int http;
-
-    /// <summary>Waits until the UI thread and the app's HTTP calls are quiet. (HostPlatform.Settle also
-    /// waits for an idle thread pool, which a test runner never has.)</summary>
-    public static void Settle(int quietMs = 300)
-    {
-        var until = DateTime.Now.AddSeconds(20);
-        while (DateTime.Now < until && !(HostPlatform.Dispatcher.IdleMs >= quietMs && Volatile.Read(ref http) == 0)) Thread.Sleep(30);
-    }
-
-    sealed class HttpCounter : IObserver<System.Diagnostics.DiagnosticListener>, IObserver<KeyValuePair<string, object>>
-    {
-        public void OnNext(System.Diagnostics.DiagnosticListener l) { if (l.Name == "HttpHandlerDiagnosticListener") l.Subscribe(this); }
-        public void OnNext(KeyValuePair<string, object> e)
-        {
-            if (e.Key == "System.Net.Http.Request") Interlocked.Increment(ref http);
-            else if (e.Key == "System.Net.Http.Response") Interlocked.Decrement(ref http);
-        }
-        public void OnCompleted() { }
-        public void OnError(Exception error) { }
-    }
-
-    public static void CountHttp() => System.Diagnostics.DiagnosticListener.AllListeners.Subscribe(new HttpCounter());
+    public static void Settle() => HostPlatform.Settle(300, pool: false);
 
     public static void Tap(string what) { Screen.Describe(); Assert.True(Screen.Tap(what), $"no '{what}' on\n{Shown}"); Settle(); }
     public static void Type(string entry, string text)
     {
         Screen.Describe();
         var item = Screen.Items.FirstOrDefault(i => i.Target is InputView && i.Kind.StartsWith(entry));
-        Assert.True(item != null, $"no '{entry}' on\n{Shown}");
-        HostPlatform.Ui(() => ((InputView)item.Target).Text = text);
+        Assert.True(item != null && Screen.Type(item.Index.ToString(), text), $"no '{entry}' on\n{Shown}");
     }
     public static void Answer(string button) { WaitFor(() => HostPlatform.Alerts.Count > 0); Assert.True(Screen.Answer(button), Shown); Settle(); }
     public static void Scan(string qr) { Assert.True(Screen.Scan(qr), $"no scanner on\n{Shown}"); Settle(); }
@@ -127,14 +102,17 @@ public static class Driver
     {
         Ui(async () =>
         {
-            while (Mopups.Services.MopupService.Instance.PopupStack.Count > 0) await Mopups.Services.MopupService.Instance.PopAsync();
+            await ClosePopups();
             if (PageName == "LoginSelectionTypePage" && App.loginType == LoginType.LogedOut) return;
             if (App.loginType != LoginType.LogedOut) await Utilities.Utils.LogOutActionAsync();
             Utilities.Utils.GoSelectionPage();
         });
-        HostPlatform.Alerts.ToList().ForEach(a => a.Answer(a.Buttons.Last()));
+        CloseAlerts();
         WaitForPage("LoginSelectionTypePage");
     }
+
+    static async Task ClosePopups() { while (Mopups.Services.MopupService.Instance.PopupStack.Count > 0) await Mopups.Services.MopupService.Instance.PopAsync(); }
+    static void CloseAlerts() => HostPlatform.Alerts.ToList().ForEach(a => a.Answer(a.Buttons.Last()));
 
     /// <summary>Logged in to the on-premise server through the login pages, on the home page.</summary>
     public static void LoginOnPremise(bool again = false)
@@ -165,17 +143,22 @@ public static class Driver
     /// <summary>Back on the home page with nothing open.</summary>
     public static void Home()
     {
-        HostPlatform.Alerts.ToList().ForEach(a => a.Answer(a.Buttons.Last()));
+        CloseAlerts();
         Ui(async () =>
         {
-            while (Mopups.Services.MopupService.Instance.PopupStack.Count > 0) await Mopups.Services.MopupService.Instance.PopAsync();
+            await ClosePopups();
             Shell.Current.FlyoutIsPresented = false;
             await Shell.Current.GoToAsync("//MainPage");
         });
         WaitForPage("MainPage");
     }
 
-    public static void Menu(string item) { Screen.Menu(); Settle(); Tap(item); }
+    /// <summary>Opens the menu (again, if a new shell took its place) until the item is in it, and taps it.</summary>
+    public static void Menu(string item)
+    {
+        WaitFor(() => { Screen.Menu(); Settle(); Screen.Describe(); return Screen.Find(item) != null; });
+        Tap(item);
+    }
 
     public static void ScanPage() => WaitFor(() => PageName is "ScanNewQRCodePage" or "ScanNewQRCodeWithNativePage");
 
@@ -194,9 +177,7 @@ public static class Driver
         Type("entry", "admin");
         Type("password", "admin123");
         Screen.Describe();
-        var button = Screen.Items.Last(i => i.Kind == "button");
-        HostPlatform.Ui(button.Tap);
-        Settle();
+        Tap(Screen.Items.Last(i => i.Kind == "button").Index.ToString());
     }
 
     public static (string, PinCodeStatus) StoredPin()

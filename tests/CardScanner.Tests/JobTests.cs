@@ -48,8 +48,11 @@ public class JobTests
         Assert.Contains("094012348", Shown);
         Type("entry (e.g. user@example.com)", "admin");
         Type("password", "admin123");
+        var shell = HostPlatform.Window.Page;
         Tap("Sign in");
-        WaitForPage("MainPage");
+        // The login ends on a new shell (half a second after the old one shows MainPage) and its update question.
+        WaitFor(() => HostPlatform.Window.Page != shell && PageName == "MainPage");
+        Answer("Later");
         Assert.NotNull(App.startUpApplicationService.GetTokenData().Result.JwtRefreshToken);
     }
 
@@ -152,8 +155,8 @@ public class JobTests
     {
         LoginOnPremise();
         var vat = NewVat();
-        Settle(1000);
-        App.settingsData.MustShowIntermediateConfirmationPage = true;
+        // A re-login may still be replacing App.settingsData: the flag is set until the object stays.
+        WaitFor(() => { var s = App.settingsData; s.MustShowIntermediateConfirmationPage = true; Settle(); return s == App.settingsData; });
         try
         {
             Tap(T("Attendance"));
@@ -161,9 +164,11 @@ public class JobTests
             Assert.True(App.settingsData.MustShowIntermediateConfirmationPage);
             Scan(Qr(vat));
             WaitForPage("CheckInOutConfirmationPage");
+            var shown = System.Diagnostics.Stopwatch.StartNew();
             Tap(T("Cancel"));
             WaitForPage("MainPage");
-            Thread.Sleep(5500);
+            // Past the five seconds after which the page would have sent the check.
+            Thread.Sleep(Math.Max(0, 5500 - (int)shown.ElapsedMilliseconds));
             Assert.Empty(Rows(vat));
         }
         finally { App.settingsData.MustShowIntermediateConfirmationPage = false; }
