@@ -1,6 +1,6 @@
 // Stand-in for the outside servers the app talks to (a plain working replacement, one HTTPS
 // address for all): the on-premise HR API, the clocking gateway, the Kronos sign-in service and the
-// app-store lookup. Paths and bodies: /tmp/SERVER_PATHS.md, shared/SERVER_API.md.
+// app-store lookup.
 using System.Net;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
@@ -27,6 +27,7 @@ public static class StandInServer
         var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = ["--hostBuilder:reloadConfigOnChange=false"], ContentRootPath = AppContext.BaseDirectory });
         builder.Logging.ClearProviders();
         builder.WebHost.UseUrls(url).ConfigureKestrel(k => k.ConfigureHttpsDefaults(h => h.ServerCertificate = cert));
+        builder.Services.AddSingleton(state);
         builder.Services.ConfigureHttpJsonOptions(o => o.SerializerOptions.Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping);
         var app = builder.Build();
 
@@ -59,8 +60,9 @@ public static class StandInServer
         var company = state.Seed.Company;
         app.MapGet("/api/GetApiVersion", () => Results.Json(new { apiVersion = state.Seed.ApiVersion }));
 
-        app.MapPost("/api/signin", Task<IResult> (HttpContext ctx) => SignIn(ctx, state));
-        app.MapPost("/api/login", Task<IResult> (HttpContext ctx) => SignIn(ctx, state));
+        app.MapPost("/api/signin", Task<IResult> (HttpContext ctx) => SignIn(ctx, state, true));
+        // The older sign-in (API versions below 1.4.0.0) gives no refresh token.
+        app.MapPost("/api/login", Task<IResult> (HttpContext ctx) => SignIn(ctx, state, false));
 
         app.MapPost("/api/refreshtoken", async (HttpContext ctx) =>
         {
@@ -82,19 +84,19 @@ public static class StandInServer
 
         app.MapGet("/api/Getlogo", (HttpContext ctx) => Bearer(ctx, state, "onprem") is null ? Problem(401, "Μη εξουσιοδοτημένη πρόσβαση") : Results.Json(new { logo = company.Logo ?? "" }));
         app.MapGet("/api/GetBackendVersion", (HttpContext ctx) => Bearer(ctx, state, "onprem") is null ? Problem(401, "Μη εξουσιοδοτημένη πρόσβαση") : Results.Json(new { backendVersion = state.Seed.BackendVersion }));
-        app.MapGet("/api/Needsdevicecheck", (HttpContext ctx) => Bearer(ctx, state, "onprem") is null ? Problem(401, "Μη εξουσιοδοτημένη πρόσβαση") : Results.Json(new { needsDeviceCheck = false }));
+        app.MapGet("/api/Needsdevicecheck", (HttpContext ctx) => Bearer(ctx, state, "onprem") is null ? Problem(401, "Μη εξουσιοδοτημένη πρόσβαση") : Results.Json(new { needsDeviceCheck = state.Seed.NeedsDeviceCheck }));
         app.MapPost("/api/isauthorized", async (HttpContext ctx) =>
         {
             if (Bearer(ctx, state, "onprem") is null) return Problem(401, "Μη εξουσιοδοτημένη πρόσβαση");
             var req = await Body<DeviceInfo>(ctx);
-            return req is null ? Problem(400, "Λείπει η συσκευή") : Results.Json(new { isAuthorized = !string.IsNullOrWhiteSpace(req.DeviceId) });
+            return req is null ? Problem(400, "Λείπει η συσκευή") : Results.Json(new { isAuthorized = state.Seed.Devices.Contains(req.DeviceId) });
         });
 
         app.MapPost("/card/in", Task<IResult> (HttpContext ctx) => OnPremiseCard(ctx, state, true));
         app.MapPost("/card/out", Task<IResult> (HttpContext ctx) => OnPremiseCard(ctx, state, false));
     }
 
-    static async Task<IResult> SignIn(HttpContext ctx, State state)
+    static async Task<IResult> SignIn(HttpContext ctx, State state, bool withRefresh)
     {
         var req = await Body<LoginRequest>(ctx);
         var company = state.Seed.Company;
@@ -104,7 +106,7 @@ public static class StandInServer
         if (req.Afm != company.Afm || !company.Branches.Any(b => b.Code == req.Code))
             return Problem(401, "Λάθος ΑΦΜ εταιρείας ή κωδικός υποκαταστήματος");
         var pair = state.IssuePair("onprem", req.Username, new() { ["afm"] = req.Afm, ["code"] = req.Code });
-        return Results.Json(new { token = pair.Token, logo = company.Logo ?? "", refresh = pair.Refresh });
+        return withRefresh ? Results.Json(new { token = pair.Token, logo = company.Logo ?? "", refresh = pair.Refresh }) : Results.Json(new { token = pair.Token, logo = company.Logo ?? "" });
     }
 
     static async Task<IResult> OnPremiseCard(HttpContext ctx, State state, bool isIn)

@@ -16,6 +16,9 @@ public class Seed
     public string ApiVersion { get; set; }
     public string BackendVersion { get; set; }
     public int ActiveStatus { get; set; }
+    public bool NeedsDeviceCheck { get; set; }
+    /// <summary>The device ids (the phone's name) the on-premise server authorises.</summary>
+    public List<string> Devices { get; set; } = [];
     public SeedCompany Company { get; set; }
     public List<SeedUser> Users { get; set; } = [];
     public List<SeedAccount> Accounts { get; set; } = [];

@@ -1,5 +1,6 @@
 // Stand-in for TinyMvvm.Maui's navigation: NavigateTo goes through Shell routes (or the MainPage's
-// navigation stack when no Shell is current) and hands the parameter to the target page's model.
+// navigation stack when no Shell is current) and hands the parameter, or null when none was given,
+// to the target page's model.
 namespace TinyMvvm;
 
 public sealed class TinyNavigation
@@ -18,7 +19,7 @@ public sealed class TinyNavigation
         public bool Taken;
     }
 
-    public Task NavigateTo(string route) => Go(route, null);
+    public Task NavigateTo(string route) => Go(route, new Pending(route, null));
 
     public Task NavigateTo(string route, object parameter) => Go(route, new Pending(route, parameter));
 
@@ -28,18 +29,13 @@ public sealed class TinyNavigation
         try
         {
             if (Shell.Current is { } shell)
-            {
-                if (parameter is null)
-                    await shell.GoToAsync(route);
-                else
-                    await shell.GoToAsync(route, new Dictionary<string, object> { [ParameterKey] = parameter });
-            }
+                await shell.GoToAsync(route, new Dictionary<string, object> { [ParameterKey] = parameter });
             else
                 await GoWithoutShell(route);
 
             // The target page is current now; it gets the parameter if neither Shell nor its
             // appearing has handed it over yet.
-            if (parameter is not null && CurrentPage()?.BindingContext is TinyViewModel vm)
+            if (CurrentPage()?.BindingContext is TinyViewModel vm)
                 await Deliver(parameter, vm);
         }
         finally
@@ -68,6 +64,7 @@ public sealed class TinyNavigation
         if (parameter.Taken)
             return;
         parameter.Taken = true;
+        vm.ParameterSet = true;
         vm.NavigationParameter = parameter.Value;
         await vm.OnParameterSet();
     }

@@ -1,5 +1,6 @@
 // Stand-in for TinyMvvm.Maui's TinyView: a ContentPage that forwards its appearing, disappearing and
-// navigation parameter to the TinyViewModel it has as BindingContext.
+// navigation parameter to the TinyViewModel it has as BindingContext; a page first shown without a
+// navigation (a Shell's first page, a page pushed directly) gets OnParameterSet with no parameter.
 namespace TinyMvvm;
 
 public abstract class TinyView : ContentPage
@@ -15,6 +16,8 @@ public abstract class TinyView : ContentPage
             if (!vm.HasAppeared)
             {
                 vm.HasAppeared = true;
+                if (!vm.ParameterSet)
+                    await TinyNavigation.Deliver(new TinyNavigation.Pending(GetType().Name, null), vm);
                 await vm.Initialize();
                 firstAppear = vm.OnFirstAppear();
             }

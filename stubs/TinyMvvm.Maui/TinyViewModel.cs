@@ -7,6 +7,8 @@ namespace TinyMvvm;
 public abstract class TinyViewModel : ObservableObject, IQueryAttributable
 {
     internal bool HasAppeared;
+    /// <summary>A navigation has handed this model its parameter (or null).</summary>
+    internal bool ParameterSet;
 
     /// <summary>The object given to Navigation.NavigateTo(route, parameter) that led to this model's page.</summary>
     public object NavigationParameter { get; set; }

@@ -14,7 +14,9 @@ public sealed class AppFixture : IDisposable
     public static readonly StringBuilder ConsoleLog = new();
     public static string Url { get; private set; }
     public static string FirstPage { get; private set; }
-    readonly Microsoft.AspNetCore.Builder.WebApplication server;
+    static Microsoft.AspNetCore.Builder.WebApplication server;
+    /// <summary>The stand-in server's seed, which a test may change while it runs.</summary>
+    public static HRServer.Seed Seed => server.Services.GetRequiredService<HRServer.State>().Seed;
     readonly string data = Path.Combine(Path.GetTempPath(), "cardscanner-tests-" + Guid.NewGuid().ToString("N"));
 
     public AppFixture()
@@ -67,7 +69,7 @@ public static class Driver
         var item = Screen.Items.FirstOrDefault(i => i.Target is InputView && i.Kind.StartsWith(entry));
         Assert.True(item != null && Screen.Type(item.Index.ToString(), text), $"no '{entry}' on\n{Shown}");
     }
-    public static void Answer(string button) { WaitFor(() => HostPlatform.Alerts.Count > 0); Assert.True(Screen.Answer(button), Shown); Settle(); }
+    public static void Answer(string button) { WaitFor(() => HostPlatform.Alerts.Count > 0); if (!Screen.Answer(button)) Assert.Fail(Shown); Settle(); }
     public static void Scan(string qr) { Assert.True(Screen.Scan(qr), $"no scanner on\n{Shown}"); Settle(); }
     public static void Ui(Func<Task> f) { HostPlatform.Ui(() => { _ = f(); }); Settle(); }
 
@@ -75,7 +77,8 @@ public static class Driver
     {
         var until = DateTime.Now.AddMilliseconds(ms);
         while (!done() && DateTime.Now < until) Thread.Sleep(100);
-        Assert.True(done(), Shown);
+        // The screen is described only on a failure: a description takes the snackbars shown so far.
+        if (!done()) Assert.Fail(Shown);
     }
 
     public static void WaitForPage(string name) => WaitFor(() => PageName == name);
@@ -127,7 +130,7 @@ public static class Driver
     }
 
     /// <summary>From any state through the on-premise login page to the home page and its update question.</summary>
-    public static void SignInOnPremise()
+    public static void SignInOnPremise(bool toHome = true)
     {
         LoggedOut();
         Tap("Login with server");
@@ -137,7 +140,7 @@ public static class Driver
         Type("entry (e.g. user@example.com)", "admin");
         Type("password", "admin123");
         Tap("Sign in");
-        WaitForPage("MainPage");
+        if (toHome) WaitForPage("MainPage");
     }
 
     /// <summary>Back on the home page with nothing open.</summary>

@@ -29,7 +29,9 @@ public class JobTests
     [Fact]
     public void J03_LoginOnPremise()
     {
+        Snackbars();
         LoginOnPremise(again: true);
+        Assert.False(Saw(T("LoginExpireSoon")));
         Assert.Equal(LoginType.OnPremise, App.loginType);
         Assert.Equal(AppFixture.Url, App.startUpApplicationService.GetServerData().Result.EndPoint);
         Assert.False(string.IsNullOrEmpty(App.startUpApplicationService.GetTokenData().Result?.Token));
@@ -40,9 +42,18 @@ public class JobTests
     [Fact]
     public void J04_RenewAnExpiringLogin()
     {
-        LoginOnPremise();
-        App.tokenData.JwtRefreshToken = null;
-        Ui(() => ((TinyMvvm.TinyViewModel)Screen.CurrentPage.BindingContext).Navigation.NavigateTo("//MainPage", "shown"));
+        // A server below API 1.4.0.0 signs in through api/login, which gives no refresh token.
+        AppFixture.Seed.ApiVersion = "1.3.0.0";
+        try
+        {
+            Snackbars();
+            LoginOnPremise(again: true);
+        }
+        finally
+        {
+            AppFixture.Seed.ApiVersion = "1.4.0.0";
+        }
+        WaitFor(() => Saw(T("LoginExpireSoon")));
         Tap("snackbar action");
         WaitForPage("LoginOnPremisePage");
         Assert.Contains("094012348", Shown);
@@ -61,13 +72,15 @@ public class JobTests
     {
         LoggedOut();
         Tap("Login with Smart Ergani");
-        Type("entry (e.g. user@example.com)", "nikos@example.com");
-        Type("password", "Nikos#2026");
+        Type("entry (e.g. user@example.com)", "eleni@example.com");
+        Type("password", "Eleni#2026");
         Tap("Sign in");
+        WaitFor(() => Shown.Contains("Αποθήκη Πειραιά - Κάρτα"));
+        Tap("Αποθήκη Πειραιά - Κάρτα");
         WaitFor(() => Shown.Contains("Υποκατάστημα Πειραιά"));
         Tap("Υποκατάστημα Πειραιά");
         WaitForPage("MainPage");
-        Assert.Equal((LoginType.SSO, "2", "tenant-101"), (App.loginType, App.CompanyView.BranchΑΑ, App.profile.AppIdentifier));
+        Assert.Equal((LoginType.SSO, "2", "tenant-302"), (App.loginType, App.CompanyView.BranchΑΑ, App.profile.AppIdentifier));
     }
 
     [Fact]
@@ -467,11 +480,22 @@ public class JobTests
     }
 
     [Fact]
-    public void J33_OnPremiseLoginAsksWhetherTheDeviceIsChecked()
+    public void J33_OnPremiseLoginNeedsAKnownDevice()
     {
-        var before = AppFixture.ConsoleLog.ToString().Split("api/Needsdevicecheck").Length;
+        AppFixture.Seed.Devices.Remove(DeviceInfo.Current.Name);
+        try
+        {
+            Snackbars();
+            SignInOnPremise(toHome: false);
+            WaitFor(() => Saw(T("DeviceNotIdentified")));
+            Settle();
+            Assert.Equal("LoginOnPremisePage", PageName);
+        }
+        finally
+        {
+            AppFixture.Seed.Devices.Add(DeviceInfo.Current.Name);
+        }
         LoginOnPremise(again: true);
-        Assert.True(AppFixture.ConsoleLog.ToString().Split("api/Needsdevicecheck").Length > before);
-        Assert.False(App.profile.NeedsDeviceCheck);
+        Assert.True(App.profile.NeedsDeviceCheck);
     }
 }
