@@ -54,7 +54,8 @@ public static class HostPlatform
     public static readonly List<PendingAlert> Alerts = new();
     /// <summary>What the platform did besides drawing pages (snackbars, toasts, sounds, opened links, mails).</summary>
     public static readonly ConcurrentQueue<string> Events = new();
-    public static readonly List<CommunityToolkit.Maui.Alerts.Snackbar> Snackbars = new();
+    /// <summary>The snackbars on the screen, each until its duration has passed or its action is tapped.</summary>
+    public static readonly List<(CommunityToolkit.Maui.Alerts.Snackbar Bar, DateTime Until)> Snackbars = new();
     public static event Action Killed;
     static int httpInFlight;
     static bool hooked;
@@ -89,7 +90,7 @@ public static class HostPlatform
             Patch(typeof(Permissions.BasePlatformPermission).GetMethod("RequestAsync"), nameof(PermissionAnswer));
             Patch(typeof(OperatingSystem).GetMethod(nameof(OperatingSystem.IsAndroidVersionAtLeast)), nameof(AndroidVersion));
             Patch(typeof(HttpMessageInvoker).GetMethod("SendAsync", new[] { typeof(HttpRequestMessage), typeof(CancellationToken) }), nameof(NoNetwork));
-            CommunityToolkit.Maui.Alerts.Snackbar.Shown += s => { lock (Snackbars) Snackbars.Add(s); Events.Enqueue($"snackbar: {s.Text}"); };
+            CommunityToolkit.Maui.Alerts.Snackbar.Shown += s => { lock (Snackbars) Snackbars.Add((s, DateTime.Now + s.Duration)); Events.Enqueue($"snackbar: {s.Text}"); };
             Android.Widget.Toast.Shown += t => Events.Enqueue($"toast: {t.Text}");
             Android.Media.MediaPlayer.Played += a => Events.Enqueue($"sound: {a}");
             Android.OS.Process.Killed += () => { Events.Enqueue("process killed"); Killed?.Invoke(); };

@@ -13,6 +13,8 @@ const string Help = """
       menu                    open the flyout menu
       back                    the Back key
       scan TEXT               show a code to the scanner (camera, or the Datalogic trigger)
+      scroll                  scroll the list on the screen to its end (it may load its next page)
+      refresh                 pull the list on the screen down to reload it
       wait N                  let N seconds pass (timers, the sync job)
       network off|on          the phone loses / gets back its network
       sleep | resume          the app goes to the background / comes back
@@ -49,6 +51,8 @@ while (Console.ReadLine() is string line)
             case "menu": Screen.Menu(); break;
             case "back": Screen.Back(); break;
             case "scan": ok = Screen.Scan(rest); break;
+            case "scroll": ok = Screen.Scroll(); break;
+            case "refresh": ok = Screen.Refresh(); break;
             case "wait": Thread.Sleep(TimeSpan.FromSeconds(double.Parse(a1))); break;
             case "network": HostPlatform.Online = a1 != "off"; break;
             case "sleep": HostPlatform.Sleep(); break;

@@ -1,12 +1,13 @@
 // Stand-in for the phone's screen and fingers: shows what the current page draws (texts, entries,
-// buttons, switches, pickers, rows, popups, alerts, snackbars) and passes taps and typing to the
-// pages' own controls, bindings and commands.
+// buttons, switches, pickers, rows, popups, alerts, snackbars) and passes taps, typing, scrolls and
+// pulls to the pages' own controls, bindings and commands.
 using System.Collections;
 using System.Reflection;
 using System.Text;
 using System.Windows.Input;
 using CommunityToolkit.Maui.Views;
 using Mopups.Services;
+using Telerik.Maui.Controls;
 
 namespace CardScanner.Host;
 
@@ -39,7 +40,7 @@ public static class Screen
         var page = CurrentPage;
         var shell = HostPlatform.Window?.Page as Shell;
         sb.AppendLine($"== {page?.GetType().Name} \"{page?.Title}\"");
-        var popups = MopupService.Instance.PopupStack.Cast<Element>().Concat(PopupExtensions.OpenPopups.Cast<Element>()).ToList();
+        var popups = Popups;
         if (popups.Count == 0 && shell?.FlyoutIsPresented == true)
         {
             sb.AppendLine("-- menu");
@@ -57,10 +58,13 @@ public static class Screen
         }
         lock (HostPlatform.Snackbars)
         {
+            HostPlatform.Snackbars.RemoveAll(s => s.Until <= DateTime.Now);
             foreach (var s in HostPlatform.Snackbars)
-                if (s.ActionButtonText != null && s.Action != null)
-                    Add(sb, items, 0, "snackbar action", s.ActionButtonText, s, s.Action);
-            HostPlatform.Snackbars.Clear();
+            {
+                sb.AppendLine($"-- snackbar \"{s.Bar.Text}\"");
+                if (s.Bar.ActionButtonText != null && s.Bar.Action != null)
+                    Add(sb, items, 0, "snackbar action", s.Bar.ActionButtonText, s.Bar, () => { lock (HostPlatform.Snackbars) HostPlatform.Snackbars.Remove(s); s.Bar.Action(); });
+            }
         }
         lock (HostPlatform.Alerts)
             foreach (var a in HostPlatform.Alerts)
@@ -68,6 +72,8 @@ public static class Screen
         Items = items;
         return sb.ToString();
     });
+
+    static List<Element> Popups => MopupService.Instance.PopupStack.Cast<Element>().Concat(PopupExtensions.OpenPopups.Cast<Element>()).ToList();
 
     static void Add(StringBuilder sb, List<ScreenItem> items, int depth, string kind, string text, object target, Action tap)
     {
@@ -85,8 +91,8 @@ public static class Screen
         if (tap != null && e is not Button)
         {
             var texts = string.Join(" ", Texts(e));
-            if (texts == "") texts = string.Join(" ", All(e).OfType<Image>().Select(i => (i.Source as FileImageSource)?.File));
-            Add(sb, items, depth, "tap", texts.Length > 60 ? texts[..57] + "..." : texts, e, () => Tapped(tap, (View)e));
+            if (texts == "") texts = string.Join(" ", All(e, visible: true).OfType<Image>().Select(i => (i.Source as FileImageSource)?.File));
+            Add(sb, items, depth, Disabled((View)e) ? "tap (disabled)" : "tap", texts.Length > 60 ? texts[..57] + "..." : texts, e, () => Tapped(tap, (View)e));
             depth++;
             quiet = texts.Length <= 60;
         }
@@ -98,9 +104,13 @@ public static class Screen
             case Button b:
                 Add(sb, items, depth, b.IsEnabled ? "button" : "button (disabled)", b.Text ?? b.AutomationId ?? (b.ImageSource as FileImageSource)?.File, b, () => ((IButtonController)b).SendClicked()); return;
             case ImageButton ib:
-                Add(sb, items, depth, "button", ib.AutomationId ?? (ib.Source as FileImageSource)?.File, ib, () => ((IButtonController)ib).SendClicked()); return;
+                Add(sb, items, depth, ib.IsEnabled ? "button" : "button (disabled)", ib.AutomationId ?? (ib.Source as FileImageSource)?.File, ib, () => ((IButtonController)ib).SendClicked()); return;
             case InputView i:
-                Add(sb, items, depth, (i is Entry { IsPassword: true } ? "password" : "entry") + $" ({i.Placeholder}) =", i.Text, i, null); return;
+                Add(sb, items, depth, (i is Entry { IsPassword: true } ? "password" : "entry") + $" ({i.Placeholder}) =", Shown(i), i, null);
+                // The control draws its message under the field while the value is invalid.
+                if (i is RadEntry { IsValueValid: false, ValidationErrorMessage: { Length: > 0 } message })
+                    sb.AppendLine($"{new string(' ', depth * 2 + 2)}! \"{message}\"");
+                return;
             case Switch s:
                 Add(sb, items, depth, "switch", s.IsToggled ? "on" : "off", s, () => s.IsToggled = !s.IsToggled); return;
             case CheckBox c:
@@ -158,14 +168,17 @@ public static class Screen
         source?.Cast<object>().Select(o => o?.ToString()) ?? Enumerable.Empty<string>();
 
     /// <summary>The texts shown inside an element (its labels, buttons and entries).</summary>
-    static IEnumerable<string> Texts(Element e)
-    {
-        if (e is VisualElement { IsVisible: false }) yield break;
-        var text = e switch { Label l => l.Text ?? l.FormattedText?.ToString(), Button b => b.Text, InputView i => i.Text, _ => null };
-        if (!string.IsNullOrWhiteSpace(text)) yield return text;
-        foreach (var child in ((IVisualTreeElement)e).GetVisualChildren().OfType<Element>())
-            foreach (var t in Texts(child)) yield return t;
-    }
+    static IEnumerable<string> Texts(Element e) =>
+        All(e, visible: true).Select(x => x switch { Label l => l.Text ?? l.FormattedText?.ToString(), Button b => b.Text, InputView i => Shown(i), _ => null })
+            .Where(t => !string.IsNullOrWhiteSpace(t));
+
+    /// <summary>An entry's text as drawn: a password as dots while it is hidden.</summary>
+    static string Shown(InputView i) => i is Entry { IsPassword: true, Text: { } t } ? new string('•', t.Length) : i.Text;
+
+    /// <summary>Not enabled, or drawn in a colour the app's resources name as disabled (a greyed tile).</summary>
+    static bool Disabled(View v) => !v.IsEnabled || v.BackgroundColor != null
+        && ((IEnumerable<KeyValuePair<string, object>>)typeof(ResourceDictionary).GetProperty("MergedResources", BindingFlags.Instance | BindingFlags.NonPublic)
+            .GetValue(Application.Current.Resources)).Any(r => r.Key.EndsWith("Disabled") && v.BackgroundColor.Equals(r.Value));
 
     static void Tapped(TapGestureRecognizer tap, View view) =>
         typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tap, new object[] { view, null });
@@ -244,6 +257,22 @@ public static class Screen
         return cameras.Count > 0;
     }
 
-    static IEnumerable<Element> All(Element e) =>
-        e == null ? Enumerable.Empty<Element>() : ((IVisualTreeElement)e).GetVisualChildren().OfType<Element>().SelectMany(All).Prepend(e);
+    /// <summary>A finger scrolls the lists in front to their end: each asks for more as its last items show.</summary>
+    public static bool Scroll() => Gesture(() => All(Front, visible: true).OfType<ItemsView>()
+        .Where(v => v.RemainingItemsThreshold >= 0 && v.ItemsSource?.Cast<object>().Any() == true), v => v.SendRemainingItemsThresholdReached());
+
+    /// <summary>A finger pulls the lists in front down: the RefreshView starts refreshing and runs its command.</summary>
+    public static bool Refresh() => Gesture(() => All(Front, visible: true).OfType<RefreshView>().Where(r => r.IsEnabled), r => r.IsRefreshing = true);
+
+    static Element Front => Popups.LastOrDefault() ?? CurrentPage;
+
+    static bool Gesture<T>(Func<IEnumerable<T>> find, Action<T> act)
+    {
+        lock (HostPlatform.Alerts) if (HostPlatform.Alerts.Count > 0) return false;
+        return HostPlatform.Ui(() => { var targets = find().ToList(); targets.ForEach(act); return targets.Count > 0; });
+    }
+
+    static IEnumerable<Element> All(Element e, bool visible = false) =>
+        e == null || visible && e is VisualElement { IsVisible: false } ? Enumerable.Empty<Element>()
+            : ((IVisualTreeElement)e).GetVisualChildren().OfType<Element>().SelectMany(c => All(c, visible)).Prepend(e);
 }

@@ -21,9 +21,10 @@ namespace CommunityToolkit.Maui.Alerts
         public string Text { get; init; }
         public string ActionButtonText { get; init; }
         public Action Action { get; init; }
+        public TimeSpan Duration { get; init; }
 
         public static Snackbar Make(string message, Action action, string actionButtonText, TimeSpan duration, SnackbarOptions visualOptions) =>
-            new Snackbar { Text = message, Action = action, ActionButtonText = actionButtonText };
+            new Snackbar { Text = message, Action = action, ActionButtonText = actionButtonText, Duration = duration };
 
         public Task Show()
         {

@@ -69,7 +69,7 @@ public static class Driver
         var item = Screen.Items.FirstOrDefault(i => i.Target is InputView && i.Kind.StartsWith(entry));
         Assert.True(item != null && Screen.Type(item.Index.ToString(), text), $"no '{entry}' on\n{Shown}");
     }
-    public static void Answer(string button) { WaitFor(() => HostPlatform.Alerts.Count > 0); if (!Screen.Answer(button)) Assert.Fail(Shown); Settle(); }
+    public static void Answer(string button) { WaitFor(() => HostPlatform.Alerts.Count > 0); Assert.True(Screen.Answer(button), Shown); Settle(); }
     public static void Scan(string qr) { Assert.True(Screen.Scan(qr), $"no scanner on\n{Shown}"); Settle(); }
     public static void Ui(Func<Task> f) { HostPlatform.Ui(() => { _ = f(); }); Settle(); }
 
@@ -77,8 +77,7 @@ public static class Driver
     {
         var until = DateTime.Now.AddMilliseconds(ms);
         while (!done() && DateTime.Now < until) Thread.Sleep(100);
-        // The screen is described only on a failure: a description takes the snackbars shown so far.
-        if (!done()) Assert.Fail(Shown);
+        Assert.True(done(), Shown);
     }
 
     public static void WaitForPage(string name) => WaitFor(() => PageName == name);

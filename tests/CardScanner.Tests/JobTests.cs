@@ -498,4 +498,26 @@ public class JobTests
         LoginOnPremise(again: true);
         Assert.True(App.profile.NeedsDeviceCheck);
     }
+
+    [Fact]
+    public void J16_StatementsHistoryNextPageAndPullToRefresh()
+    {
+        LoginOnPremise();
+        var store = Get<IDBStoreCheckInsOut<CheckInOutLog>>();
+        for (int i = 0; i < 11; i++) store.AddItemAsync(new CheckInOutLog { EmpVat = NewVat(), EmpName = "Σελίδα", CreationDate = DateTime.Now, checkInStatus = CheckInStatus.Success }).Wait();
+        PinOff();
+        Menu(T("Statements"));
+        WaitForPage("StatementsHistoryPage");
+        int Shows() => Shown.Split('\n').Count(l => l.Contains("] row "));
+        Assert.Equal(10, Shows());
+        Assert.True(Screen.Scroll());
+        Settle();
+        Assert.True(Shows() > 10);
+        var vat = NewVat();
+        store.AddItemAsync(new CheckInOutLog { EmpVat = vat, CreationDate = DateTime.Now.AddMinutes(1), checkInStatus = CheckInStatus.Success }).Wait();
+        Assert.True(Screen.Refresh());
+        Settle();
+        Assert.Equal(10, Shows());
+        Assert.Contains(vat, Shown);
+    }
 }
