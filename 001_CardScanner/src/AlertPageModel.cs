@@ -70,8 +70,8 @@ public partial class AlertPageModel : BaseHRPageModel
         }
 
         // Quick mode returns to scanning, keeping the same action; camera view type 0 selects the
-        // native scanner page.
-        if (App.settingsData.CameraViewType == 0)
+        // native scanner page, except on a Datalogic device.
+        if (App.settingsData.CameraViewType == 0 && !Utilities.Utils.IsDatalogicDevice())
         {
             MainThread.BeginInvokeOnMainThread(async () => await Navigation.NavigateTo("//MainPage/ScanNewQRCodeWithNativePage", _employeeAction));
             return;

@@ -26,6 +26,10 @@ public partial class AppShell : Shell
         // Resolving the model can give null if it is not registered, and that null would become
         // the shell's binding context.
         _viewModel = _serviceProvider.GetService<FlyoutMasterPageModel>();
+        // The model is a singleton, so a shell made after a new login refills its menu and header.
+        var updateFlyoutItemsService = _serviceProvider.GetService<Services.InitFlyoutItems.IUpdateFlyoutItemsService>();
+        updateFlyoutItemsService.InitializeFlyoutItems(_viewModel);
+        updateFlyoutItemsService.InitializeHeaderSection(_viewModel);
         this.BindingContext = _viewModel;
 
         // Set the flyout content view with the view-model bind context from dependency injection.

@@ -115,8 +115,8 @@ public partial class CheckInOutConfirmationPageModel : BaseHRPageModel
 			}
 		
 		// A CameraViewType of 0 picks the native scanner page; any other value picks the other
-		// scanner page. Both get the same action back.
-		if (App.settingsData.CameraViewType == 0)
+		// scanner page, as does a Datalogic device. Both get the same action back.
+		if (App.settingsData.CameraViewType == 0 && !Utils.IsDatalogicDevice())
 			{
 			MainThread.BeginInvokeOnMainThread(async () => await Navigation.NavigateTo("//MainPage/ScanNewQRCodeWithNativePage", _employeeAction));
 			}

@@ -77,7 +77,7 @@ public partial class MainPageModel : BaseHRPageModel
         if (CanUseCheckIn())
         {
             // Device has native support for QRCode & RFID
-            if (App.settingsData.CameraViewType == (byte)CameraViewType.Native)
+            if (App.settingsData.CameraViewType == (byte)CameraViewType.Native && !Utils.IsDatalogicDevice())
             {
                 MainThread.BeginInvokeOnMainThread(async () => await Navigation.NavigateTo(PageNames.ScanNewQRCodeWithNativePage, EmployeeAction.Arrival));
             }
@@ -96,7 +96,7 @@ public partial class MainPageModel : BaseHRPageModel
         if (CanUseCheckOut())
         {
             // Device has native support for QRCode & RFID
-            if (App.settingsData.CameraViewType == (byte)CameraViewType.Native)
+            if (App.settingsData.CameraViewType == (byte)CameraViewType.Native && !Utils.IsDatalogicDevice())
             {
                 MainThread.BeginInvokeOnMainThread(async () => await Navigation.NavigateTo(PageNames.ScanNewQRCodeWithNativePage, EmployeeAction.Leave));
             }

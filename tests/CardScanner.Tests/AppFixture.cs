@@ -142,6 +142,19 @@ public static class Driver
         if (toHome) WaitForPage("MainPage");
     }
 
+    /// <summary>Logged in by SSO as nikos to the given branch, on the home page.</summary>
+    public static void LoginSSO(string branch)
+    {
+        LoggedOut();
+        Tap("Login with Smart Ergani");
+        Type("entry (e.g. user@example.com)", "nikos@example.com");
+        Type("password", "Nikos#2026");
+        Tap("Sign in");
+        WaitFor(() => Shown.Contains(branch));
+        Tap(branch);
+        Answer("Later");
+    }
+
     /// <summary>Back on the home page with nothing open.</summary>
     public static void Home()
     {

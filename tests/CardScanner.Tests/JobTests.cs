@@ -136,7 +136,8 @@ public class JobTests
     {
         LoginOnPremise();
         var vat = NewVat();
-        App.settingsData.CameraViewType = (int)CameraViewType.ZXing;
+        App.settingsData.CameraViewType = (int)CameraViewType.Native;
+        App.settingsData.IsQuickModeEnabled = true;
         var phone = HostPlatform.Options;
         HostPlatform.Install(new HostOptions { Device = "datalogic", DataDir = phone.DataDir, ServerUrl = phone.ServerUrl });
         try
@@ -145,8 +146,10 @@ public class JobTests
             WaitForPage("ScanNewQRCodePage");
             Scan("datalogic prefix erg|nm:Νίκος;ln:Δοκιμής;afm:" + vat + ";id:E094012348");
             WaitForPage("QRCodeResultPage");
+            Tap(T("NewStatement"));
+            WaitForPage("ScanNewQRCodePage");
         }
-        finally { HostPlatform.Install(phone); }
+        finally { HostPlatform.Install(phone); App.settingsData.IsQuickModeEnabled = false; }
         Assert.Equal(CheckInStatus.Success, Assert.Single(Rows(vat)).checkInStatus);
     }
 
@@ -227,11 +230,15 @@ public class JobTests
             ScanPage();
             Scan(Qr(vat));
             WaitForPage("QRCodeResultPage");
+            Preferences.Set("LastCheck", "-");
+            Get<ISyncService>().SyncPendingData().Wait();
+            Assert.Equal("-", Preferences.Get("LastCheck", ""));
         }
         finally { App.serverData.EndPoint = server; }
         Assert.Equal(CheckInStatus.Pending, Assert.Single(Rows(vat)).checkInStatus);
         Get<ISyncService>().SyncPendingData().Wait();
         Assert.NotNull(Assert.Single(Rows(vat)).WasPendingBecameSuccessDate);
+        Assert.NotEqual("-", Preferences.Get("LastCheck", ""));
         var store = Get<IDBStoreCheckInsOut<CheckInOutLog>>();
         store.AddItemAsync(new CheckInOutLog { EmpVat = vat, CreationDate = DateTime.Now.AddDays(-8), checkInStatus = CheckInStatus.Success }).Wait();
         Preferences.Set("LastDeleted", DateTime.Today.AddDays(-1));
@@ -381,6 +388,16 @@ public class JobTests
         OpenProfile();
         Assert.Contains("Δοκιμαστική Εταιρεία Α.Ε.", Shown);
         Assert.Contains(AppFixture.Url, Shown);
+        Assert.Contains(T("Annex_"), Shown);
+        // After an SSO login the account is shown, without the branch row and the refresh button.
+        LoginSSO("Κεντρικό");
+        PinOff();
+        Menu(T("Settings"));
+        Tap("nikos@example.com");
+        WaitForPage("ProfileDetailsPage");
+        Assert.Contains("Δοκιμαστική Εταιρεία - Κάρτα", Shown);
+        Assert.DoesNotContain(T("Annex_"), Shown);
+        Assert.DoesNotContain("arrows_rotate_reg.png", Shown);
     }
 
     [Fact]
@@ -477,6 +494,10 @@ public class JobTests
         Tap(T("Home"));
         Assert.False(HostPlatform.Ui(() => Shell.Current.FlyoutIsPresented));
         Assert.Equal("MainPage", PageName);
+        // A new login in the same run shows its own branch.
+        LoginSSO("Υποκατάστημα Πειραιά");
+        Screen.Menu();
+        Assert.Contains("(2) Υποκατάστημα Πειραιά", Shown);
     }
 
     [Fact]

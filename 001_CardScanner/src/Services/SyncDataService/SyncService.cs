@@ -97,9 +97,8 @@ public class SyncService : ISyncService
 
                         // The continuation runs only when InOutService completes normally. If it
                         // faults or is cancelled, the awaited continuation task is cancelled and
-                        // its exception lands in the catch below. The async lambda returns a Task
-                        // that is not awaited, so the database update and flag changes inside it
-                        // can finish after this loop moves on.
+                        // its exception lands in the catch below. Unwrap awaits the async lambda's
+                        // own Task, so the database update and flag changes finish first.
                         await _checkInOutService.InOutService(aEmployee, t.InOut, t.CreationDate, true, t.CFR).ContinueWith
                                       (async taskResult =>
                                       {
@@ -134,7 +133,7 @@ public class SyncService : ISyncService
                                                   isSynced = t.checkInStatus != CheckInStatus.Pending;
                                               }
                                           }
-                                      }, TaskContinuationOptions.OnlyOnRanToCompletion).ConfigureAwait(false);
+                                      }, TaskContinuationOptions.OnlyOnRanToCompletion).Unwrap().ConfigureAwait(false);
                     }
                 }
                 catch (Exception ex)
