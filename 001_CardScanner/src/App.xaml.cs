@@ -249,7 +249,7 @@ namespace CardScanner
                             }, TaskContinuationOptions.OnlyOnRanToCompletion);
                     }
                 }, TaskContinuationOptions.OnlyOnRanToCompletion)
-                .Wait();
+                .Unwrap().Wait();
 
             return Task.CompletedTask;
         }

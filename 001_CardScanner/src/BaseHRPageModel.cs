@@ -79,8 +79,7 @@ public partial class BaseHRPageModel : TinyViewModel, IViewModelBase
         // Runs in every page model constructor, so each page reads the logo from device storage.
         ClientLogo = _logoService.LoadLogoFromDevice();
 
-        // Registered per instance and removed in OnDisappearing; a page that appears again after
-        // that stops receiving connectivity updates.
+        // Registered per instance, removed in OnDisappearing and registered again in OnAppearing.
         WeakReferenceMessenger.Default.Register<ConnectivityMessage>(this, (_, message) =>
         {
             NoNetworkDetected = message.Value;
@@ -101,6 +100,15 @@ public partial class BaseHRPageModel : TinyViewModel, IViewModelBase
 
     public override Task OnAppearing()
     {
+        // A page shown again missed the messages sent while it was hidden.
+        if (!WeakReferenceMessenger.Default.IsRegistered<ConnectivityMessage>(this))
+        {
+            WeakReferenceMessenger.Default.Register<ConnectivityMessage>(this, (_, message) =>
+            {
+                NoNetworkDetected = message.Value;
+            });
+            CheckForConnectivityIcon();
+        }
         return base.OnAppearing();
     }
 
@@ -170,17 +178,17 @@ public partial class BaseHRPageModel : TinyViewModel, IViewModelBase
             Application.Current.MainPage.ShowPopup(loaderPopup);
         });
 
-        // The continuation only runs on success; if the service faults or is cancelled, parameter
-        // stays null, the loader is not closed here, and the result page is opened with null.
+        // If the service faults or is cancelled, parameter stays null, the loader is still closed,
+        // and the result page is opened with null.
         await _checkInOutService.InOutService(employee, employeeAction, dateTime, false, CFR).ContinueWith((t) =>
         {
-            parameter = t.Result;
+            parameter = t.IsCompletedSuccessfully ? t.Result : null;
             MainThread.BeginInvokeOnMainThread(() =>
             {
                 loaderPopup.Close(null);
                 loaderPopup = null;
             });
-        }, TaskContinuationOptions.OnlyOnRanToCompletion);
+        });
 
         // With no tasks passed this returns immediately.
         Task.WaitAll();
@@ -188,18 +196,18 @@ public partial class BaseHRPageModel : TinyViewModel, IViewModelBase
         // All branches run on the main thread; the outer await does not wait for them.
         MainThread.BeginInvokeOnMainThread(async () =>
         {
-            // A 403 is only treated as refused access for SSO logins: show the error, block until
+            // A 403 is only treated as refused access for SSO logins: show the error, wait until
             // logout finishes, then go to selection.
             if (parameter != null && App.loginType == LoginType.SSO && parameter.PostResult != null && parameter.PostResult.HttpStatus == 403)
             {
                 await MopupService.Instance.PushAsync(new CustomPopupPage(new CustomPopupPageModel(Utils.ShowErrorHttp((HttpStatusCode)parameter.PostResult.HttpStatus, ""))), true);
-                Task.Run(Utils.LogOutActionAsync).Wait();
+                await Utils.LogOutActionAsync();
                 Utils.GoSelectionPage();
             }
             else if (parameter != null && parameter.PostResult?.handleAction == HandleAction.OnPremiseLoginSimply && App.loginType == LoginType.OnPremise)
             {
                 await MopupService.Instance.PushAsync(new CustomPopupPage(new CustomPopupPageModel(Utils.ShowErrorHttp((HttpStatusCode)parameter.PostResult.HttpStatus, ""))), true);
-                Task.Run(Utils.LogOutActionAsync).Wait();
+                await Utils.LogOutActionAsync();
                 Utils.GoSelectionPage();
             }
             else if (parameter != null && parameter.PostResult?.HttpStatus == 409)

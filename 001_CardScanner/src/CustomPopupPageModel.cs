@@ -87,7 +87,11 @@ public partial class CustomPopupPageModel : BaseHRPageModel
                 await Utils.LogOutActionAsync();
                 ClosePopup();
                 break;
-            // Info and Warning leave the popup open.
+            // A warning shows only the action button, which closes it.
+            case AlertType.Warning:
+                ClosePopup();
+                break;
+            // Info leaves the popup open.
             case AlertType.Info:
                 break;
 

@@ -47,7 +47,7 @@ namespace CardScanner
         }
 
         // Event handler for flyout menu item taps—routes to appropriate page navigation
-        void OnMenuItemSelected_Clicked(object sender, TappedEventArgs e)
+        async void OnMenuItemSelected_Clicked(object sender, TappedEventArgs e)
         {
             // Prevent multiple simultaneous menu selections
             if (_isLoading)
@@ -62,8 +62,8 @@ namespace CardScanner
 
             }
 
+            await Task.Delay(500);
             _isLoading = false;
-            Task.Delay(500);
         }
     }
 }

@@ -202,10 +202,12 @@ public partial class FlyoutMasterPageModel : BaseHRPageModel
             isSynced = !string.IsNullOrEmpty(lastCheck);
 
             await Task.Delay(10);
-            _syncService.UpdateLastSyncAtFlyout(lastCheckFullText, isSynced);
+            // This runs on a background thread, and the flyout is bound UI.
+            MainThread.BeginInvokeOnMainThread(() => _syncService.UpdateLastSyncAtFlyout(lastCheckFullText, isSynced));
         }
-        catch
+        catch (Exception ex)
         {
+            Serilog.Log.Error(ex, $"CardScanner - SyncAndUpdateUI Message: {ex.Message} -Inner Exception: {ex.InnerException} - Stack Trace: {ex.StackTrace}");
         }
     }
 

@@ -207,7 +207,8 @@ public partial class LoginOnPremisePageModel : BaseHRPageModel
         {
             // OnlyOnRanToCompletion means a faulted or cancelled fetch skips this continuation
             // entirely; the awaited result is then a cancelled task, which surfaces as an
-            // exception in the catch below.
+            // exception in the catch below. Unwrap awaits the async lambda's own Task, so a
+            // failure in the saves after its first await lands there too.
             await _loginOnPremiseService.GetCompanyDataAsync(_endpoint).ContinueWith(async (taskGetCompanyData) =>
             {
                 isCallOk = taskGetCompanyData != null && taskGetCompanyData.Result != null && taskGetCompanyData.Result.Data != null &&
@@ -291,7 +292,7 @@ public partial class LoginOnPremisePageModel : BaseHRPageModel
                         await Application.Current.MainPage.DisplayAlert(AppResources.Caution, AppResources.FailedRetrieveDataFromServerAlert, "ΟΚ");
                     });
                 }
-            }, TaskContinuationOptions.OnlyOnRanToCompletion).ConfigureAwait(true);
+            }, TaskContinuationOptions.OnlyOnRanToCompletion).Unwrap().ConfigureAwait(true);
         }
         catch (Exception)
         {
@@ -336,9 +337,8 @@ public partial class LoginOnPremisePageModel : BaseHRPageModel
                 password = Password,
                 code = BranchCode
             };
-            // The continuation is an async lambda, so the awaited task completes when the lambda
-            // reaches its first await, not when it finishes; work after that point runs unobserved
-            // by the outer try.
+            // The continuation is an async lambda; Unwrap makes the awaited task complete when the
+            // lambda finishes, so its failures reach the outer try.
             await _loginOnPremiseService.LoginAsync(loginRequest, _endpoint).ContinueWith(async (taskLogin) =>
             {
                 if (taskLogin != null && taskLogin.Result != null && taskLogin.Result.HttpStatus == 200 && taskLogin.Result.Succeeded && taskLogin.Result.Data != null)
@@ -408,7 +408,7 @@ public partial class LoginOnPremisePageModel : BaseHRPageModel
                     }
 
                 });
-            }, TaskContinuationOptions.OnlyOnRanToCompletion).ConfigureAwait(true);
+            }, TaskContinuationOptions.OnlyOnRanToCompletion).Unwrap().ConfigureAwait(true);
         }
         catch (Exception ex)
         {
@@ -518,9 +518,8 @@ public partial class LoginOnPremisePageModel : BaseHRPageModel
                 return;
             }
 
-            // Leading and trailing spaces are trimmed from the password too, so a password that
-            // really has them will be sent without them.
-            _password = value.Trim();
+            // The password is kept as typed, spaces included.
+            _password = value;
             IsValidPassword = true;
             OnPropertyChanged(nameof(Password));
         }

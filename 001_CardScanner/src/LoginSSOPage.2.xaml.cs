@@ -31,11 +31,14 @@ public partial class LoginSSOPage : TinyView
     /// </summary>
     private async void CloseSoftKeyboard_Tapped(object sender, TappedEventArgs e)
     {
-        // Only the email entry is asked about the keyboard, so the tap gesture on the page hides
-        // the keyboard only while email reports it as showing.
+        // The tap gesture on the page hides the keyboard of whichever entry reports it as showing.
         if (email.IsSoftKeyboardShowing())
         {
             await email.HideKeyboardAsync();
+        }
+        else if (password.IsSoftKeyboardShowing())
+        {
+            await password.HideKeyboardAsync();
         }
     }
 

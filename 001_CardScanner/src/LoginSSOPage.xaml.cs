@@ -282,12 +282,12 @@ public partial class LoginSSOPageModel : BaseHRPageModel
 
         ReturnedData? taskAuthenticateSSO = new ReturnedData();
 
-        // Blocks the UI thread until the service call finishes; taskAuthenticateSSO is assigned
-        // inside the lambda.
-        Task.Run(async () =>
+        // The service call runs on the thread pool and is awaited, so the UI thread stays free;
+        // taskAuthenticateSSO is assigned inside the lambda.
+        await Task.Run(async () =>
         {
             taskAuthenticateSSO = await _loginSSOService.AuthenticateSSOAsync(_email, _password, otpData);
-        }).Wait();
+        });
 
         if(taskAuthenticateSSO != null)
         {

@@ -104,9 +104,12 @@ public static class MauiProgram
         {
             await Task.Run( () =>
             {
-                App.startUpApplicationService.AddSettingsData(App.settingsData);
+                return App.startUpApplicationService.AddSettingsData(App.settingsData);
             });
         }
-        catch (Exception ex) {}
+        catch (Exception ex)
+        {
+            Log.Error(ex, $"CardScanner - SaveSettingsDataAsync Message: {ex.Message} -Inner Exception: {ex.InnerException} - Stack Trace: {ex.StackTrace}");
+        }
     } // SaveSettingsDataAsync
 }

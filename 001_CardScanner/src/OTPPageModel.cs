@@ -218,6 +218,7 @@ public partial class OTPPageModel : BaseHRPageModel
 		if (response.HttpStatus == 200)
 		{
 			returnedData.ΑuthorizationCode = response.Data.RawString;
+			_otpAuthorizationCode = response.Data.RawString;
 			CustomAlertHandler.DisplayCustomSnackBarAsync(AlertType.Success, AppResources.NewCodeSentTo + FilterString(returnedData?.ΤwoFactorRecipient), 5, null, "OK");
 		}
 	}
@@ -231,7 +232,7 @@ public partial class OTPPageModel : BaseHRPageModel
 	private void OnDigitRemoved()
 	{
 		// The first empty digit is found, and the digit before it is cleared and made inactive
-		// again. With nothing entered, nothing changes.
+		// again. With all six entered, the sixth is cleared. With nothing entered, nothing changes.
 		if (!Digit1IsCompleted)
 			return;
 
@@ -278,6 +279,11 @@ public partial class OTPPageModel : BaseHRPageModel
 			Digit6FocusedColor = Color.FromArgb("#cbcbcb");
 
 			return;
+		}
+
+		else
+		{
+			Digit6IsCompleted = false;
 		}
 	}
 
@@ -341,11 +347,13 @@ public partial class OTPPageModel : BaseHRPageModel
 		// is pending make the code longer than 6, so it does not run again.
 		if (DecreptedPinCode.Length == 6)
 		{
-			// The continuation runs only when verification ran to completion. If it throws or is
-			// cancelled, the indicators and the entered code are left as they were.
+			// The continuation changes nothing unless verification ran to completion. If it throws
+			// or is cancelled, the indicators and the entered code are left as they were.
 			await OnPinCodeCompleted()
 				.ContinueWith(x =>
 				{
+					if (!x.IsCompletedSuccessfully)
+						return;
 
 					// The continuation may run off the UI thread, so bound properties are updated
 					// through the main thread.
@@ -380,7 +388,7 @@ public partial class OTPPageModel : BaseHRPageModel
 							WrongCredentialsExplanationText = string.Empty;
 						}
 					});
-				}, TaskContinuationOptions.OnlyOnRanToCompletion).ConfigureAwait(true);
+				}).ConfigureAwait(true);
 		}
 	}
 
@@ -449,8 +457,8 @@ public partial class OTPPageModel : BaseHRPageModel
 			var localPart = parts[0];
 			var domain = parts[1];
 
-			// Replace characters in the local part with asterisks, keeping the first three characters
-			return localPart.Substring(0, 3) + new string('*', localPart.Length - 3) + "@" + domain;
+			// Replace characters in the local part with asterisks, keeping at most the first three characters
+			return localPart.Substring(0, Math.Min(3, localPart.Length)) + new string('*', Math.Max(0, localPart.Length - 3)) + "@" + domain;
 		}
 		else
 		{

@@ -117,7 +117,7 @@ public partial class PinPageModel : BaseHRPageModel
 
     /// <summary>
     /// Call this before the last character is trimmed. It clears the flag of the last completed
-    /// slot and greys out the slot after it. With nothing entered it does nothing.
+    /// slot and greys out the slot after it (slot 4 has none). With nothing entered it does nothing.
     /// </summary>
     private void OnDigitRemoved()
     {
@@ -146,6 +146,8 @@ public partial class PinPageModel : BaseHRPageModel
             Digit4FocusedColor = Color.FromArgb("#cbcbcb");
             return;
         }
+
+        Digit4IsCompleted = false;
     }
 
     public Command ConfirmDisablePinWithCredentialsCommand { get; set; }
@@ -189,17 +191,17 @@ public partial class PinPageModel : BaseHRPageModel
         // code length moving together.
         if (DecreptedPinCode.Length == 4)
         {
-            // The continuation runs only if OnPinCodeCompleted finishes without a fault or cancel.
+            // The continuation runs whether OnPinCodeCompleted finishes, faults or is cancelled.
             // It can run off the UI thread, so every bound property is set inside
             // BeginInvokeOnMainThread.
             await OnPinCodeCompleted().ContinueWith(x =>
             {
                 MainThread.BeginInvokeOnMainThread(() =>
                 {
-                    // False covers a mismatch, a failed save and a step that only navigated. Each
-                    // of these puts the keypad back to four empty slots with the first one
-                    // highlighted, and empties the entered code.
-                    if (!x.Result)
+                    // False, a fault or a cancel covers a mismatch, a failed save and a step that
+                    // only navigated. Each of these puts the keypad back to four empty slots with
+                    // the first one highlighted, and empties the entered code.
+                    if (!x.IsCompletedSuccessfully || !x.Result)
                     {
                         Digit1IsCompleted = false;
                         Digit2IsCompleted = false;
@@ -219,7 +221,7 @@ public partial class PinPageModel : BaseHRPageModel
                         WrongCredentialsExplanationText = string.Empty;
                     }
                 });
-            }, TaskContinuationOptions.OnlyOnRanToCompletion).ConfigureAwait(true);
+            }).ConfigureAwait(true);
         }
     }
 

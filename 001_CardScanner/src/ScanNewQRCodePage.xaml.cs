@@ -82,9 +82,10 @@ public partial class ScanNewQRCodePage : TinyView
     {
         if (_cameraReader != null)
         {
-            // The native camera handler is released when the page unloads. Clearing the field
-            // makes the next appearance build a fresh reader.
+            // The native camera handler is released when the page unloads. Taking the reader out
+            // of the layout and clearing the field makes the next appearance build a fresh one.
             _cameraReader.Handler?.DisconnectHandler();
+            zxingContent.Children.Remove(_cameraReader);
             _cameraReader = null;
         }
     }

@@ -72,6 +72,7 @@ public partial class ScanNewQRCodeWithNativePage : TinyView
         if (_nativeCameraReader != null)
         {
             _nativeCameraReader.Handler?.DisconnectHandler();
+            cameraContent.Children.Remove(_nativeCameraReader);
             _nativeCameraReader = null;
         }
     }

@@ -183,8 +183,9 @@ namespace CardScanner
 
                 return returnedCheckInOutGroup;
             }
-            catch
+            catch (Exception ex)
             {
+                Serilog.Log.Error(ex, $"CardScanner - GetListFromDB Message: {ex.Message} -Inner Exception: {ex.InnerException} - Stack Trace: {ex.StackTrace}");
                 return null;
             }
 

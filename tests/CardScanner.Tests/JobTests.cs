@@ -1,3 +1,4 @@
+using CardScanner.Extensions;
 using CardScanner.Host;
 using CardScanner.Models.LocalStorage;
 using CardScanner.Services.Storage;
@@ -70,6 +71,28 @@ public class JobTests
     [Fact]
     public void J05_LoginSSOWithBranchChoice()
     {
+        var company = AppFixture.Seed.Company;
+        var (name, branches) = (company.Name, company.Branches);
+        try
+        {
+            // A company without a name does not complete the sign-on.
+            company.Name = "";
+            LoggedOut();
+            Tap("Login with Smart Ergani");
+            Type("entry (e.g. user@example.com)", "nikos@example.com");
+            Type("password", "Nikos#2026");
+            Tap("Sign in");
+            WaitFor(() => Shown.Contains(T("IncompleteCompanyInformation")));
+            Assert.Equal(("LoginSSOPage", LoginType.LogedOut), (PageName, App.loginType));
+            // With one subscription and one branch the sign-on ends at once and keeps that subscription.
+            company.Name = name;
+            company.Branches = branches.Take(1).ToList();
+            Tap("Sign in");
+            WaitForPage("MainPage");
+            Answer("Later");
+            Assert.Equal("tenant-101", Assert.Single(Get<IDBStorage>().GetAllItemsAsync<SubscriptionData>().Result).AppIdentifier);
+        }
+        finally { (company.Name, company.Branches) = (name, branches); }
         LoggedOut();
         Tap("Login with Smart Ergani");
         Type("entry (e.g. user@example.com)", "eleni@example.com");
@@ -86,12 +109,20 @@ public class JobTests
     [Fact]
     public void J06_EnterTheResentOneTimeCode()
     {
+        var maria = AppFixture.Seed.Accounts.First(a => a.Email == "maria@example.com");
         LoggedOut();
         Tap("Login with Smart Ergani");
         Type("entry (e.g. user@example.com)", "maria@example.com");
         Type("password", "Maria#2026");
-        Tap("Sign in");
-        WaitForPage("OTPPage");
+        // A recipient whose name is shorter than the three letters left unmasked.
+        maria.Recipient = "mo@example.com";
+        try
+        {
+            Tap("Sign in");
+            WaitForPage("OTPPage");
+            WaitFor(() => Shown.Contains(T("EnterOTPCode") + "mo@example.com"));
+        }
+        finally { maria.Recipient = "maria@example.com"; }
         Tap(T("ResendPassword"));
         WaitFor(() => Otps().Count == 2);
         foreach (var d in Otps()[1]) Tap($"\"{d}\"");
@@ -101,7 +132,7 @@ public class JobTests
         Assert.Equal(LoginType.SSO, App.loginType);
     }
 
-    static List<string> Otps() => System.Text.RegularExpressions.Regex.Matches(AppFixture.ConsoleLog.ToString(), @"OTP for maria@example.com sent to maria@example.com: (\d{6})")
+    static List<string> Otps() => System.Text.RegularExpressions.Regex.Matches(AppFixture.ConsoleLog.ToString(), @"OTP for maria@example.com sent to \S+: (\d{6})")
         .Select(m => m.Groups[1].Value).TakeLast(2).ToList();
 
     [Fact]
@@ -244,6 +275,11 @@ public class JobTests
         Preferences.Set("LastDeleted", DateTime.Today.AddDays(-1));
         Get<ISyncService>().DeleteOldDataAsync().Wait();
         Assert.Single(Rows(vat));
+        // A row the server still does not take (no VAT: 400) stays pending, and the sync says so.
+        var stuck = new CheckInOutLog { ID_Ergani = "E094012348", nm = "Α", ln = "Β", empId = "E094012348", InOut = EmployeeAction.Arrival, CreationDate = DateTime.Now.AddMinutes(-5), checkInStatus = CheckInStatus.Pending, CFR = 2 };
+        store.AddItemAsync(stuck).Wait();
+        try { Assert.False(Get<ISyncService>().SyncPendingData().Result.Item1); }
+        finally { store.DeleteItemAsync(stuck.Id).Wait(); }
     }
 
     [Fact]
@@ -287,6 +323,8 @@ public class JobTests
         Pin("1357");
         WaitForPage("ApplicationPinManagementPage");
         Assert.Equal(("1357", PinCodeStatus.Enabled), StoredPin());
+        var stored = Get<Services.Storage.Factory.ILocalDatabaseService>().GetDb().Result.ExecuteScalarAsync<string>("SELECT PinCode FROM ApplicationPin").Result;
+        Assert.Equal("1357", stored.Decrypt());
     }
 
     [Fact]

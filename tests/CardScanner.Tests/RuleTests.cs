@@ -213,8 +213,20 @@ public class RuleTests
             server.Next(401, "{\"title\":\"Μη εξουσιοδοτημένη\"}");
             var unauthorized = rest.GetAsyncESmart<object>("api/company").Result;
             Assert.Equal((401, "Μη εξουσιοδοτημένη"), (unauthorized.HttpStatus, unauthorized.ApiErrors.Title));
+            server.Next(401, "<html>denied</html>", "text/html");
+            Assert.Equal(401, rest.GetAsyncESmart<object>("api/company").Result.HttpStatus);
         }
         finally { App.serverData.EndPoint = endpoint; }
+    }
+
+    [Fact]
+    public void DbStorage_AWriteThatFailsReturnsFalse()
+    {
+        // Employee has no table and no primary key.
+        var storage = Get<IDBStorage>();
+        Assert.False(storage.AddItemAsync(new Employee()).Result);
+        Assert.False(storage.UpdateItemAsync(new Employee()).Result);
+        Assert.False(storage.DeleteAllRows("NoSuchTable").Result);
     }
 
     /// <summary>A loopback HTTP server that answers each request with the next canned reply.</summary>

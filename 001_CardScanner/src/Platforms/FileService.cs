@@ -35,9 +35,9 @@ public class FileService : IFileService
             // The caller's stream is disposed here, so it cannot be reused after this call.
             using (data)
             {
-                // A single Read may return fewer bytes than requested; any unread tail stays zero
-                // in the buffer.
-                data.Read(bytesData, 0, (int)data.Length);
+                // Reads until the buffer is full, since a single Read may return fewer bytes than
+                // requested.
+                data.ReadExactly(bytesData, 0, (int)data.Length);
             }
 
             var size = bytesData.Length;
@@ -71,7 +71,7 @@ public class FileService : IFileService
         {
             using (data)
             {
-                data.Read(bytesData, 0, (int)data.Length);
+                data.ReadExactly(bytesData, 0, (int)data.Length);
             }
 
             var size = bytesData.Length;

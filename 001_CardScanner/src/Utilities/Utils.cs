@@ -24,8 +24,8 @@ public static class Utils
     public static void CleanNavigationStack()
     {
         // ToList copies the stack first, since removing pages while enumerating the live stack
-        // would fail.
-        foreach (Page page in Application.Current.MainPage.Navigation.NavigationStack.ToList())
+        // would fail. The current page stays: it cannot be removed while it is also the root.
+        foreach (Page page in Application.Current.MainPage.Navigation.NavigationStack.SkipLast(1).ToList())
         {
             Application.Current.MainPage.Navigation.RemovePage(page);
         }
@@ -44,8 +44,9 @@ public static class Utils
             ILogoService service = serviceProvider.GetService<ILogoService>();
             service.DeleteLogoFromDevice();
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            Log.Error(ex, $"CardScanner - LogOutActionAsync Message: {ex.Message} -Inner Exception: {ex.InnerException} - Stack Trace: {ex.StackTrace}");
         }
     }
 

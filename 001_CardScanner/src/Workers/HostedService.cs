@@ -136,10 +136,11 @@ public abstract class HostedService : IHostedService, IDisposable
                         {
                             await OnWork(stoppingToken);
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
                             // Preventing Worker from stopping just because of an error, an error here would mean that
                             // something with the worker has gone wrong and needs to be resolved.
+                            Serilog.Log.Error(ex, $"CardScanner - OnWork Message: {ex.Message} -Inner Exception: {ex.InnerException} - Stack Trace: {ex.StackTrace}");
                         }
                     },
                     stoppingToken);

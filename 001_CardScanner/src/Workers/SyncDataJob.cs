@@ -51,8 +51,9 @@ public class SyncDataJob :
         }
         // Preventing Background Job from stopping just because of an error, an error here would mean that
         // something with the Job has gone wrong and needs to be resolved.
-        catch (Exception)
+        catch (Exception ex)
         {
+            Serilog.Log.Error(ex, $"CardScanner - SyncDataJob Message: {ex.Message} -Inner Exception: {ex.InnerException} - Stack Trace: {ex.StackTrace}");
         }
     }
     #endregion

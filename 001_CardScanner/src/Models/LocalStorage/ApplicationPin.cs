@@ -15,6 +15,7 @@ namespace CardScanner.Models.LocalStorage
         private string _pinCode;
         public PinCodeStatus PinCodeStatus { get; set; }
 
+        [Ignore]
         public string PinCode
         {
             get
@@ -31,6 +32,31 @@ namespace CardScanner.Models.LocalStorage
                 else
                 {
                     _pinCode = value.Encrypt();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The stored column: it holds the encrypted code. A code stored in plain text by an
+        /// earlier version (a PIN has 4 digits, a cipher text more characters) is encrypted as it
+        /// is read.
+        /// </summary>
+        [Column("PinCode")]
+        public string EncryptedPinCode
+        {
+            get
+            {
+                return _pinCode;
+            }
+            set
+            {
+                if (value?.Length > 4)
+                {
+                    _pinCode = value;
+                }
+                else
+                {
+                    PinCode = value;
                 }
             }
         }

@@ -22,10 +22,12 @@ namespace CardScanner.Services.EmailService
             catch (FeatureNotSupportedException fbsEx)
             {
                 // Email is not supported on this device
+                Serilog.Log.Error(fbsEx, $"CardScanner - SendEmail Message: {fbsEx.Message}");
             }
             catch (Exception ex)
             {
                 // Some other exception occurred
+                Serilog.Log.Error(ex, $"CardScanner - SendEmail Message: {ex.Message} -Inner Exception: {ex.InnerException} - Stack Trace: {ex.StackTrace}");
             }
         }
 
@@ -80,6 +82,7 @@ namespace CardScanner.Services.EmailService
             catch (Exception ex)
             {
                 // Some other exception occurred
+                Serilog.Log.Error(ex, $"CardScanner - SendEmailWithAttachmentsPaths Message: {ex.Message} -Inner Exception: {ex.InnerException} - Stack Trace: {ex.StackTrace}");
             }
         }
     }

@@ -303,11 +303,11 @@ public class CheckInOutService : ICheckInOutService
             }
             else
             {
-                // Any other status keeps only the error details and leaves Data null.
-                postResultWithDataCheck1.HttpStatus = postResultSmart.HttpStatus;
-                postResultWithDataCheck1.ErrorCode = postResultSmart.ErrorCode;
-                postResultWithDataCheck1.ApiErrors = postResultSmart.ApiErrors;
-                postResultWithDataCheck1.ErrorMsg = postResultSmart.ErrorMsg;
+                // Any other status, or no result, keeps only the error details and leaves Data null.
+                postResultWithDataCheck1.HttpStatus = postResultSmart?.HttpStatus ?? 0;
+                postResultWithDataCheck1.ErrorCode = postResultSmart?.ErrorCode;
+                postResultWithDataCheck1.ApiErrors = postResultSmart?.ApiErrors;
+                postResultWithDataCheck1.ErrorMsg = postResultSmart?.ErrorMsg;
                 postResultWithDataCheck1.Data = checkInOutResponse;
             }
 

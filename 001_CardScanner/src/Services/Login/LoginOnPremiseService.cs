@@ -220,8 +220,8 @@ namespace CardScanner.Services.Login
             {
                 var RefreshRequest = new ApiRefreshTokenDataOnPremise
                 {
-                    Token = App.tokenData.Token,
-                    Refresh = App.tokenData.JwtRefreshToken,
+                    Token = App.tokenData?.Token,
+                    Refresh = App.tokenData?.JwtRefreshToken,
                 };
 
                 // forceRefresh asks the server for a new token whatever the stored expiry says.

@@ -293,21 +293,23 @@ public class LoginSSOService : ILoginSSOService
                 // The company is kept on App before branch selection, because OnBranchSelection
                 // writes the chosen branch into App.CompanyView.
                 App.CompanyView = tempData;
+                selectedSubs = selectedSubscription;
 
                 if (tempData != null)
                 {
-                    if (tempData.ErganiID.IsNotNullValue() || tempData.CompanyAFM.IsNotNullValue() || tempData.CompanyName.IsNotNullValue())
+                    // A company without its Ergani id, VAT number or name ends the sign-on here.
+                    if (!tempData.ErganiID.IsNotNullValue() || !tempData.CompanyAFM.IsNotNullValue() || !tempData.CompanyName.IsNotNullValue())
                     {
                         returnedData.Success = false;
                         returnedData.InfoMessage = Resources.Languages.AppResources.IncompleteCompanyInformation;
                         returnedData.LoginNavigationActionType = 
                             App.isMfaEnabled ? LoginNavigationActionType.ShowOtpPage : LoginNavigationActionType.DoNothing;
                         returnedData.Parameter = null;
+                        return returnedData;
                     }
                 }
 
-                // The branch count checks below run after the company field check and overwrite
-                // its result whenever there is at least one branch.
+                // The branch count checks below run after the company field check.
                 var companyBranches = getCompanySmartResult.Data.Branches;
                 var totalBranches = companyBranches.Count();
 
@@ -323,10 +325,9 @@ public class LoginSSOService : ILoginSSOService
 
                 if (totalBranches == 1)
                 {
-                    // OnAuthenticatedSucceded is async void and is not awaited, so its storage
-                    // writes may still be running when this method returns, and its exceptions do
-                    // not reach this catch.
-                    OnAuthenticatedSucceded();
+                    // The storage writes finish before the company is saved, and their exceptions
+                    // reach the catch below.
+                    await OnAuthenticatedSucceded();
                     Task.Run(async () => { await SaveCompany(App.CompanyView); }).Wait();
 
                     // The login type is persisted so the next start knows the session came from
@@ -347,10 +348,6 @@ public class LoginSSOService : ILoginSSOService
                     returnedData.LoginNavigationActionType = LoginNavigationActionType.ShowCustomActionSheetPopup;
                     returnedData.Parameter = companyBranches;
                 }
-
-                // selectedSubs is assigned only after the branch handling, so the call to
-                // OnAuthenticatedSucceded above sees the value from before this call.
-                selectedSubs = selectedSubscription;
             }
             else
             {
@@ -428,7 +425,7 @@ public class LoginSSOService : ILoginSSOService
     public async Task<ReturnedData> OnBranchSelection(Branch selectedBranch)
     {
         var returnedData = new ReturnedData();
-        OnAuthenticatedSucceded();
+        await OnAuthenticatedSucceded();
         Preferences.Set("LoginType", (int)LoginType.SSO);
         App.loginType = LoginType.SSO;
 
@@ -490,7 +487,7 @@ public class LoginSSOService : ILoginSSOService
     /// built hash code. The hash is built before the profile update, so the stored profile carries
     /// it.
     /// </summary>
-    private async void OnAuthenticatedSucceded()
+    private async Task OnAuthenticatedSucceded()
     {
         await _startUpApplicationService.AddTokenData(App.tokenData);
         await _startUpApplicationService.AddServerData(App.serverData);

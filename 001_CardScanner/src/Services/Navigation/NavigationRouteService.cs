@@ -20,20 +20,19 @@ public class NavigationRouteService : INavigationRouteService
         if (App.serverData != null && !string.IsNullOrEmpty(App.serverData.EndPoint)
             && ((App.tokenData != null && !string.IsNullOrEmpty(App.tokenData.Token)) || (App.tokenData != null && !string.IsNullOrEmpty(App.tokenData.JwtRefreshToken))))
         {
-            // Wait blocks the calling thread until the company lookup and the continuation have
-            // finished. The continuation may run off the UI thread while it sets MainPage.
-            Task.Run(async () =>
+            // The returned task ends after the company lookup; the continuation may run off the
+            // UI thread, so MainPage is set on the main thread.
+            return Task.Run(async () =>
             {
                 return App.CompanyView = await App.dbStoreCompanyView.GetUniqueCompany();
             }).ContinueWith(t =>
             {
-                // IsCompleted is also true for a faulted lookup, so the shell opens even when
-                // loading the company failed.
-                if (t.IsCompleted)
+                // The shell opens only when the company was loaded.
+                if (t.IsCompletedSuccessfully)
                 {
-                    App.Current!.MainPage = new AppShell();
+                    MainThread.BeginInvokeOnMainThread(() => App.Current!.MainPage = new AppShell());
                 }
-            }).Wait();
+            });
         }
         else
         {

@@ -68,10 +68,13 @@ public class RestClient : HttpClient, IRestClient
                     if (response.StatusCode == HttpStatusCode.Unauthorized) 
                     {
                         restObjectDTO.ErrorMsg = "Unauthorized";
-                        // This runs outside the inner try, so a 401 body that is not valid JSON
-                        // throws, and the outer catch then replaces ErrorMsg with the exception
-                        // message. HttpStatus stays unset in that case.
-                        restObjectDTO.ApiErrors = JsonConvert.DeserializeObject<ApiErrors>(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
+                        // A 401 body that is not valid JSON leaves ApiErrors unset; HttpStatus is
+                        // still set below.
+                        try
+                        {
+                            restObjectDTO.ApiErrors = JsonConvert.DeserializeObject<ApiErrors>(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
+                        }
+                        catch (Exception e) { }
                     }
                     else if (response.StatusCode == HttpStatusCode.NotAcceptable)
                     {
@@ -407,9 +410,8 @@ public class RestClient : HttpClient, IRestClient
         var restObjectDTO = new PostResultWithData<T>();
         try
         {
-            // This joins the parts with '/' directly instead of calling BuildUrl, so an endPoint
-            // that already ends in '/' produces a double slash.
-            var url2 = endPoint + '/' + url;
+            // BuildUrl adds the '/' only when endPoint lacks one.
+            var url2 = BuildUrl(endPoint, url);
             using (HttpResponseMessage response = await PostAsync(url2, hrAPIData))
             {
                 if (response.StatusCode == HttpStatusCode.OK)

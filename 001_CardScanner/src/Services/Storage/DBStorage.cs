@@ -26,27 +26,23 @@ public class DBStorage : IDBStorage
     }
 
     /// <summary>
-    /// async void means callers cannot await it or observe its errors. The connection is closed
-    /// after the table is created.
+    /// The connection is shared by every caller, so it stays open after the table is created.
     /// </summary>
-    public async void CreateTableAsync<T>() where T : new()
+    public async Task CreateTableAsync<T>() where T : new()
     {
         var db = await _localDatabaseService.GetDb();
         await db.CreateTableAsync<T>();
-        await db.CloseAsync();
     }
 
     public async Task<List<T>> GetAllItemsAsync<T>() where T : new()
     {
         var db = await _localDatabaseService.GetDb();
         var MyTables = await db.Table<T>().ToListAsync();
-        await db.CloseAsync();
         return MyTables;
     }
 
     /// <summary>
-    /// Always returns true, even when the insert fails and the exception is swallowed. The result
-    /// cannot confirm that a row was written.
+    /// Returns false when the insert fails and the exception is swallowed.
     /// </summary>
     public async Task<bool> AddItemAsync<T>(T NewItem) where T : new()
     {
@@ -58,6 +54,7 @@ public class DBStorage : IDBStorage
         }
         catch (Exception ex)
         {
+            return false;
         }
         return await Task.FromResult(true);
     }
@@ -70,7 +67,7 @@ public class DBStorage : IDBStorage
             var db = await _localDatabaseService.GetDb();
             await db.UpdateAsync(NewItem);
         }
-        catch (Exception ex) { }
+        catch (Exception ex) { return false; }
         return await Task.FromResult(true);
     }
 
@@ -83,7 +80,7 @@ public class DBStorage : IDBStorage
             // containing a quote cannot end the identifier early.
             await db.ExecuteAsync($"DELETE FROM \"{tableName.Replace("\"", "\"\"")}\"");
         }
-        catch { }
+        catch { return false; }
         return true;
     }
 

@@ -10,7 +10,7 @@ namespace CardScanner.Services.Storage
     public interface IDBStorage
     {
         Task<bool> DeleteItemAsync<T>(T NewItem) where T : new();
-        void CreateTableAsync<T>() where T : new();
+        Task CreateTableAsync<T>() where T : new();
 
         Task<List<T>> GetAllItemsAsync<T>() where T : new();
         Task<bool> AddItemAsync<T>(T NewItem) where T : new();

@@ -70,9 +70,8 @@ public class SyncService : ISyncService
 
         pendingData.AddRange(GetPendingData());
 
-        // isSynced starts as true and the continuation only sets it again while it is false. So
-        // after one record comes back still Pending, later records do not clear it. Only the catch
-        // block sets it to false.
+        // isSynced starts as true; a record that comes back still Pending or fails clears it, and
+        // later records do not set it again.
         isSynced = true;
 
         if (pendingData.Count > 0)
@@ -128,7 +127,7 @@ public class SyncService : ISyncService
                                               {
                                                   App.isThereConnectivityProblem = true;
                                               }
-                                              if (!isSynced)
+                                              if (isSynced)
                                               {
                                                   isSynced = t.checkInStatus != CheckInStatus.Pending;
                                               }
@@ -166,7 +165,8 @@ public class SyncService : ISyncService
             // only when the server is reachable, so the flyout keeps the last good time.
             var lastCheck = DateTime.Now.ToString("dd/MM/yyyy HH:mm");
             Microsoft.Maui.Storage.Preferences.Set("LastCheck", lastCheck);
-            UpdateLastSyncAtFlyout(AppResources.DoneΑt + ": " + lastCheck, isSynced);
+            // The awaits above may resume off the UI thread, and the flyout is bound UI.
+            MainThread.BeginInvokeOnMainThread(() => UpdateLastSyncAtFlyout(AppResources.DoneΑt + ": " + lastCheck, isSynced));
         }
         if (isManual)
         {

@@ -45,9 +45,13 @@ namespace CardScanner.Platforms.Android.AndroidHelper
                 {
                     // Popups and modals are dismissed before any page navigation, so one press
                     // closes one layer.
-                    if (nav.ModalStack.Count >= 1 || Mopups.Services.MopupService.Instance.PopupStack.Count >= 1)
+                    if (Mopups.Services.MopupService.Instance.PopupStack.Count >= 1)
                     {
                         Mopups.Services.MopupService.Instance.PopAsync(true);
+                    }
+                    else if (nav.ModalStack.Count >= 1)
+                    {
+                        nav.PopModalAsync();
                     }
                     else
                     {

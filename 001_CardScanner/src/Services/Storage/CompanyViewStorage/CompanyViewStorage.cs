@@ -119,13 +119,14 @@ public class CompanyViewStorage : ICompanyViewStorage<CompanyView>
                     await App.dbStoreCompanyView.DeleteItemAsync(storedCompany.CompanyID);
                 }
             }
-            // If the delete succeeded but the insert throws, the error is swallowed and no company
-            // remains stored while App.CompanyView keeps its old value.
+            // If the delete succeeded but the insert throws, no company remains stored while
+            // App.CompanyView keeps its old value, and the error goes on to the caller.
             await App.dbStoreCompanyView.AddItemAsync(company);
             App.CompanyView = company;
         }
         catch (Exception)
         {
+            throw;
         }
     }
 }

@@ -36,8 +36,8 @@ public class LocalDatabaseService : ILocalDatabaseService
     #region Database Methods
 
     /// <summary>
-    /// Any failure during setup is swallowed, so callers continue even if tables or upgrades were
-    /// not applied.
+    /// Any failure during setup is logged and swallowed, so callers continue even if tables or
+    /// upgrades were not applied.
     /// </summary>
     public async Task InitDb()
     {
@@ -68,6 +68,7 @@ public class LocalDatabaseService : ILocalDatabaseService
         }
         catch (Exception e)
         {
+            Serilog.Log.Error(e, $"CardScanner - InitDb Message: {e.Message} -Inner Exception: {e.InnerException} - Stack Trace: {e.StackTrace}");
         }
     }
 
