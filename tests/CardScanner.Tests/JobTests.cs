@@ -511,6 +511,10 @@ public class JobTests
             WaitFor(() => HostPlatform.Alerts.Count > 0);
         }
         finally { App.serverData.EndPoint = server; Home(); }
+        // Back on the home page, hidden meanwhile: the next sync clears its icon.
+        Assert.Contains("wifi_slash_reg.png", Shown);
+        Get<ISyncService>().SyncPendingData().Wait();
+        WaitFor(() => !Shown.Contains("wifi_slash_reg.png"));
     }
 
     [Fact]

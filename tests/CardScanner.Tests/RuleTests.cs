@@ -140,6 +140,11 @@ public class RuleTests
             App.tokenData = token;
             Assert.Equal(HandleAction.ReloopToProcess, login.GetValidToken(forceRefresh: true).Result.handleAction);
             Assert.NotEqual(token.Token, App.startUpApplicationService.GetTokenData().Result.Token);
+            // No token stored yet, as after a logout.
+            var current = App.tokenData;
+            App.tokenData = null;
+            Assert.Equal(HandleAction.ReloopToProcessNoToken, login.GetValidToken().Result.handleAction);
+            App.tokenData = current;
         }
         finally { App.HRAPIVersion = version; if (App.tokenData.Token == token.Token || App.tokenData.Token.StartsWith("eyJhbGciOiJub25l")) App.tokenData = token; }
     }
