@@ -1,73 +1,39 @@
-using System.Diagnostics.CodeAnalysis;
-using CardScanner.Resources.Languages;
-using CommunityToolkit.Mvvm.ComponentModel;
-using CommunityToolkit.Mvvm.Input;
-using Microsoft.Maui.ApplicationModel;
-using Microsoft.Maui.Controls.Xaml;
+using CardScanner.Services.Theme;
+using CommunityToolkit.Maui.Behaviors;
+using Microsoft.Maui.Layouts;
+using Microsoft.Maui.Controls.PlatformConfiguration;
+using Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific;
+using TinyMvvm;
 
 namespace CardScanner;
 
-public partial class LoginSelectionTypePageModel : BaseHRPageModel
+public partial class LoginSelectionTypePage : TinyView
 {
-    [ObservableProperty]
-    [NotNull]
-    private string applicationVersionNumber;
-
-    public LoginSelectionTypePageModel()
-    {
-        ApplicationVersionNumber = VersionTracking.CurrentVersion;
-    }
-
-    public override Task OnAppearing()
-    {
-        // Blocks the calling thread until the camera permission check finishes, so the status is
-        // known before the page appears.
-        PermissionStatus checkPermission = Task.Run(async () => await Permissions.CheckStatusAsync<Permissions.Camera>()).Result;
-        if (checkPermission != PermissionStatus.Granted)
-        {
-            try
-            {
-                // The request method is async void, so its exceptions never reach this catch; only
-                // a synchronous throw before its first await lands here.
-                RequestCameraPermission();
-            }
-            catch (Exception)
-            {
-            }
-        }
-
-        return base.OnAppearing();
-    }
-
-    [RelayCommand]
-    private async Task NavigateToLoginSSOPage()
-    {
-        LoginSSOPage loginPage = App.ServiceProvider.GetService<LoginSSOPage>();
-        await Application.Current.MainPage.Navigation.PushAsync(loginPage);
-    }
-
-    [RelayCommand]
-    private async Task NavigateToLoginOnPremisePage()
-    {
-        LoginOnPremisePage loginOnPremisePage = App.ServiceProvider.GetService<LoginOnPremisePage>();
-        await Application.Current.MainPage.Navigation.PushAsync(loginOnPremisePage);
-    }
-
     /// <summary>
-    /// Repeats the request for as long as the user picks try again; cancelling quits the whole app,
-    /// so the camera is required to continue.
+    /// Reassigned from the binding context, so it is not readonly; it becomes null if the context
+    /// is replaced by something other than LoginSelectionTypePageModel.
     /// </summary>
-    private async void RequestCameraPermission()
-    {
-        PermissionStatus requestPermission = await Permissions.RequestAsync<Permissions.Camera>();
-        if (requestPermission != PermissionStatus.Granted)
-        {
-            var shouldTryOpenSettings = await Application.Current.MainPage.DisplayAlert(AppResources.Caution, AppResources.CameraRightInfo, AppResources.TryAgain, AppResources.Cancel);
+    private LoginSelectionTypePageModel _viewModel;
+    private readonly IThemeHR _themeHR;
 
-            if (shouldTryOpenSettings)
-                RequestCameraPermission();
-            else
-                Application.Current.Quit();
-        }
+    public LoginSelectionTypePage(LoginSelectionTypePageModel loginSelectionTypePageModel, IThemeHR themeHR)
+    {
+        InitializeComponent();
+        _viewModel = loginSelectionTypePageModel;
+        _themeHR = themeHR;
+        // Set after InitializeComponent so the XAML command and version bindings resolve against
+        // this model.
+        BindingContext = _viewModel;
+        this.On<iOS>().SetUseSafeArea(true);
+
+        _themeHR.SetStatusBarColor(this);
+
+    }
+
+    protected override void OnBindingContextChanged()
+    {
+        base.OnBindingContextChanged();
+        // Keeps the field in step with any later BindingContext change.
+        _viewModel = BindingContext as LoginSelectionTypePageModel;
     }
 }
