@@ -136,7 +136,7 @@ public partial class FlyoutMasterPageModel : BaseHRPageModel
             var navObject = new NavPinObject
             {
                 StoredApplicationPinId = null,
-                DecreptedPinCodeToCompate = App.StoredApplicationPin.PinCodeEncrypted,
+                DecreptedPinCodeToCompate = App.StoredApplicationPin.DecryptedPinCode,
                 PinCode = null,
                 PinCodePageType = PinCodePageType.ConfirmToProceed,
                 PinNavigationActionType = PinNavigationActionType.NavigateToStatementsHistoryPage,
@@ -168,7 +168,7 @@ public partial class FlyoutMasterPageModel : BaseHRPageModel
             var navObject = new NavPinObject
             {
                 StoredApplicationPinId = null,
-                DecreptedPinCodeToCompate = App.StoredApplicationPin.PinCodeEncrypted,
+                DecreptedPinCodeToCompate = App.StoredApplicationPin.DecryptedPinCode,
                 PinCode = null,
                 PinCodePageType = PinCodePageType.ConfirmToProceed,
                 PinNavigationActionType = PinNavigationActionType.NavigateToSettingsSSOPage,

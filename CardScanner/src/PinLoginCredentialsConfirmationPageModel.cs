@@ -446,7 +446,7 @@ public partial class PinLoginCredentialsConfirmationPageModel : BaseHRPageModel
                 pinCodeStatus,
                 _navPinObject?.StoredApplicationPinId))
         {
-            App.StoredApplicationPin.PinCodeEncrypted = newPinCodeToInsertOrUpdate;
+            App.StoredApplicationPin.DecryptedPinCode = newPinCodeToInsertOrUpdate;
             App.StoredApplicationPin.PinCodeStatus = pinCodeStatus;
 
             MainThread.BeginInvokeOnMainThread(async () =>

@@ -540,7 +540,7 @@ public partial class PinPageModel : BaseHRPageModel
 
         if (isPinCodeInsertedOrUpdated)
         {
-            App.StoredApplicationPin.PinCodeEncrypted = newPinCodeToInsertOrUpdate;
+            App.StoredApplicationPin.DecryptedPinCode = newPinCodeToInsertOrUpdate;
             App.StoredApplicationPin.PinCodeStatus = pinCodeStatus;
 
             MainThread.BeginInvokeOnMainThread(async () =>

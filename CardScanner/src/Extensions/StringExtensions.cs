@@ -69,7 +69,7 @@ public static class StringExtensions
         {
             try
             {
-                var obj = Newtonsoft.Json.Linq.JToken.Parse(s);
+                Newtonsoft.Json.Linq.JToken.Parse(s);
                 return true;
             }
             catch (Newtonsoft.Json.JsonReaderException jex)

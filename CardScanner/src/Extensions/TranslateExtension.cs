@@ -19,14 +19,12 @@ internal class TranslateExtension : IMarkupExtension<BindingBase>
     /// </summary>
     public BindingBase ProvideValue(IServiceProvider serviceProvider)
     {
-        Binding binding = new Binding
+        return new Binding
         {
             Mode = BindingMode.OneWay,
             Path = $"[{Name}]",
             Source = LocalizationResourceManager.Instance
         };
-
-        return binding;
     }
 
     /// <summary>

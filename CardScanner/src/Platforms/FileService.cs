@@ -40,9 +40,7 @@ public class FileService : IFileService
                 data.ReadExactly(bytesData, 0, (int)data.Length);
             }
 
-            var size = bytesData.Length;
-
-            fs.Write(bytesData, 0, size);
+            fs.Write(bytesData, 0, bytesData.Length);
         }
     }
 
@@ -74,9 +72,7 @@ public class FileService : IFileService
                 data.ReadExactly(bytesData, 0, (int)data.Length);
             }
 
-            var size = bytesData.Length;
-
-            fs.Write(bytesData, 0, size);
+            fs.Write(bytesData, 0, bytesData.Length);
         }
     }
 

@@ -33,16 +33,14 @@ public static class Utils
 
     public static async Task LogOutActionAsync()
     {
-        // LoginType is reset before cleanup, so it stays Default even if data or logo deletion
+        // LoginType is reset before cleanup, so it stays LogedOut even if data or logo deletion
         // throws.
         Preferences.Set("LoginType", (int)LoginType.LogedOut);
         App.loginType = LoginType.LogedOut;
         try
         {
             await App.startUpApplicationService.DeleteData();
-            IServiceProvider serviceProvider = App.ServiceProvider;
-            ILogoService service = serviceProvider.GetService<ILogoService>();
-            service.DeleteLogoFromDevice();
+            App.ServiceProvider.GetService<ILogoService>().DeleteLogoFromDevice();
         }
         catch (Exception ex)
         {
@@ -99,18 +97,17 @@ public static class Utils
         var httpNumberCode = (int)httpStatusCode;
         // The specific codes come before the ranges because the first matching arm wins; 401 would
         // otherwise get the generic 4xx text.
-        string text = httpNumberCode switch
+        return httpNumberCode switch
         {
-            401 => AppResources.NoRightToAccessTheServer,
-            404 => AppResources.AccessErrorServerAddress,
-            405 => AppResources.IncorrectStatementDetails,
-            406 => AppResources.ErrorPayrollProgram,
+            (int)HttpStatusCode.Unauthorized => AppResources.NoRightToAccessTheServer,
+            (int)HttpStatusCode.NotFound => AppResources.AccessErrorServerAddress,
+            (int)HttpStatusCode.MethodNotAllowed => AppResources.IncorrectStatementDetails,
+            (int)HttpStatusCode.NotAcceptable => AppResources.ErrorPayrollProgram,
             >= 400 and <= 499 => AppResources.AccessErrorCallingServer,
             >= 500 and <= 599 => AppResources.ServerCommunicationError,
-            200 => string.Empty,
+            (int)HttpStatusCode.OK => string.Empty,
             _ => AppResources.AnErrorOccurred
         };
-        return text;
     }
 
     public static Tuple<AlertType, string, string, string> ShowErrorHttp(HttpStatusCode httpStatusCode, string endPoint = "")
@@ -184,8 +181,8 @@ public static class Utils
         try
         {
             // With no "|" IndexOf returns -1 and Substring(0) keeps the whole string.
-            int dotIndex = barcodeString.IndexOf("|");
-            string jsonpart = barcodeString.Substring(dotIndex + 1);
+            int pipeIndex = barcodeString.IndexOf("|");
+            string jsonpart = barcodeString.Substring(pipeIndex + 1);
 
             string[] dataLogicAttributesArray = jsonpart.Split(';');
             // Exactly four ';'-separated parts are needed; any other count returns null.
@@ -236,7 +233,7 @@ public static class Utils
 
     public static System.Globalization.CultureInfo WhichLanguageToSet()
     {
-        // Default login takes the language from the device culture and saves it without awaiting;
+        // A logged-out app takes the language from the device culture and saves it without awaiting;
         // other login types keep the stored choice.
         if (App.loginType == LoginType.LogedOut)
         {
@@ -246,7 +243,7 @@ public static class Utils
             App.settingsData.SelectedLanguage = (int)selectedLanguage;
             _ = App.startUpApplicationService.AddSettingsData(App.settingsData);
         }
-        // Only EL maps to el-GR; any other stored value falls back to en-US.
+        // Only Greek maps to el-GR; any other stored value falls back to en-US.
         System.Globalization.CultureInfo culture = App.settingsData.SelectedLanguage == (int)Language.Greek
             ? new System.Globalization.CultureInfo("el-GR")
             : new System.Globalization.CultureInfo("en-US");

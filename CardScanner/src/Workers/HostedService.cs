@@ -22,7 +22,7 @@ public abstract class HostedService : IHostedService, IDisposable
     private readonly CancellationTokenSource _stoppingCts =
         new();
 
-    protected abstract Task OnWork(CancellationToken e);
+    protected abstract Task OnWork(CancellationToken stoppingToken);
     private bool _disposedValue;
     private Task? _executingBlock;
     private Task? _executingTask;
@@ -123,7 +123,7 @@ public abstract class HostedService : IHostedService, IDisposable
             if (IsWorking())
             {
                 // A slow pass is never doubled up; this tick is dropped and only counted.
-                _ = Skipped++;
+                Skipped++;
             }
             else
             {

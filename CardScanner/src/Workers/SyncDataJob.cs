@@ -36,7 +36,7 @@ public class SyncDataJob :
         _ = StartAsync(CancellationToken.None);
     }
 
-    protected override async Task OnWork(CancellationToken e)
+    protected override async Task OnWork(CancellationToken stoppingToken)
     {
         try
         {

@@ -10,18 +10,18 @@ namespace CardScanner.Models.Entities
         {
             if (applicationPin == null)
             {
-                PinCodeEncrypted = string.Empty;
+                DecryptedPinCode = string.Empty;
                 PinCodeStatus = PinCodeStatus.Disabled;
             }
             else
             {
                 // This holds the decrypted value, since the PinCode getter decrypts.
-                PinCodeEncrypted = applicationPin.PinCode;
+                DecryptedPinCode = applicationPin.PinCode;
                 PinCodeStatus = applicationPin.PinCodeStatus;
             }
         }
 
-        public string PinCodeEncrypted { get; set; }
+        public string DecryptedPinCode { get; set; }
         public PinCodeStatus PinCodeStatus { get; set; }
     }
 }

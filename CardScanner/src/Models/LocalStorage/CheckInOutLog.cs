@@ -49,7 +49,7 @@ namespace CardScanner.Models.LocalStorage
         /// as day/month hour:minute.
         /// </summary>
         public bool WasPending => WasPendingBecameSuccessDate.HasValue;
-        public string WasPendingText => AppResources.PendingStatementSent + " " + (WasPendingBecameSuccessDate.HasValue ? WasPendingBecameSuccessDate.GetValueOrDefault().ToString(@"dd/MM HH:mm") : null);
+        public string WasPendingText => AppResources.PendingStatementSent + " " + WasPendingBecameSuccessDate?.ToString(@"dd/MM HH:mm");
 
         public string CheckInOutStatus
         {

@@ -128,7 +128,7 @@ namespace CardScanner.Models.LocalStorage
             {
                 if (string.IsNullOrEmpty(Microsoft.Maui.Storage.Preferences.Get("HashCode", "")) && App.profile != null)
                 {
-                    var result = await App.profile.BuildHashCodeAsync();
+                    await App.profile.BuildHashCodeAsync();
                 }
                 return true;
             }

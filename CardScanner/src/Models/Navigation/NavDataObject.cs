@@ -1,3 +1,4 @@
+using System.Net;
 using HRMobileAPIs.DTO;
 using HRMobileAPIs.DTO.HRAPI;
 using HRMobileAPIs.Entities;
@@ -32,7 +33,7 @@ namespace CardScanner.Models.Navigation
             {
                 // Only a 409 reply whose detail equals the Warning level's numeric string counts
                 // as a warning to confirm.
-                if (PostResult.RestObjectResult != null && PostResult.HttpStatus == 409 && PostResult.RestObjectResult.detail == AlertLevels.Warning.EnumToString())
+                if (PostResult.RestObjectResult != null && PostResult.HttpStatus == (int)HttpStatusCode.Conflict && PostResult.RestObjectResult.detail == AlertLevels.Warning.EnumToString())
                 {
                     var ciosplit = PostResult.RestObjectResult.instance.Split(';');
 

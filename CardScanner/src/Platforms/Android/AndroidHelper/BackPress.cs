@@ -29,7 +29,7 @@ namespace CardScanner.Platforms.Android.AndroidHelper
                 if (nav.NavigationStack.Count <= 1 && nav.ModalStack.Count <= 0 && Mopups.Services.MopupService.Instance.PopupStack.Count <= 0)
                 {
                     // A second press within 2000 ms of the last recorded one ends the task and
-                    // kills the process. A press after 2500 ms only shows the toast again.
+                    // kills the process. A press after 2000 ms only shows the toast again.
                     if (backPressed + 2000 > DateTimeOffset.UtcNow.ToUnixTimeMilliseconds())
                     {
                         activity.FinishAndRemoveTask();
