@@ -69,9 +69,9 @@ public partial class AlertPageModel : BaseHRPageModel
             return;
         }
 
-        // Quick mode returns to scanning, keeping the same action; camera view type 0 selects the
+        // Quick mode returns to scanning, keeping the same action; CameraViewType.Native selects the
         // native scanner page, except on a Datalogic device.
-        if (App.settingsData.CameraViewType == 0 && !Utilities.Utils.IsDatalogicDevice())
+        if (App.settingsData.CameraViewType == (int)CameraViewType.Native && !Utilities.Utils.IsDatalogicDevice())
         {
             MainThread.BeginInvokeOnMainThread(async () => await Navigation.NavigateTo("//MainPage/ScanNewQRCodeWithNativePage", _employeeAction));
             return;

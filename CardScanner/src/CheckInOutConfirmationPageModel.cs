@@ -116,7 +116,7 @@ public partial class CheckInOutConfirmationPageModel : BaseHRPageModel
 		
 		// A CameraViewType of 0 picks the native scanner page; any other value picks the other
 		// scanner page, as does a Datalogic device. Both get the same action back.
-		if (App.settingsData.CameraViewType == 0 && !Utils.IsDatalogicDevice())
+		if (App.settingsData.CameraViewType == (int)CameraViewType.Native && !Utils.IsDatalogicDevice())
 			{
 			MainThread.BeginInvokeOnMainThread(async () => await Navigation.NavigateTo("//MainPage/ScanNewQRCodeWithNativePage", _employeeAction));
 			}

@@ -63,7 +63,7 @@ public partial class MainPageModel : BaseHRPageModel
         InitTimer();
 
         // Save in the settings the language (2nd time). In cases that the App changes language programmatically, then in the next time the App starts will keep the sam language
-        App.settingsData.SelectedLanguage = AppResources.Culture.TwoLetterISOLanguageName.Equals("el", StringComparison.InvariantCultureIgnoreCase) is false ? (byte)Language.English : (byte)Language.Greek;
+        App.settingsData.SelectedLanguage = AppResources.Culture.TwoLetterISOLanguageName.Equals("el", StringComparison.InvariantCultureIgnoreCase) is false ? (int)Language.English : (int)Language.Greek;
     }
     #endregion
 
@@ -77,7 +77,7 @@ public partial class MainPageModel : BaseHRPageModel
         if (CanUseCheckIn())
         {
             // Device has native support for QRCode & RFID
-            if (App.settingsData.CameraViewType == (byte)CameraViewType.Native && !Utils.IsDatalogicDevice())
+            if (App.settingsData.CameraViewType == (int)CameraViewType.Native && !Utils.IsDatalogicDevice())
             {
                 MainThread.BeginInvokeOnMainThread(async () => await Navigation.NavigateTo(PageNames.ScanNewQRCodeWithNativePage, EmployeeAction.Arrival));
             }
@@ -96,7 +96,7 @@ public partial class MainPageModel : BaseHRPageModel
         if (CanUseCheckOut())
         {
             // Device has native support for QRCode & RFID
-            if (App.settingsData.CameraViewType == (byte)CameraViewType.Native && !Utils.IsDatalogicDevice())
+            if (App.settingsData.CameraViewType == (int)CameraViewType.Native && !Utils.IsDatalogicDevice())
             {
                 MainThread.BeginInvokeOnMainThread(async () => await Navigation.NavigateTo(PageNames.ScanNewQRCodeWithNativePage, EmployeeAction.Leave));
             }
@@ -237,12 +237,12 @@ public partial class MainPageModel : BaseHRPageModel
     }
 
     /// <summary>
-    /// Check-in is allowed only in the modes CheckInAndCheckOut and OnlyCheckIn; any other mode
+    /// Check-in is allowed only in the modes BothWays and OnlyCheckIn; any other mode
     /// value disables it.
     /// </summary>
     static bool CanUseCheckIn() => App.settingsData.Device3ModeType == Device3ModeType.BothWays || App.settingsData.Device3ModeType == Device3ModeType.OnlyCheckIn;
     /// <summary>
-    /// Check-out is allowed only in the modes CheckInAndCheckOut and OnlyCheckOut.
+    /// Check-out is allowed only in the modes BothWays and OnlyCheckOut.
     /// </summary>
     static bool CanUseCheckOut() => App.settingsData.Device3ModeType == Device3ModeType.BothWays || App.settingsData.Device3ModeType == Device3ModeType.OnlyCheckOut;
 
@@ -297,9 +297,7 @@ public partial class MainPageModel : BaseHRPageModel
             tcs.SetResult(answer);
         });
 
-        var result = await tcs.Task;
-
-        if (result is true)
+        if (await tcs.Task)
         {
             await OpenAppStorePage(appId);
         }

@@ -26,8 +26,6 @@ public static class MauiProgram
 {
 	public static MauiApp CreateMauiApp()
 	{
-		var path = Environment.GetEnvironmentVariable("NUGET_PACKAGES");
-		
 		var builder = MauiApp.CreateBuilder();
 		SetupSerilog();
 		builder

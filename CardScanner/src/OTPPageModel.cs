@@ -1,3 +1,4 @@
+using System.Net;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CardScanner.Models.Entities;
@@ -99,9 +100,8 @@ public partial class OTPPageModel : BaseHRPageModel
 	{
 		// This is the PIN confirmation flow, and it runs only when the parameter has this exact
 		// tuple type.
-		if (NavigationParameter is not null and Tuple<PinLoginCredentialsConfirmationPageModel, KronosAccessInfo>)
+		if (NavigationParameter is Tuple<PinLoginCredentialsConfirmationPageModel, KronosAccessInfo> returnedParameter)
 		{
-			Tuple<PinLoginCredentialsConfirmationPageModel, KronosAccessInfo> returnedParameter = (NavigationParameter as Tuple<PinLoginCredentialsConfirmationPageModel, KronosAccessInfo>)!;
 			pinViewModel = returnedParameter.Item1;
 			returnedData = returnedParameter.Item2;
 			_otpAuthorizationCode = returnedData?.ΑuthorizationCode;
@@ -215,7 +215,7 @@ public partial class OTPPageModel : BaseHRPageModel
 		var response = await _kronosService.GenerateOtpToken(_otpAuthorizationCode);
 		// The stored authorization code is replaced only on HTTP 200; any other status leaves it
 		// unchanged and shows no message.
-		if (response.HttpStatus == 200)
+		if (response.HttpStatus == (int)HttpStatusCode.OK)
 		{
 			returnedData.ΑuthorizationCode = response.Data.RawString;
 			_otpAuthorizationCode = response.Data.RawString;

@@ -92,9 +92,9 @@ public partial class PinLoginCredentialsConfirmationPageModel : BaseHRPageModel
     {
         // A parameter of any other type leaves the page unset, and ConfirmCanLogin would then
         // fail.
-        if(base.NavigationParameter != null && base.NavigationParameter is NavPinObject obj)
+        if(base.NavigationParameter != null && base.NavigationParameter is NavPinObject navPinObject)
         {
-            _navPinObject = obj;
+            _navPinObject = navPinObject;
 
             LoggedTypeHelpText = NavPinObject.LoggedTypeHelpText;
             IsSSOLogin = NavPinObject.IsSSOLogin;
@@ -103,7 +103,7 @@ public partial class PinLoginCredentialsConfirmationPageModel : BaseHRPageModel
             LoggedInEmailOnSSO = (NavPinObject.IsSSOLogin ? App.profile?.Email : "");
 
             // Any page type other than these three leaves the button text unchanged.
-            switch (obj.PinCodePageType)
+            switch (navPinObject.PinCodePageType)
             {
                 case PinCodePageType.DisablePin:
                     ButtonConfirmationText = Resources.Languages.AppResources.DisablePIN;
@@ -118,7 +118,7 @@ public partial class PinLoginCredentialsConfirmationPageModel : BaseHRPageModel
                     break;
             }
 
-            PinLoginCredentialsConfirmationPageTitle = obj.PinLoginCredentialsConfirmationPageTitle;
+            PinLoginCredentialsConfirmationPageTitle = navPinObject.PinLoginCredentialsConfirmationPageTitle;
         }
 
         return base.OnParameterSet();

@@ -547,12 +547,12 @@ public partial class PinPageModel : BaseHRPageModel
             {
                 // This block runs only on success, so the status is always Succeeded and
                 // the message is the success text for the page type that was passed in.
-                PinManagementActionStatus _PinManagementActionStatus = new PinManagementActionStatus
+                PinManagementActionStatus pinManagementActionStatus = new PinManagementActionStatus
                 {
                     PinManagementUserActionAttemptStatus = isPinCodeInsertedOrUpdated ? PinManagementUserActionAttemptStatus.Succeeded : PinManagementUserActionAttemptStatus.Failed,
                     Message = isPinCodeInsertedOrUpdated ? PinManagementUtilities.BuildReturnedSuccessMessageOnPinInsertedOrUpdated(NavigationPinObject.PinCodePageType) : ""
                 };
-                await Navigation.NavigateTo("//MainPage/ApplicationPinManagementPage", _PinManagementActionStatus);
+                await Navigation.NavigateTo("//MainPage/ApplicationPinManagementPage", pinManagementActionStatus);
             });
         }
         else

@@ -70,13 +70,13 @@ public partial class ProfileDetailsPageModel : BaseHRPageModel
 
             // A null response or null Data leaves Company unchanged and shows no message, neither
             // success nor error.
-            var company = await _loginOnPremiseService.GetCompanyDataAsync(App.serverData.EndPoint);
+            var getCompanyDataResult = await _loginOnPremiseService.GetCompanyDataAsync(App.serverData.EndPoint);
 
-            if (company is not null && company.Data is not null)
+            if (getCompanyDataResult is not null && getCompanyDataResult.Data is not null)
             {
                 // Saved before the UI update, so a failing save is reported as a failed refresh
                 // even though Company already holds the new data.
-                Company = new CompanyView(company.Data);
+                Company = new CompanyView(getCompanyDataResult.Data);
                 await App.dbStoreCompanyView.SaveCompany(Company);
 
                 // Label, flyout and snackbar are updated on the main thread because the await may

@@ -93,7 +93,7 @@ public partial class QRCodeResultPageModel : BaseHRPageModel
     #region -- Methods --
     /// <summary>
     /// Without quick mode the main page follows; in quick mode scanning resumes with the same action
-    /// (camera view type 0 selects the native scanner page, except on a Datalogic device).
+    /// (CameraViewType.Native selects the native scanner page, except on a Datalogic device).
     /// </summary>
     public async Task DecideWhereToNavigate()
     {
@@ -102,7 +102,7 @@ public partial class QRCodeResultPageModel : BaseHRPageModel
             App.isFirstTime = true;
             await Navigation.NavigateTo("//MainPage");
         }
-        else if (App.settingsData.CameraViewType == 0 && !Utils.IsDatalogicDevice())
+        else if (App.settingsData.CameraViewType == (int)CameraViewType.Native && !Utils.IsDatalogicDevice())
         {
             await Navigation.NavigateTo("//MainPage/ScanNewQRCodeWithNativePage", _employeeAction);
         }

@@ -105,9 +105,9 @@ public partial class ScanNewQRCodePageModel : BaseHRPageModel
             EmployeeActionText = employeeAction.Equals(EmployeeAction.Arrival)
                 ? Resources.Languages.AppResources.AttendanceQuickMode
                 : Resources.Languages.AppResources.CheckoutQuickMode;
-            // Both flags stay false unless Device3ModeType is 0, even though an action was passed.
-            IsArrival = 0 == App.settingsData.Device3ModeType && employeeAction.Equals(EmployeeAction.Arrival);
-            IsDeparture = 0 == App.settingsData.Device3ModeType && employeeAction.Equals(EmployeeAction.Leave);
+            // Both flags stay false unless Device3ModeType is BothWays, even though an action was passed.
+            IsArrival = Device3ModeType.BothWays == App.settingsData.Device3ModeType && employeeAction.Equals(EmployeeAction.Arrival);
+            IsDeparture = Device3ModeType.BothWays == App.settingsData.Device3ModeType && employeeAction.Equals(EmployeeAction.Leave);
         }
     }
 

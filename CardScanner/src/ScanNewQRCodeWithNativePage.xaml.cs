@@ -24,7 +24,7 @@ public partial class ScanNewQRCodeWithNativePage : TinyView
 
         BindingContext = _viewModel;
 #if ANDROID
-        if (OperatingSystem.IsAndroidVersionAtLeast(33) && DeviceInfo.Idiom == DeviceIdiom.Tablet)
+        if (OperatingSystem.IsAndroidVersionAtLeast((int)Android.OS.BuildVersionCodes.Tiramisu) && DeviceInfo.Idiom == DeviceIdiom.Tablet)
         {
             DeviceDisplay.MainDisplayInfoChanged += OnMainDisplayInfoChanged;
         }
@@ -38,7 +38,7 @@ public partial class ScanNewQRCodeWithNativePage : TinyView
         InitializeBarcodeCameraViewsBackAndFront();
 
 #if ANDROID
-        if (OperatingSystem.IsAndroidVersionAtLeast(33) && DeviceInfo.Idiom == DeviceIdiom.Tablet)
+        if (OperatingSystem.IsAndroidVersionAtLeast((int)Android.OS.BuildVersionCodes.Tiramisu) && DeviceInfo.Idiom == DeviceIdiom.Tablet)
         {
             InitOrientationIndipendantFromActivity();
         }
@@ -59,7 +59,7 @@ public partial class ScanNewQRCodeWithNativePage : TinyView
         _nativeCameraReader.OnDetectionFinished -= OnScanResult;
 
 #if ANDROID
-        if (OperatingSystem.IsAndroidVersionAtLeast(33) && DeviceInfo.Idiom == DeviceIdiom.Tablet)
+        if (OperatingSystem.IsAndroidVersionAtLeast((int)Android.OS.BuildVersionCodes.Tiramisu) && DeviceInfo.Idiom == DeviceIdiom.Tablet)
         {
             DeviceDisplay.MainDisplayInfoChanged -= OnMainDisplayInfoChanged;
         }

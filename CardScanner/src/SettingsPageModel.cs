@@ -45,7 +45,7 @@ public partial class SettingsPageModel : BaseHRPageModel
         // Set after InitAccountOrServerData and before InitializeCachedData, so assigning cached
         // values back does not write them to settings or switch the language.
         onLoading = true;
-        _updateFlyoutItemsService = (ServiceProviderServiceExtensions.GetService<IUpdateFlyoutItemsService>(App.ServiceProvider)!);
+        _updateFlyoutItemsService = App.ServiceProvider.GetService<IUpdateFlyoutItemsService>()!;
         IsNotDatalogic = !Utils.IsDatalogicDevice();
         InitializeCachedData();
     }
@@ -54,7 +54,7 @@ public partial class SettingsPageModel : BaseHRPageModel
     {
         MustShowIntermediateConfirmationPage = App.settingsData.MustShowIntermediateConfirmationPage;
         // Index 0 is the back camera and 1 the front, matching the order of Cameras.
-        CameraSelectedIndex = App.settingsData.IsBackCameraEnabledFirst ? 0 : 1;
+        CameraSelectedIndex = App.settingsData.IsBackCameraEnabledFirst ? (int)CameraType.Back : (int)CameraType.Front;
         IsAlwaysOnDisplayStatus = App.settingsData.AlwaysOnDisplay;
         IsWarningSoundEnabled = App.settingsData.IsWarningSoundEnabled;
         IsQuickModeEnabled = App.settingsData.IsQuickModeEnabled;
@@ -83,11 +83,11 @@ public partial class SettingsPageModel : BaseHRPageModel
         // Toggles between Greek and English from the current culture rather than using the
         // selected index, so it relies on there being exactly two languages and the index changing
         // only from one to the other.
-        var temp = AppResources.Culture.TwoLetterISOLanguageName.Equals("el", StringComparison.InvariantCultureIgnoreCase)
+        var culture = AppResources.Culture.TwoLetterISOLanguageName.Equals("el", StringComparison.InvariantCultureIgnoreCase)
         ? new CultureInfo("en-US")
         : new CultureInfo("el-GR"); 
 
-        LocalizationResourceManager.Instance.SetCulture(temp);
+        LocalizationResourceManager.Instance.SetCulture(culture);
     }
 
     public void InitAccountOrServerData()
@@ -176,7 +176,7 @@ public partial class SettingsPageModel : BaseHRPageModel
                 _cameraSelectedIndex = value;
                 OnPropertyChanged(nameof(CameraSelectedIndex));
                 if (!onLoading)
-                    App.settingsData.IsBackCameraEnabledFirst = value == 0;
+                    App.settingsData.IsBackCameraEnabledFirst = value == (int)CameraType.Back;
             }
         }
     }

@@ -160,12 +160,12 @@ namespace CardScanner
                 // still Pending, and any other index leaves the list empty, so an empty page
                 // comes back.
                 var listOfCheckInOutGroup = new List<List<CheckInOutLog>>();
-                if (SelectedIndex == 0)
+                if (SelectedIndex == (int)SegmentStatus.All)
                 {
                     listOfCheckInOutGroup = listOfChecks.SplitList(10).ToList();
                 }
 
-                else if (SelectedIndex == 1)
+                else if (SelectedIndex == (int)SegmentStatus.Pending)
                 {
                     listOfCheckInOutGroup = listOfChecks.Where(x => x.checkInStatus == CheckInStatus.Pending).ToList().SplitList(10).ToList();
                 }
