@@ -198,7 +198,7 @@ public partial class BaseHRPageModel : TinyViewModel, IViewModelBase
         {
             // A 403 is only treated as refused access for SSO logins: show the error, wait until
             // logout finishes, then go to selection.
-            if (parameter != null && App.loginType == LoginType.SSO && parameter.PostResult != null && parameter.PostResult.HttpStatus == 403)
+            if (parameter != null && App.loginType == LoginType.SSO && parameter.PostResult != null && parameter.PostResult.HttpStatus == (int)HttpStatusCode.Forbidden)
             {
                 await MopupService.Instance.PushAsync(new CustomPopupPage(new CustomPopupPageModel(Utils.ShowErrorHttp((HttpStatusCode)parameter.PostResult.HttpStatus, ""))), true);
                 await Utils.LogOutActionAsync();
@@ -210,7 +210,7 @@ public partial class BaseHRPageModel : TinyViewModel, IViewModelBase
                 await Utils.LogOutActionAsync();
                 Utils.GoSelectionPage();
             }
-            else if (parameter != null && parameter.PostResult?.HttpStatus == 409)
+            else if (parameter != null && parameter.PostResult?.HttpStatus == (int)HttpStatusCode.Conflict)
             {
                 if (App.loginType == LoginType.OnPremise)
                 {

@@ -1,3 +1,4 @@
+using System.Net;
 using CardScanner.Extensions;
 using CardScanner.Helpers;
 using CardScanner.Models.LocalStorage;
@@ -212,7 +213,7 @@ public partial class LoginOnPremisePageModel : BaseHRPageModel
             await _loginOnPremiseService.GetCompanyDataAsync(_endpoint).ContinueWith(async (taskGetCompanyData) =>
             {
                 isCallOk = taskGetCompanyData != null && taskGetCompanyData.Result != null && taskGetCompanyData.Result.Data != null &&
-                taskGetCompanyData.Result.HttpStatus == 200 && taskGetCompanyData.Result.Succeeded;
+                taskGetCompanyData.Result.HttpStatus == (int)HttpStatusCode.OK && taskGetCompanyData.Result.Succeeded;
 
                 // All five company fields must be present; a partial response is handled the same
                 // as a failed call, so nothing is saved and the app stays on the login page.
@@ -341,7 +342,7 @@ public partial class LoginOnPremisePageModel : BaseHRPageModel
             // lambda finishes, so its failures reach the outer try.
             await _loginOnPremiseService.LoginAsync(loginRequest, _endpoint).ContinueWith(async (taskLogin) =>
             {
-                if (taskLogin != null && taskLogin.Result != null && taskLogin.Result.HttpStatus == 200 && taskLogin.Result.Succeeded && taskLogin.Result.Data != null)
+                if (taskLogin != null && taskLogin.Result != null && taskLogin.Result.HttpStatus == (int)HttpStatusCode.OK && taskLogin.Result.Succeeded && taskLogin.Result.Data != null)
                 {
                     if (!string.IsNullOrEmpty(taskLogin.Result?.Data?.token))
                     {

@@ -280,26 +280,26 @@ public partial class LoginSSOPageModel : BaseHRPageModel
             if (AreCredentialsInvalid) return await Task.FromResult(false);
         }
 
-        ReturnedData? taskAuthenticateSSO = new ReturnedData();
+        ReturnedData? authenticateSSOResult = new ReturnedData();
 
         // The service call runs on the thread pool and is awaited, so the UI thread stays free;
-        // taskAuthenticateSSO is assigned inside the lambda.
+        // authenticateSSOResult is assigned inside the lambda.
         await Task.Run(async () =>
         {
-            taskAuthenticateSSO = await _loginSSOService.AuthenticateSSOAsync(_email, _password, otpData);
+            authenticateSSOResult = await _loginSSOService.AuthenticateSSOAsync(_email, _password, otpData);
         });
 
-        if(taskAuthenticateSSO != null)
+        if(authenticateSSOResult != null)
         {
             // A failed OTP retry only pops the page when told to go back, and returns true either
             // way, so the caller can tell this apart from the false returned at the end.
-            if (otpData != null && !taskAuthenticateSSO.Success)
+            if (otpData != null && !authenticateSSOResult.Success)
             {
-                if (taskAuthenticateSSO.LoginNavigationActionType == LoginNavigationActionType.GoBack)
+                if (authenticateSSOResult.LoginNavigationActionType == LoginNavigationActionType.GoBack)
                 {
                     await Application.Current.MainPage.Navigation.PopAsync();
                     AreCredentialsInvalid = true;
-                    WrongCredentialsExplanationText = taskAuthenticateSSO.InfoMessage;
+                    WrongCredentialsExplanationText = authenticateSSOResult.InfoMessage;
                 }
                 return await Task.FromResult(true);
             }
@@ -307,18 +307,18 @@ public partial class LoginSSOPageModel : BaseHRPageModel
             // The OTP page and the action sheet get this page model back with the payload so they
             // can call in again, for example with OTP data.
             Tuple<LoginSSOPageModel, object> tupleContainer =
-                new Tuple<LoginSSOPageModel, object>(this, taskAuthenticateSSO.Parameter);
+                new Tuple<LoginSSOPageModel, object>(this, authenticateSSOResult.Parameter);
 
             // Set from the service result before the switch; DoNothing and GoBack then force the
             // error state on.
-            AreCredentialsInvalid = !taskAuthenticateSSO.Success;
-            WrongCredentialsExplanationText = taskAuthenticateSSO.InfoMessage;
+            AreCredentialsInvalid = !authenticateSSOResult.Success;
+            WrongCredentialsExplanationText = authenticateSSOResult.InfoMessage;
 
-            switch (taskAuthenticateSSO.LoginNavigationActionType)
+            switch (authenticateSSOResult.LoginNavigationActionType)
             {
                 case LoginNavigationActionType.ShowCustomPopup:
                     {
-                        CustomPopupPageModel pageModel = new CustomPopupPageModel(taskAuthenticateSSO.Parameter);
+                        CustomPopupPageModel pageModel = new CustomPopupPageModel(authenticateSSOResult.Parameter);
 
                         PopupPage popupPage = new CustomPopupPage(pageModel);
 
@@ -364,14 +364,14 @@ public partial class LoginSSOPageModel : BaseHRPageModel
                 case LoginNavigationActionType.DoNothing:
                     {
                         AreCredentialsInvalid = true;
-                        WrongCredentialsExplanationText = taskAuthenticateSSO.InfoMessage;
+                        WrongCredentialsExplanationText = authenticateSSOResult.InfoMessage;
                         break;
                     }
 
                 case LoginNavigationActionType.GoBack:
                     {
                         AreCredentialsInvalid = true;
-                        WrongCredentialsExplanationText = taskAuthenticateSSO.InfoMessage;
+                        WrongCredentialsExplanationText = authenticateSSOResult.InfoMessage;
                         break;
                     }
             }

@@ -204,22 +204,22 @@ public partial class PinLoginCredentialsConfirmationPageModel : BaseHRPageModel
         });
 
 
-        var taskIsConfirmedLoginSSO = new ReturnedData();
+        var confirmedLoginSSOResult = new ReturnedData();
 
         // The service call runs on a thread-pool thread and Wait() blocks the caller until it
         // finishes, so the code below always sees the final result; the loader shown above may not
         // appear until the caller's thread is free again.
         Task.Run(async () =>
         {
-            taskIsConfirmedLoginSSO = await _loginSSOService.IsConfirmedLoginSSOAsync(LoggedInEmailOnSSO, Password, MapPinCodePageTypeToLoginNavigationActionType(), otpData);
+            confirmedLoginSSOResult = await _loginSSOService.IsConfirmedLoginSSOAsync(LoggedInEmailOnSSO, Password, MapPinCodePageTypeToLoginNavigationActionType(), otpData);
         }).Wait();
 
         // A failed retry that carries OTP data and asks to go back pops the current page and
         // leaves the failure text from the service in WrongCredentialsExplanationText.
         if ( 
             otpData != null &&
-            !taskIsConfirmedLoginSSO.Success &&
-            taskIsConfirmedLoginSSO.LoginNavigationActionType == LoginNavigationActionType.GoBack)
+            !confirmedLoginSSOResult.Success &&
+            confirmedLoginSSOResult.LoginNavigationActionType == LoginNavigationActionType.GoBack)
         {
             MainThread.BeginInvokeOnMainThread(async () =>
             {
@@ -228,14 +228,14 @@ public partial class PinLoginCredentialsConfirmationPageModel : BaseHRPageModel
                     loaderPopupPage.Close();
                     loaderPopupPage = null;
                 }
-                WrongCredentialsExplanationText = taskIsConfirmedLoginSSO.InfoMessage;
+                WrongCredentialsExplanationText = confirmedLoginSSOResult.InfoMessage;
                 await Application.Current.MainPage.Navigation.PopAsync();
             });
         }
 
         // Any failed retry with OTP data ends here and returns true, so the generic failure text
         // below is set only for a first attempt made without OTP data.
-        if(otpData != null && !taskIsConfirmedLoginSSO.Success)
+        if(otpData != null && !confirmedLoginSSOResult.Success)
         {
             MainThread.BeginInvokeOnMainThread(() =>
             {
@@ -252,9 +252,9 @@ public partial class PinLoginCredentialsConfirmationPageModel : BaseHRPageModel
 
         // Every outcome except the early return above reaches the loader-closing block at the end,
         // which runs only if the popup has not already been closed and cleared.
-        if (taskIsConfirmedLoginSSO != null && taskIsConfirmedLoginSSO.Success)
+        if (confirmedLoginSSOResult != null && confirmedLoginSSOResult.Success)
         {
-            switch (taskIsConfirmedLoginSSO.LoginNavigationActionType)
+            switch (confirmedLoginSSOResult.LoginNavigationActionType)
             {
                 case LoginNavigationActionType.DoNothing:
                     break;
@@ -277,7 +277,7 @@ public partial class PinLoginCredentialsConfirmationPageModel : BaseHRPageModel
                     // The OTP page receives this page model together with the access info, so it
                     // can call IsConfirmedLoginSSOAsync again with its code as otpData; the cast
                     // throws if Parameter holds some other type.
-                    var navigationData = new Tuple<PinLoginCredentialsConfirmationPageModel, KronosAccessInfo>(this, (KronosAccessInfo)taskIsConfirmedLoginSSO.Parameter);
+                    var navigationData = new Tuple<PinLoginCredentialsConfirmationPageModel, KronosAccessInfo>(this, (KronosAccessInfo)confirmedLoginSSOResult.Parameter);
                     MainThread.BeginInvokeOnMainThread(async () =>
                     {
                         await this.Navigation.NavigateTo("OTPPage", navigationData);

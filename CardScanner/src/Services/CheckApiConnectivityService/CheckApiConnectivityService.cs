@@ -23,20 +23,15 @@ namespace CardScanner.Services.CheckApiConnectivityService
         public async Task<PostResultWithData<ApiInfo>> CheckCardscannerApi()
         {
             // Reads App.serverData, so server data must be loaded before this call.
-            var response = await _loginOnPremiseService.GetSourceAsync<ApiInfo>(App.serverData.EndPoint, "api/GetApiVersion", HttpCallOptions.Authorized);
-
-            return response;
+            return await _loginOnPremiseService.GetSourceAsync<ApiInfo>(App.serverData.EndPoint, "api/GetApiVersion", HttpCallOptions.Authorized);
         }
         public async Task<PostResultWithData<GetBackendVersion>> GetBackendVersion()
         {
-            var response = await _loginOnPremiseService.GetSourceAsync<GetBackendVersion>(App.serverData.EndPoint, "api/GetBackendVersion", HttpCallOptions.Authorized);
-
-            return response;
+            return await _loginOnPremiseService.GetSourceAsync<GetBackendVersion>(App.serverData.EndPoint, "api/GetBackendVersion", HttpCallOptions.Authorized);
         }
         public async Task<PostResultWithData<string>> CheckSmartApi()
         {
-            var response = await _restClientService.GetAsyncESmart<string>($"health");
-            return response;
+            return await _restClientService.GetAsyncESmart<string>("health");
         }
     }
 }

@@ -14,9 +14,6 @@ namespace CardScanner.Services.CustomAlert
             // Defaults to 2 seconds when no duration is given.
             duration ??= 2;
 
-            string snackBarMessage = string.Empty;
-            snackBarMessage = message;
-
             var page = Application.Current.MainPage;
 
             var snackbarOptions = new SnackbarOptions
@@ -45,7 +42,7 @@ namespace CardScanner.Services.CustomAlert
                     snackbarOptions.BackgroundColor = (Color)Success;
                     break;
             }
-            var snackbar = Snackbar.Make(snackBarMessage, action, okButtonText, TimeSpan.FromSeconds(duration.Value), snackbarOptions);
+            var snackbar = Snackbar.Make(message, action, okButtonText, TimeSpan.FromSeconds(duration.Value), snackbarOptions);
 
             MainThread.BeginInvokeOnMainThread(async () => await snackbar.Show());
         }

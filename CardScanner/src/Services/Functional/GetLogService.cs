@@ -1,3 +1,4 @@
+using System.Net;
 using CardScanner.Services.CheckApiConnectivityService;
 using CardScanner.Services.CustomAlert;
 using CardScanner.Services.EmailService;
@@ -173,7 +174,7 @@ namespace CardScanner.Services.Functional
             try
             {
                 var hrApisRes = await _checkApiConnectivityService.CheckCardscannerApi();
-                if (hrApisRes != null && hrApisRes.HttpStatus == 200 && hrApisRes.Succeeded && hrApisRes.Data!=null)
+                if (hrApisRes != null && hrApisRes.HttpStatus == (int)HttpStatusCode.OK && hrApisRes.Succeeded && hrApisRes.Data!=null)
                 {
                     var message = $"API Version: {hrApisRes.Data.ApiVersion}";
                     App.HRAPIVersion = hrApisRes.Data.ApiVersion;
@@ -198,10 +199,9 @@ namespace CardScanner.Services.Functional
             try
             {
                 var hrApisRes = await _checkApiConnectivityService.GetBackendVersion();
-                if (hrApisRes != null && hrApisRes.HttpStatus == 200 && hrApisRes.Succeeded && hrApisRes.Data != null)
+                if (hrApisRes != null && hrApisRes.HttpStatus == (int)HttpStatusCode.OK && hrApisRes.Succeeded && hrApisRes.Data != null)
                 {
-                    var message = $"Backend Version: {hrApisRes.Data.BackendVersion}";
-                    return message;
+                    return $"Backend Version: {hrApisRes.Data.BackendVersion}";
                 }
                 else
                 {

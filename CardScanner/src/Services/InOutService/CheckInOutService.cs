@@ -134,10 +134,10 @@ public class CheckInOutService : ICheckInOutService
                 case LoginType.SSO:
                     // The labour-reporting service signals success with 202 Accepted, while the
                     // on-premises server uses 200 OK.
-                    navDataObject.Success = postResult.HttpStatus == 202;
+                    navDataObject.Success = postResult.HttpStatus == (int)HttpStatusCode.Accepted;
                     break;
                 case LoginType.OnPremise:
-                    navDataObject.Success = postResult.HttpStatus == 200;
+                    navDataObject.Success = postResult.HttpStatus == (int)HttpStatusCode.OK;
                     break;
                 default:
                     navDataObject.Success = false;
@@ -262,8 +262,7 @@ public class CheckInOutService : ICheckInOutService
     /// </summary>
     private async Task<PostResultWithData<CheckInOutResponse>> CheckInOutAsync(Employee employee, DateTime dt, EmployeeAction employeeAction, int? CFR)
     {
-        CheckInOutRequest reqCheckInOut;
-        reqCheckInOut = new CheckInOutRequest(employee, dt, CFR);
+        CheckInOutRequest reqCheckInOut = new CheckInOutRequest(employee, dt, CFR);
 
         PostResultWithData<CheckInOutResponse> postResult = null;
 
@@ -284,7 +283,7 @@ public class CheckInOutService : ICheckInOutService
             PostResultWithData<CheckInResponseSmart> postResultSmart = await _smartErganiService.PostCard(scanCard, false);
 
             CheckInOutResponse checkInOutResponse = null;
-            PostResultWithData<CheckInOutResponse> postResultWithDataCheck1 = new PostResultWithData<CheckInOutResponse>();
+            PostResultWithData<CheckInOutResponse> checkInOutPostResult = new PostResultWithData<CheckInOutResponse>();
 
             // 202, 406 and 409 all carry a body that is mapped to a response. Only 202 counts as
             // success, and dt is the time that was sent.
@@ -298,20 +297,20 @@ public class CheckInOutService : ICheckInOutService
                     dt = scanCard.Dt
                 };
 
-                postResultWithDataCheck1.Data = checkInOutResponse;
-                postResultWithDataCheck1.HttpStatus = postResultSmart.HttpStatus;
+                checkInOutPostResult.Data = checkInOutResponse;
+                checkInOutPostResult.HttpStatus = postResultSmart.HttpStatus;
             }
             else
             {
                 // Any other status, or no result, keeps only the error details and leaves Data null.
-                postResultWithDataCheck1.HttpStatus = postResultSmart?.HttpStatus ?? 0;
-                postResultWithDataCheck1.ErrorCode = postResultSmart?.ErrorCode;
-                postResultWithDataCheck1.ApiErrors = postResultSmart?.ApiErrors;
-                postResultWithDataCheck1.ErrorMsg = postResultSmart?.ErrorMsg;
-                postResultWithDataCheck1.Data = checkInOutResponse;
+                checkInOutPostResult.HttpStatus = postResultSmart?.HttpStatus ?? 0;
+                checkInOutPostResult.ErrorCode = postResultSmart?.ErrorCode;
+                checkInOutPostResult.ApiErrors = postResultSmart?.ApiErrors;
+                checkInOutPostResult.ErrorMsg = postResultSmart?.ErrorMsg;
+                checkInOutPostResult.Data = checkInOutResponse;
             }
 
-            return postResultWithDataCheck1;
+            return checkInOutPostResult;
         }
         else if (App.loginType == LoginType.OnPremise)
         {

@@ -52,7 +52,7 @@ namespace CardScanner.Services.InitAppService
                 // returned but not written back to the table here.
                 if (!Preferences.Get("IsCameraViewTypeSwitched", false))
                 {
-                    settingsData.CameraViewType = settingsData.CameraViewType == 1 ? 0 : 1;
+                    settingsData.CameraViewType = settingsData.CameraViewType == (int)CameraViewType.ZXing ? (int)CameraViewType.Native : (int)CameraViewType.ZXing;
                     Preferences.Set("IsCameraViewTypeSwitched", true);
                 }
 
@@ -152,8 +152,7 @@ namespace CardScanner.Services.InitAppService
             {
                 ServerData serverData = new ServerData();
                 serverData.EndPoint = endPoint;
-                var result = await AddServerData(serverData);
-                return result;
+                return await AddServerData(serverData);
             }
             catch
             {

@@ -28,7 +28,7 @@ public class UpdateFlyoutItemsService : IUpdateFlyoutItemsService
             },
             new HRFlyoutPageFlyoutMenuItem
             {
-                Id = 1,
+                Id = (int)EFlyoutItems.SyncButton,
                 OrderNum= 10,
                 Title = AppResources.Sync is null ? "" : AppResources.Sync,
                 IsSeparator=true,

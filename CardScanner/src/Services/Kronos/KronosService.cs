@@ -1,3 +1,4 @@
+using System.Net;
 using CardScanner.Models.Entities;
 using CardScanner.Models.LocalStorage;
 using CardScanner.Services.RestFactory;
@@ -35,7 +36,7 @@ namespace CardScanner.Services.Kronos
         public async Task<PostResultWithData<KronosRefreshTokenResults>> GetValidKronosToken(bool forceRefresh = false)
         {
             if (!forceRefresh && App.tokenData.JwtExpiration > DateTime.UtcNow.AddMinutes(5))
-                return new PostResultWithData<KronosRefreshTokenResults> { HttpStatus = 200 };
+                return new PostResultWithData<KronosRefreshTokenResults> { HttpStatus = (int)HttpStatusCode.OK };
 
             var result = await RefreshToken(new KronosRefreshRequest
             {
@@ -43,7 +44,7 @@ namespace CardScanner.Services.Kronos
                 RefreshToken = App.tokenData.JwtRefreshToken
             });
 
-            if (result.HttpStatus == 200 && result.Data != null)
+            if (result.HttpStatus == (int)HttpStatusCode.OK && result.Data != null)
             {
                 App.tokenData = new TokenData
                 {

@@ -1,3 +1,4 @@
+using System.Net;
 using CardScanner.Models.Entities;
 using CardScanner.Models.LocalStorage;
 using CardScanner.Services.Functional;
@@ -33,8 +34,7 @@ namespace CardScanner.Services.Login
 
             if (httpCallOptions == HttpCallOptions.UnAuthorized)
             {
-                var result = await this._restClient.GetAsync<T>(endPoint, url, httpCallOptions);
-                return result;
+                return await this._restClient.GetAsync<T>(endPoint, url, httpCallOptions);
             }
             else
             {
@@ -90,8 +90,7 @@ namespace CardScanner.Services.Login
         {
             if (httpCallOptions == HttpCallOptions.UnAuthorized)
             {
-                var result = await this._restClient.PostAsync<T>(endPoint, url, param, httpCallOptions);
-                return result;
+                return await this._restClient.PostAsync<T>(endPoint, url, param, httpCallOptions);
             }
             else
             {
@@ -139,7 +138,7 @@ namespace CardScanner.Services.Login
                 {
                     App.HRAPIVersion = t.Result.Data.ApiVersion;
 
-                    string callName = Utils.CompareHRAPIVersions(App.HRAPIVersion, "1.4.0.0") >= 0 ? "signin" : "login";
+                    string callName = Utils.CompareHRAPIVersions(App.HRAPIVersion, Utils.TargetApiVersionCompare) >= 0 ? "signin" : "login";
 
                     if (apiInfo != null)
                         Task.Run(async () => 
@@ -168,7 +167,7 @@ namespace CardScanner.Services.Login
                 postResultWithData = await RefreshTokenOnPremise(RefreshRequest, App.serverData.EndPoint)
             ).Wait();
 
-            if (postResultWithData != null && postResultWithData.Data != null && postResultWithData.HttpStatus == 200)
+            if (postResultWithData != null && postResultWithData.Data != null && postResultWithData.HttpStatus == (int)HttpStatusCode.OK)
             {
                 var tokenData = new TokenData
                 {
@@ -192,7 +191,7 @@ namespace CardScanner.Services.Login
                 postResultWithData!.handleAction = HandleAction.ReloopToProcess;
 
             }
-            else if (postResultWithData != null && postResultWithData.HttpStatus == 405)
+            else if (postResultWithData != null && postResultWithData.HttpStatus == (int)HttpStatusCode.MethodNotAllowed)
             {
                 postResultWithData!.handleAction = HandleAction.OnPremiseLoginSimply;
             }
@@ -216,7 +215,7 @@ namespace CardScanner.Services.Login
                 handleAction = HandleAction.ReloopToProcessNoToken
             };
 
-            if (Utils.CompareHRAPIVersions(App.HRAPIVersion, "1.4.0.0") >= 0)
+            if (Utils.CompareHRAPIVersions(App.HRAPIVersion, Utils.TargetApiVersionCompare) >= 0)
             {
                 var RefreshRequest = new ApiRefreshTokenDataOnPremise
                 {
@@ -259,8 +258,7 @@ namespace CardScanner.Services.Login
 
         public async Task<PostResultWithData<ApiLogo>> GetApiLogo(string _endpoint)
         {
-            var result = await this.GetSourceAsync<ApiLogo>(_endpoint, "api/Getlogo", HttpCallOptions.Authorized);
-            return result;
+            return await this.GetSourceAsync<ApiLogo>(_endpoint, "api/Getlogo", HttpCallOptions.Authorized);
         }
 
         public async Task<PostResultWithData<ApiInfo>> GetApiVersion(string endPoint)
@@ -270,22 +268,17 @@ namespace CardScanner.Services.Login
 
         public async Task<PostResultWithData<GetCompanyDataResponse>> GetCompanyDataAsync(string _endpoint)
         {
-            var result = await this.GetSourceAsync<GetCompanyDataResponse>(_endpoint, "api/GetCompanyData", HttpCallOptions.Authorized);
-            return result;
+            return await this.GetSourceAsync<GetCompanyDataResponse>(_endpoint, "api/GetCompanyData", HttpCallOptions.Authorized);
         }
 
         public async Task<PostResultWithData<ExtraCheckToAuthorize>> IsNeedsDeviceCheck(string _endpoint)
         {
-            var result = await this.GetSourceAsync<ExtraCheckToAuthorize>(_endpoint, "api/Needsdevicecheck", HttpCallOptions.Authorized);
-            return result;
+            return await this.GetSourceAsync<ExtraCheckToAuthorize>(_endpoint, "api/Needsdevicecheck", HttpCallOptions.Authorized);
         }
 
         public async Task<PostResultWithData<ExtraDeviceResponseIsAuthorize>> IsDeviceAuthorized(string _endpoint, string id)
         {
-            
-            var result = await this.PostAndGetData<ExtraDeviceResponseIsAuthorize>(_endpoint, "api/isauthorized", new ExtraDeviceInfo { DeviceId = id });
-
-            return result;
+            return await this.PostAndGetData<ExtraDeviceResponseIsAuthorize>(_endpoint, "api/isauthorized", new ExtraDeviceInfo { DeviceId = id });
         }
 
         /// <summary>
@@ -315,7 +308,7 @@ namespace CardScanner.Services.Login
 
                 }).Wait();
 
-                if (loginResult != null && loginResult.HttpStatus == 200 && loginResult.Succeeded && loginResult.Data != null)
+                if (loginResult != null && loginResult.HttpStatus == (int)HttpStatusCode.OK && loginResult.Succeeded && loginResult.Data != null)
                 {
                     if (!string.IsNullOrEmpty(loginResult?.Data?.token))
                     {

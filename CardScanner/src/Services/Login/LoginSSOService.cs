@@ -151,7 +151,7 @@ public class LoginSSOService : ILoginSSOService
                 loginResult.Data != null)
             {
                 // The flag is cleared only on a successful response. On a failed call it keeps its
-                // earlier value, and that value picks Otp or DoNothing below.
+                // earlier value, and that value picks ShowOtpPage or DoNothing below.
                 if (!loginResult.Data.ΤwoFactorAuthenticationEnabled)
                 {
                     App.isMfaEnabled = false;
@@ -289,16 +289,16 @@ public class LoginSSOService : ILoginSSOService
             if (getCompanySmartResult != null && getCompanySmartResult.HttpStatus == (int)HttpStatusCode.OK &&
                 getCompanySmartResult.Succeeded && getCompanySmartResult.Data != null)
             {
-                var tempData = new CompanyView(getCompanySmartResult.Data);
+                var companyView = new CompanyView(getCompanySmartResult.Data);
                 // The company is kept on App before branch selection, because OnBranchSelection
                 // writes the chosen branch into App.CompanyView.
-                App.CompanyView = tempData;
+                App.CompanyView = companyView;
                 selectedSubs = selectedSubscription;
 
-                if (tempData != null)
+                if (companyView != null)
                 {
                     // A company without its Ergani id, VAT number or name ends the sign-on here.
-                    if (!tempData.ErganiID.IsNotNullValue() || !tempData.CompanyAFM.IsNotNullValue() || !tempData.CompanyName.IsNotNullValue())
+                    if (!companyView.ErganiID.IsNotNullValue() || !companyView.CompanyAFM.IsNotNullValue() || !companyView.CompanyName.IsNotNullValue())
                     {
                         returnedData.Success = false;
                         returnedData.InfoMessage = Resources.Languages.AppResources.IncompleteCompanyInformation;

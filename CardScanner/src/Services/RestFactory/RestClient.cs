@@ -411,8 +411,8 @@ public class RestClient : HttpClient, IRestClient
         try
         {
             // BuildUrl adds the '/' only when endPoint lacks one.
-            var url2 = BuildUrl(endPoint, url);
-            using (HttpResponseMessage response = await PostAsync(url2, hrAPIData))
+            var urlAdress = BuildUrl(endPoint, url);
+            using (HttpResponseMessage response = await PostAsync(urlAdress, hrAPIData))
             {
                 if (response.StatusCode == HttpStatusCode.OK)
                 {

@@ -37,8 +37,7 @@ public class DBStorage : IDBStorage
     public async Task<List<T>> GetAllItemsAsync<T>() where T : new()
     {
         var db = await _localDatabaseService.GetDb();
-        var MyTables = await db.Table<T>().ToListAsync();
-        return MyTables;
+        return await db.Table<T>().ToListAsync();
     }
 
     /// <summary>

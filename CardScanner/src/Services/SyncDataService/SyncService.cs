@@ -1,3 +1,4 @@
+using System.Net;
 using CardScanner.Models.Entities.Flyout;
 using CardScanner.Models.LocalStorage;
 using CardScanner.Models.Messages;
@@ -91,7 +92,7 @@ public class SyncService : ISyncService
 
                     // Only records whose CFR is 1, 2 or null are resent. Any other value stays
                     // Pending and is picked up again on every sync.
-                    if (t.CFR == 1 || t.CFR == 2 || t.CFR == null)
+                    if (t.CFR == (int)CalledCFR.webapi || t.CFR == (int)CalledCFR.notcheckin || t.CFR == null)
                     {
 
                         // The continuation runs only when InOutService completes normally. If it
@@ -108,7 +109,7 @@ public class SyncService : ISyncService
                                               // What counts as success depends on the login type:
                                               // OnPremise needs an HTTP 200, while SSO needs the
                                               // success flag in the response body.
-                                              if (App.loginType == LoginType.OnPremise && checkInOutResult.PostResult.HttpStatus == 200)
+                                              if (App.loginType == LoginType.OnPremise && checkInOutResult.PostResult.HttpStatus == (int)HttpStatusCode.OK)
                                               {
                                                   t.WasPendingBecameSuccessDate = DateTime.Now;
                                                   hadPendingData = true;
@@ -240,13 +241,13 @@ public class SyncService : ISyncService
     {
         var masterPageViewModel = Shell.Current.BindingContext as FlyoutMasterPageModel;
 
-        var hr_flyout_page_menu_item = masterPageViewModel?.MenuItems.FirstOrDefault(x => x.Id == 1);
-        if (hr_flyout_page_menu_item != null)
+        var syncMenuItem = masterPageViewModel?.MenuItems.FirstOrDefault(x => x.Id == (int)EFlyoutItems.SyncButton);
+        if (syncMenuItem != null)
         {
-            hr_flyout_page_menu_item.LastSyncCheck = lastCheck;
-            hr_flyout_page_menu_item.HasLastSyncCheck = isSynced;
+            syncMenuItem.LastSyncCheck = lastCheck;
+            syncMenuItem.HasLastSyncCheck = isSynced;
             // The negative top margin pulls the item up when a last-sync line is shown under it.
-            hr_flyout_page_menu_item.FixMargin = !hr_flyout_page_menu_item.HasLastSyncCheck ?
+            syncMenuItem.FixMargin = !syncMenuItem.HasLastSyncCheck ?
                                             new Thickness(10, 0, 0, 0) : new Thickness(10, -10, 0, 0);
         }
     }
@@ -259,8 +260,7 @@ public class SyncService : ISyncService
         // thread pool, so it avoids a deadlock on the UI synchronization context.
         Task.Run(async () =>
         {
-            var retVal = await _dBStoreCheckInOuts.GetItemsAsync(false);
-            listOfChecks.AddRange(retVal);
+            listOfChecks.AddRange(await _dBStoreCheckInOuts.GetItemsAsync(false));
         }).Wait();
         // Ordered by Id so that check-ins are replayed in the order they were recorded.
         return listOfChecks.Where(t => t.checkInStatus == CheckInStatus.Pending).OrderBy(t => t.Id).ToList();
@@ -278,8 +278,7 @@ public class SyncService : ISyncService
 
             Task.Run(async () =>
             {
-                var retVal = await _dBStoreCheckInOuts.GetItemsAsync(false);
-                listOfChecks.AddRange(retVal);
+                listOfChecks.AddRange(await _dBStoreCheckInOuts.GetItemsAsync(false));
             }).Wait();
             return listOfChecks.Where(t => t.CreationDate <= dateDaysBack).ToList();
         }
@@ -302,14 +301,13 @@ public class SyncService : ISyncService
             //Check OnPremise connection
             try
             {
-                HRMobileAPIs.DTO.PostResultWithData<HRMobileAPIs.DTO.HRAPI.ApiInfo>? taskVersion = null;
+                HRMobileAPIs.DTO.PostResultWithData<HRMobileAPIs.DTO.HRAPI.ApiInfo>? apiVersionResult = null;
                 // //we run it sync in order to exit in the next check if approve there is no connectivity
                 Task.Run(async () =>
                 {
-                    var res = await _checkApiConnectivityService.CheckCardscannerApi();
-                    taskVersion = res;
+                    apiVersionResult = await _checkApiConnectivityService.CheckCardscannerApi();
                 }).Wait();
-                if (taskVersion != null && taskVersion.HttpStatus == 200)
+                if (apiVersionResult != null && apiVersionResult.HttpStatus == (int)HttpStatusCode.OK)
                 {
                     isApiReachable = true;
                 }
@@ -326,14 +324,13 @@ public class SyncService : ISyncService
             //Check SSO connection
             try
             {
-                HRMobileAPIs.DTO.PostResultWithData<string>? taskHealth = null;
+                HRMobileAPIs.DTO.PostResultWithData<string>? healthResult = null;
                 // //we run it sync in order to exit in the next check if approve there is no connectivity
                 Task.Run(async () =>
                 {
-                    var res = await _checkApiConnectivityService.CheckSmartApi();
-                    taskHealth = res;
+                    healthResult = await _checkApiConnectivityService.CheckSmartApi();
                 }).Wait();
-                if (taskHealth != null && taskHealth.HttpStatus == 200)
+                if (healthResult != null && healthResult.HttpStatus == (int)HttpStatusCode.OK)
                 {
                     isApiReachable = true;
                 }

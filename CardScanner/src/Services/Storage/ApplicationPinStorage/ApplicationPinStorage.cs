@@ -76,10 +76,10 @@ namespace CardScanner.Services.Storage.ApplicationPinStorage
         /// Add item.
         /// </summary>
         /// <returns> true </returns>
-        public async Task<bool> AddItemAsync(ApplicationPin profile)
+        public async Task<bool> AddItemAsync(ApplicationPin applicationPin)
         {
             var db = await _localDatabaseService.GetDb();
-            await db.InsertAsync(profile);
+            await db.InsertAsync(applicationPin);
             return await Task.FromResult(true);
 
         }
@@ -135,10 +135,10 @@ namespace CardScanner.Services.Storage.ApplicationPinStorage
         /// Update item.
         /// </summary>
         /// <returns> true </returns>
-        public async Task<bool> UpdateItemAsync(ApplicationPin profile)
+        public async Task<bool> UpdateItemAsync(ApplicationPin applicationPin)
         {
             var db = await _localDatabaseService.GetDb();
-            await db.UpdateAsync(profile);
+            await db.UpdateAsync(applicationPin);
             return await Task.FromResult(true);
         }
 

@@ -25,12 +25,11 @@ public class CompanyViewStorage : ICompanyViewStorage<CompanyView>
 
     public async Task<bool> AddItemAsync(CompanyView companyView)
     {
-        // GetDb never returns null in the shown service, so this check always passes.
+        // GetDb never returns null, so this check always passes.
         if (await _localDatabaseService.GetDb() != null)
         {
-            var result = -1;
             Task.Run(async () =>
-                result = await (await _localDatabaseService.GetDb()).InsertAsync(companyView)).Wait();
+                await (await _localDatabaseService.GetDb()).InsertAsync(companyView)).Wait();
         }
         return await Task.FromResult(true);
     }
@@ -48,10 +47,10 @@ public class CompanyViewStorage : ICompanyViewStorage<CompanyView>
     /// </summary>
     public async Task<bool> DeleteItemAsync(int id)
     {
-        var punch = await GetItemAsync(id);
+        var companyView = await GetItemAsync(id);
 
         var connection = await _localDatabaseService.GetDb();
-        await connection.DeleteAsync(punch);
+        await connection.DeleteAsync(companyView);
 
         return await Task.FromResult(true);
     }

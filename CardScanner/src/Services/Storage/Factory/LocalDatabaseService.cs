@@ -47,10 +47,7 @@ public class LocalDatabaseService : ILocalDatabaseService
             {
                 connection = await GetDb();
             }
-            connection.Tracer = new Action<string>(q =>
-            {
-                return;
-            });
+            connection.Tracer = q => { };
 
             connection.Trace = true;
 
@@ -97,23 +94,19 @@ public class LocalDatabaseService : ILocalDatabaseService
     public async Task<IEnumerable<T>> GetItems<T>() where T : new()
     {
         await InitDb();
-        List<T> items = await connection.Table<T>().ToListAsync();
-        return items;
+        return await connection.Table<T>().ToListAsync();
     }
 
     public async Task<IEnumerable<T>> GetItemsWithQuery<T>(string query) where T : new()
     {
         await InitDb();
-        List<T> items = await connection.QueryAsync<T>(query);
-        return items;
+        return await connection.QueryAsync<T>(query);
     }
 
     public async Task<int> CountItemsWithQuery(string query)
     {
         await InitDb();
-        var result = await connection.ExecuteScalarAsync<int>(query);
-
-        return result;
+        return await connection.ExecuteScalarAsync<int>(query);
     }
 
     public async Task<bool> ExecuteQuery(string query)
@@ -128,8 +121,7 @@ public class LocalDatabaseService : ILocalDatabaseService
     #region Data Updater
     private async Task<int> GetNumberOfTables()
     {
-        int count = await connection.ExecuteScalarAsync<int>("SELECT COUNT(*) FROM sqlite_master AS TABLES WHERE TYPE = 'table'");
-        return count;
+        return await connection.ExecuteScalarAsync<int>("SELECT COUNT(*) FROM sqlite_master AS TABLES WHERE TYPE = 'table'");
     }
 
     /// <summary>
