@@ -32,10 +32,10 @@ public partial class BaseHRPageModel : TinyViewModel, IViewModelBase
     /// Busy while at least one IsBusyFor call is in flight; a counter, so overlapping calls nest
     /// correctly.
     /// </summary>
-    public bool GetIsBusy() => Interlocked.Read(ref _isBusy) > 0;
+    public bool GetIsBusy() => Interlocked.Read(ref _busyCount) > 0;
 
 
-    private long _isBusy;
+    private long _busyCount;
 
     #region Properties
 
@@ -163,9 +163,9 @@ public partial class BaseHRPageModel : TinyViewModel, IViewModelBase
     /// </summary>
     public async Task IsBusyFor(Func<Task> unitOfWork)
     {
-        Interlocked.Increment(ref _isBusy);
+        Interlocked.Increment(ref _busyCount);
         try { await unitOfWork.Invoke(); }
-        finally { Interlocked.Decrement(ref _isBusy); }
+        finally { Interlocked.Decrement(ref _busyCount); }
     }
 
     public async Task CheckInOutAsync(Employee employee, EmployeeAction employeeAction, DateTime dateTime, int CFR = 0)

@@ -40,15 +40,15 @@ public partial class CustomActionSheetPopupPage : PopupPage
 
     private void OnItemSelect_Tapped(object sender, TappedEventArgs e)
     {
-        // e.Parameter is the tapped item from CommandParameter="{Binding .}". Each known type goes
-        // to its own overload, and other types are ignored.
+        // e.Parameter is the tapped item from CommandParameter="{Binding .}". Only the two known
+        // types are handed on; other types are ignored.
         if (e.Parameter is SubscriptionData)
         {
-            _viewModel.OnItemSelect(e.Parameter as SubscriptionData);
+            _viewModel.OnItemSelect(e.Parameter);
         }
         if (e.Parameter is Branch)
         {
-            _viewModel.OnItemSelect(e.Parameter as Branch);
+            _viewModel.OnItemSelect(e.Parameter);
         }
     }
 

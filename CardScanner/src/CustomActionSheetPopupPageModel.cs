@@ -94,9 +94,9 @@ public partial class CustomActionSheetPopupPageModel : BaseHRPageModel
         {
             // The stack is copied first because removing pages changes the live collection during
             // the loop.
-            var popupPage = MopupService.Instance.PopupStack.ToList();
+            var popupPages = MopupService.Instance.PopupStack.ToList();
 
-            foreach (var page in popupPage)
+            foreach (var page in popupPages)
             {
                 await MopupService.Instance.RemovePageAsync(page, true);
             }

@@ -26,8 +26,6 @@ namespace CardScanner
             // I'm checking if running on JOYA Touch A6 device and adjusting UI sizes
             if (App.IsJOYADevice)
             {
-                // I'm moving the low-level XAML sizing logic into a named method so
-                // this constructor stays small and the device-specific behavior is easier to follow.
                 SetupJOYATouchA6Device();
             }
         }
@@ -55,10 +53,9 @@ namespace CardScanner
             _isLoading = true;
 
             // Get the selected menu item data from the command parameter
-            if (e.Parameter is HRFlyoutPageFlyoutMenuItem item && item != null)
+            if (e.Parameter is HRFlyoutPageFlyoutMenuItem item)
             {
-                var params1 = item;
-                _viewModel.OnMenuItemSelected(params1.TargetType);
+                _viewModel.OnMenuItemSelected(item.TargetType);
 
             }
 

@@ -187,7 +187,7 @@ public partial class LoginOnPremisePageModel : BaseHRPageModel
     /// Shows the device-not-identified snackbar on the main thread and waits half a second so the
     /// message is visible before the caller goes on.
     /// </summary>
-    public static async Task GoToLoginPage()
+    public static async Task ShowDeviceNotIdentifiedAsync()
     {
         MainThread.BeginInvokeOnMainThread(() =>
         {
@@ -360,7 +360,7 @@ public partial class LoginOnPremisePageModel : BaseHRPageModel
                             if (App.profile.NeedsDeviceCheck && (await _loginOnPremiseService.IsDeviceAuthorized(_endpoint, DeviceInfo.Current.Name)).Data?.IsAuthorized != true)
                             {
                                 MainThread.BeginInvokeOnMainThread(() => loaderPopupPage?.Close());
-                                await GoToLoginPage();
+                                await ShowDeviceNotIdentifiedAsync();
                                 return;
                             }
                             getCompanyDataResult = await GetCompanyTask();

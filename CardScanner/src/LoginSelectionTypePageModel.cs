@@ -62,9 +62,9 @@ public partial class LoginSelectionTypePageModel : BaseHRPageModel
         PermissionStatus requestPermission = await Permissions.RequestAsync<Permissions.Camera>();
         if (requestPermission != PermissionStatus.Granted)
         {
-            var shouldTryOpenSettings = await Application.Current.MainPage.DisplayAlert(AppResources.Caution, AppResources.CameraRightInfo, AppResources.TryAgain, AppResources.Cancel);
+            var shouldTryAgain = await Application.Current.MainPage.DisplayAlert(AppResources.Caution, AppResources.CameraRightInfo, AppResources.TryAgain, AppResources.Cancel);
 
-            if (shouldTryOpenSettings)
+            if (shouldTryAgain)
                 RequestCameraPermission();
             else
                 Application.Current.Quit();
