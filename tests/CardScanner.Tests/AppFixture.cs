@@ -26,6 +26,9 @@ public sealed class AppFixture : IDisposable
         Url = server.Urls.First();
         HostPlatform.Install(new HostOptions { DataDir = data, ServerUrl = Url });
         HostPlatform.Start(pool: false);
+        // The loader's work runs on the pool, which Start does not wait for: on a busy machine it is still shown.
+        var until = DateTime.Now.AddSeconds(15);
+        while (Driver.PageName == "LoaderPage" && DateTime.Now < until) Thread.Sleep(100);
         FirstPage = Driver.PageName;
     }
 
