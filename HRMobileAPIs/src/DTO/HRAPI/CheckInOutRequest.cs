@@ -15,8 +15,7 @@ namespace HRMobileAPIs.DTO.HRAPI
             nm = employee.nm;
             afm = employee.afm;
             dt = DateTime.Now;
-            // Copies the value unchanged; null stays null.
-            CFR = CalledCFR != null ? CalledCFR : null;
+            CFR = CalledCFR;
             // Empty strings become null so the back end sees the same value for missing and blank
             // IDs.
             CMPID = (employee.CMPID != null && employee.CMPID.Length > 0) ? employee.CMPID : null;
@@ -34,7 +33,7 @@ namespace HRMobileAPIs.DTO.HRAPI
             nm = employee.nm;
             afm = employee.afm;
             dt = storedDate;
-            CFR = CalledCFR != null ? CalledCFR : null;
+            CFR = CalledCFR;
             CMPID = (employee.CMPID != null && employee.CMPID.Length > 0) ? employee.CMPID : null;
             EMPID = (employee.EMPID != null && employee.EMPID.Length > 0) ? employee.EMPID : null;
         }
